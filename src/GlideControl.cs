@@ -1,0 +1,8 @@
+using UnityEngine;
+using CnControls;
+using InControl;
+
+public class GlideControl : CAndWControl
+{
+    
+}
