@@ -498,7 +498,7 @@ public class BabyBookMenu : BookBase {
         {
             LevelDetails l = LevelMetadatas.Instance.levels[i];
 
-            if (l.type == LevelType.standard && GameProgress.instance[l.name].completed)
+            if (l.type == LevelType.Platform && GameProgress.instance[l.name].completed)
             {
                 // The detail is cast to PlatformProgress without a check; a level of another
                 // detail type would throw here.

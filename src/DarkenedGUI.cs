@@ -59,7 +59,7 @@ public class DarkenedGUI : MonoBehaviour
     return temp;
   }
 
-  public UISprite AddBackground(int depth, float alpha, string spriteName = defaultName, float colorValue = 1f)
+  public UISprite AddBackground(int depth = 10, float alpha = 0.6f, string spriteName = defaultName, float colorValue = 1f)
   {
     var temp = darkGuiManager.addSprite(spriteName, 0, 0, depth);
     // Sizing at 110% of the screen and centering leaves a margin on every side so no screen edge

@@ -117,6 +117,10 @@ public sealed class GameProgress : IXmlSerializable, ICloneable {
 		longestSpace = 0;
 		deathCount = 0;
 		levels.Clear();
+		// Every story level is registered, so fresh or reset progress can be looked up by name.
+		foreach (LevelDetails details in LevelMetadatas.Instance.levels) {
+			EnsureLevel(details);
+		}
 		abilities.Clear();
 		hearts.Clear();
 		orbBoxes.Clear();

@@ -20,6 +20,12 @@ public class InfiniteSpaceSpawnController : BreakawayGameplaySpawnController
             return level.Progress;
         }
     }
+
+    protected virtual float DistanceTraveled {
+        get {
+            return level.DistanceTraveled;
+        }
+    }
     
     /// <summary>
     /// The level lookup relies on a GameObject tagged "Level" that carries an InfiniteSpace
@@ -39,7 +45,7 @@ public class InfiniteSpaceSpawnController : BreakawayGameplaySpawnController
         // First, compute which spawners are allowed to spawn.
         for (int i = 0; i < spawners.Count; i++) {
             // A spawner can spawn once the distance threshold has been passed.
-            if (spawners[i].becomeAvailableAt <= level.DistanceTraveled) {
+            if (spawners[i].becomeAvailableAt <= DistanceTraveled) {
                 // Setting spawning allowed is only done
                 // when adding a spawner index.
                 allowedSpawnerIndicies.Add(i);
@@ -163,7 +169,7 @@ public class InfiniteSpaceSpawnController : BreakawayGameplaySpawnController
                         // spawn. For example, with needed 3 and x 1.8, a lane is blocked for
                         // another sqrt(9 - 3.24) = 2.4 of distance.
                         float recomputedStopDistance = 
-                            level.DistanceTraveled + Mathf.Sqrt(neededDistance * neededDistance - xDistance * xDistance);
+                            DistanceTraveled + Mathf.Sqrt(neededDistance * neededDistance - xDistance * xDistance);
                         
                         // If this value is HIGHER than the current one,
                         // apply it.

@@ -77,6 +77,9 @@ public class LevelProgress : IXmlSerializable, System.ICloneable {
     XmlSerializer serializer = new XmlSerializer( this.detail.GetType() );
     // Becomes null if the deserialized object is not a LevelProgressDetail.
     this.detail = serializer.Deserialize( reader ) as LevelProgressDetail;
+    // step past </LevelProgress> so the next level is read from its own start tag
+    reader.MoveToContent();
+    if ( reader.NodeType == XmlNodeType.EndElement ) reader.ReadEndElement();
   }
   
   /* BuildDetail - predefine a detail as the type we'll need to read or write

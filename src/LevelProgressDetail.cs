@@ -31,6 +31,7 @@ public class UnknownProgress : LevelProgressDetail {
 	}
 
 	public override void ReadXml(XmlReader reader) {
+		reader.Skip();
 	}
 
 	/// <summary>
@@ -69,6 +70,7 @@ public class PlatformProgress : UnknownProgress {
 		Boolean.TryParse(reader["allOrbsCollected"], out allOrbsCollected);
 		Boolean.TryParse(reader["animalCollected"], out animalCollected);
 		Boolean.TryParse(reader["didntLoseHeart"], out didntLoseHeart);
+		reader.Skip();
 	}
 
 	public override bool FirstPoint {
@@ -129,6 +131,7 @@ public class SpaceProgress : UnknownProgress {
 		Boolean.TryParse(reader["oneStar"], out oneStar);
 		Boolean.TryParse(reader["twoStars"], out twoStars);
 		Boolean.TryParse(reader["threeStars"], out threeStars);
+		reader.Skip();
 	}
 
 	public override object Clone() {
@@ -173,6 +176,7 @@ public class FallingProgress : UnknownProgress {
 		Boolean.TryParse(reader["oneStar"], out oneStar);
 		Boolean.TryParse(reader["twoStars"], out twoStars);
 		Boolean.TryParse(reader["threeStars"], out threeStars);
+		reader.Skip();
 	}
 
 	public override object Clone() {

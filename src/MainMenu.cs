@@ -21,6 +21,7 @@ public class MainMenu : MenuBase
     public string configName;
     public MenuEnvironment[] environmentGroups;
     public PurchaseEnvironment[] purchaseGroups;
+    public float touchOffset = 0.05f;
 
     const string _gearsSprite1 = "buttonGear1.png";
     const string _gearsSprite2 = "buttonGear2.png";

@@ -238,7 +238,7 @@ public abstract class MenuBase : MonoBehaviour {
 	/// Offsets are percentages of the parent anchor; scaling happens before positioning, with
 	/// auto-refresh turned off, so the position is worked out once from the final size.
 	/// </summary>
-	public static UIButton BuildButton(UIToolkit manager, string spriteName, UIxAnchor xAlign, UIyAnchor yAlign, float x, float y, int depth=0, int touchOffsets=5) {
+	public static UIButton BuildButton(UIToolkit manager, string spriteName, UIxAnchor xAlign=UIxAnchor.Center, UIyAnchor yAlign=UIyAnchor.Center, float x=0, float y=0, int depth=0, int touchOffsets=5) {
 		UIButton sprite = UIButton.create(manager, spriteName, spriteName, 0, 0, depth);
 		ScaleToFit(sprite);
 		sprite.autoRefreshPositionOnScaling = false;
@@ -261,7 +261,7 @@ public abstract class MenuBase : MonoBehaviour {
 	/// <summary>
 	/// Same placement as BuildButton, but with no touch offsets.
 	/// </summary>
-	protected static UISprite BuildSprite(UIToolkit manager, string spriteName, UIxAnchor xAlign, UIyAnchor yAlign, float x, float y, int depth=0) {
+	protected static UISprite BuildSprite(UIToolkit manager, string spriteName, UIxAnchor xAlign, UIyAnchor yAlign, float x=0, float y=0, int depth=0) {
 		UISprite sprite = manager.addSprite(spriteName, 0, 0, depth);
 		ScaleToFit(sprite);
 		sprite.autoRefreshPositionOnScaling = false;

@@ -219,7 +219,7 @@ public abstract class PlatformCollidableAI : MonoBehaviour, ICollidable
     /// <param name="groundCheck" description="the movement should take into account ground checking for walking off."/>
     /// <returns>Returns if the AI object was able to move, if it couldn't it means they cannot walk,
     /// or are at the end of a platform so a hole.</returns>
-    public virtual bool Move(bool groundCheck)
+    public virtual bool Move(bool groundCheck = true)
     {
         // The bounding box is refreshed before the edge test, since the transform may have moved
         // since the last frame.

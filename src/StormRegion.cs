@@ -33,7 +33,7 @@ public class StormRegion : MonoBehaviour {
         // leaving at most one running.
         uint count = ++activateCount;
         while ((count == activateCount) && player != null) {
-            player.storm = player.Facing == direction ? PlayerStormState.LeadAssist : PlayerStormState.OppositeAssist;
+            player.storm = player.Facing == direction ? PlayerStormState.With : PlayerStormState.Against;
             yield return null;
         }
     }

@@ -112,6 +112,10 @@ public class TitleTasks : MenuBase
 
         GameProgress.cloudSave = UserPrefs.Boolean[ "CloudSave" ];
         GameProgress.persistentDataPath = Application.persistentDataPath;
+
+        StartCoroutine( LoadLevelMetadata() );
+        StartCoroutine( LoadPurchasableData() );
+        StartCoroutine( LoadSurvivalTips() );
     }
     
     protected override void GoBack()

@@ -178,7 +178,7 @@ public class UICustomVerticalScrollable : UIScrollableVerticalLayout
 	/// Does nothing when the content fits. In that case no sprites are made and DestroyScrollbar
 	/// has nothing to remove.
 	/// </summary>
-	public void BuildSidebar(UIToolkit manager, string spriteName, float width, int depth) {
+	public void BuildSidebar(UIToolkit manager, string spriteName, float width, int depth = -2) {
 		float scrollSpace = 0.0f;
 		
 		scrollSpace = Mathf.Abs(_contentHeight) - height;
