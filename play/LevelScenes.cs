@@ -63,8 +63,9 @@ public static class LevelScenes
 
 		GameObject level = Make("Level", null, Vector3.zero, "Level", 0, typeof(AudioSource));
 		Sounds<GenericSoundScript>(level, "ButtonClick,ButtonPress,Swipe,Saved");
-		Get<PlatformLevel>(level);
-		PlatformMenu menu = Get<PlatformMenu>(level);
+		PlatformMenu menu = Get<PlatformMenu>(level);  // first, so its Start shows a temporary heart the level's Start adds
+		Set(Get<PlatformLevel>(level), "purchaseBabies", new[] { "HelperBaby", "DragonBaby" }.Select(id => New<PlatformLevel.PurchaseBaby>("id", id, "prefab", Follower(id))).ToArray(),
+			"purchaseBabySkins", new[] { "AltBabySkin1", "AltBabySkin2", "AltBabySkin3" }.Select(id => New<PlatformLevel.PurchaseBabySkin>("id", id, "animation", Anim(id), "collectSound", Clip(id))).ToArray());
 		Transform canvas = Make("Canvas").transform;
 		menu.deathScreen = EndScreenOf<EndScreen>(canvas, "Death Screen", false);
 		PlatformWinScreen win = EndScreenOf<PlatformWinScreen>(canvas, "Win Screen", true);
@@ -72,6 +73,7 @@ public static class LevelScenes
 		win.babyIcon = Icon(win, "Baby", 0);
 		win.heartsIcon = Icon(win, "Hearts", 100);
 		menu.winScreen = win;
+		PauseScreenOf(menu);
 
 		GameObject player = Make("Player", null, new Vector3(0, 0.5f, -1), "Player", PlayerLayer, typeof(Rigidbody), typeof(AudioSource), typeof(PlatformPlayer),
 			typeof(PlayerControls), typeof(PlayerMovement), typeof(RunControl), typeof(TurnControl), typeof(FallFasterControl),
@@ -106,7 +108,7 @@ public static class LevelScenes
 		Box(goo, 2.6f, 1.5f, true);
 		Box(Child(goo, "Sprite", typeof(GooTypeAISprite)), 1, 1, true);
 
-		GameObject baby = Make("Baby", null, new Vector3(38, 0.5f, 0), "Animal", 0, typeof(AudioSource));
+		GameObject baby = Make("Baby", null, new Vector3(38, 0.5f, 0), "Animal", 0, typeof(AudioSource), typeof(AnimalSkinCheck));
 		Sounds<PlatformSound>(baby, "Saved,Cry,Death,Fly");
 		Box(baby, 0.6f, 0.6f, true);
 		AnimalBase animal = Get<AnimalBase>(baby);
@@ -141,6 +143,14 @@ public static class LevelScenes
 
 		if (grants.Length > 0)
 			Make("Abilities", typeof(GrantAbilities)).GetComponent<GrantAbilities>().abilities = grants;
+		if (index > 0)
+			return;
+		// first level, first play: the run swipe when idle for 5 s, the hop swipe from x 14 until over the ledge
+		Make("Run Tutorial", typeof(StartRunningTutorial)).GetComponent<StartRunningTutorial>().toolkit = UI.firstToolkit;
+		GameObject hop = Make("Hop Tutorial", typeof(TutorialAnimationController));
+		Set(hop.GetComponent<TutorialAnimationController>(), "toolkit", UI.firstToolkit, "frames", new[] { "SwipeUp1.png", "SwipeUp2.png", "SwipeUp3.png", "SwipeUp4.png" });
+		Box(Make("Start", hop.transform, new Vector3(14, 1, 0), null, 0, typeof(StartTutorial)), 1, 4, true);
+		Box(Make("End", hop.transform, new Vector3(21, 3, 0), null, 0, typeof(EndTutorial)), 2, 6, true);
 	}
 
 	// Falling: the portal at the centre, the player circling it 200 units out, junk and pickups flying outward.
@@ -170,6 +180,7 @@ public static class LevelScenes
 		win.secondStar = Icon(win, "Green Star", 0);
 		win.thirdStar = Icon(win, "Blue Star", 100);
 		gui.winScreen = win;
+		PauseScreenOf(gui);
 
 		GameObject spawners = Make("Spawners", typeof(FallingSpawnController));
 		FallingSpawnController junk = spawners.GetComponent<FallingSpawnController>();
@@ -207,6 +218,8 @@ public static class LevelScenes
 		Box(ship, 60, 80, false);
 		Spaceship spaceship = ship.GetComponent<Spaceship>();
 		spaceship.damageSpriteNames = new[] { "ship.png", "ship_damage1.png", "ship_damage2.png" };
+		spaceship.maxHorizontalSpeed = 20;
+		spaceship.turningSpeed = 5;
 		spaceship.explodePrefab = Prefab(Make("Explosion", typeof(OTAnimatingSprite), typeof(SpaceExplosion))).transform;
 		spaceship.startBoosting = Clip("Boost");
 		spaceship.explode = Clip("Explode");
@@ -223,7 +236,8 @@ public static class LevelScenes
 		GameObject dark = Make("TheDarkness", null, new Vector3(0, -12200, 0), "TheDarkness", DarknessLayer, typeof(SpaceDarkness));
 		Box(dark, 2000, 200, true).center = new Vector3(0, -100, 0);
 		dark.GetComponent<SpaceDarkness>().enabled = false;
-		Box(Make("Destructor", null, new Vector3(0, -450, 0), null, Scrolling, typeof(ObjectDestructor)), 2000, 100, true);
+		dark.GetComponent<ConstantMovement>().acceleration = 50;  // stops dead when the ship dies, not swallowing more
+		Box(Make("Destructor", null, new Vector3(0, -300, 0), null, Scrolling, typeof(ObjectDestructor)), 2000, 100, true);
 
 		GameObject level = Make("Level", null, Vector3.zero, "Level", 0, typeof(AudioSource));
 		Sounds<GenericSoundScript>(level, "3,2,1,0,Destination,End,Power Ups,Warning,Asteroids,bronze,silver,gold,Attitude Leveled,ButtonClick,ButtonPress,Saved");
@@ -235,12 +249,12 @@ public static class LevelScenes
 		GameObject lanes = Make("Meteors", null, new Vector3(0, 450, 0), null, 0, endless ? typeof(InfiniteSpaceSpawnController) : typeof(SpaceSpawnController));
 		BreakawayGameplaySpawnController meteors = lanes.GetComponent<BreakawayGameplaySpawnController>();
 		for (int i = 0; i < 5; i++)
-			Make("Lane " + i, lanes.transform, new Vector3(100 * (i - 2), 0, 0), null, 0, typeof(BreakawayGameplaySpawner));
+			Make("Lane " + i, lanes.transform, new Vector3(150 * (i - 2), 0, 0), null, 0, typeof(BreakawayGameplaySpawner));
 		GameObject meteor = Scroller("Meteor", "Obstacle", typeof(Meteor));
 		Box(meteor, 60, 60, false);
 		Set(meteor.GetComponent<Meteor>(), "breakPrefab", Prefab(Make("Meteor Break", typeof(OTAnimatingSprite))).transform, "hitSpaceship", Clip("Hit"));
 		meteors.spawnDatas = new[] { New<BreakawayGameplaySpawnController.SpawnData>("name", "Meteor", "prefab", Prefab(meteor)) };
-		meteors.distanceBetweenCollisionAreas = 100;
+		Set(meteors, "distanceBetweenCollisionAreas", 150f, "beginingSpacing", 2.5f, "endingSpacing", 2f);
 
 		GameObject booster = Scroller("Booster Pickup", null, typeof(global::Booster));
 		booster.GetComponent<global::Booster>().collect = Clip("Pickup");
@@ -262,7 +276,7 @@ public static class LevelScenes
 
 		if (endless)
 		{
-			Get<InfiniteSpaceHUD>(level);
+			PauseScreenOf(Get<InfiniteSpaceHUD>(level));
 			Set(Get<InfiniteSpace>(level), "stars", stars, "haze", haze, "boostStars", Resources.Load<Texture>("stars_boost"), "meteorsSpawner", meteors,
 				"powerupSpawner", power.GetComponent<InfiniteSpaceSpawnerController>(), "nebulaSpawner", nebulae.transform,
 				"atmosphere", atmosphere.GetComponent<OTSprite>(), "friendlyName", "Infinite Space");
@@ -277,6 +291,7 @@ public static class LevelScenes
 		win.secondStar = Icon(win, "Second Star", 0);
 		win.thirdStar = Icon(win, "Third Star", 100);
 		hud.winScreen = win;
+		PauseScreenOf(hud);
 		Set(Get<SpaceLevel>(level), "stars", stars, "haze", haze, "boostStars", Resources.Load<Texture>("stars_boost"), "meteorsSpawner", meteors,
 			"powerupSpawner", power.GetComponent<SpaceSpawnerController>(), "nebulaSpawner", nebulae.transform,
 			"endCapPrefab", Prefab(Make("End Cap", typeof(OTSprite))), "length", 9000f, "raceBottomDistance", 3000f);
@@ -290,7 +305,7 @@ public static class LevelScenes
 	static void BuildCutscene(LevelDetails d)
 	{
 		Make("EventSystem", typeof(EventSystem), typeof(InControlInputModule));
-		GameObject movie = Make("Cutscene", null, Vector3.zero, null, 5, typeof(AudioSource), typeof(Button), typeof(RawImage));
+		GameObject movie = Make("Cutscene", Make("Movie", typeof(MenuTab)).transform, Vector3.zero, null, 5, typeof(AudioSource), typeof(Button), typeof(RawImage));
 		movie.GetComponent<RawImage>().texture = Resources.Load<MovieTexture>("Movies/" + d.name);
 		Button skip = movie.GetComponent<Button>();
 		skip.onClick.AddListener(Get<Cutscene>(movie).Complete);
@@ -357,6 +372,28 @@ public static class LevelScenes
 		return g;
 	}
 
+	// A blank animation of the animal framesets over a blank container, both found by name.
+	static OTAnimation Anim(string name)
+	{
+		GameObject g = Make(name, typeof(OTContainer), typeof(OTAnimation));
+		OTContainer frames = g.GetComponent<OTContainer>();
+		OTAnimation a = g.GetComponent<OTAnimation>();
+		a.framesets = "Fly,Happy,Sad,Pull,Cry,Collect".Split(',').Select(n => New<OTAnimationFrameset>("name", n, "container", frames)).ToArray();
+		return a;
+	}
+
+	// A purchased helper baby: collected at once (no sitting), it follows the player from the start.
+	static GameObject Follower(string id)
+	{
+		GameObject g = Make(id, null, Vector3.zero, null, 0, typeof(AudioSource));
+		Sounds<PlatformSound>(g, "Saved,Death,Fly");
+		Box(g, 0.6f, 0.6f, true);
+		Get<AnimalBase>(g).babyBookName = id;
+		AnimSprite(g).animation = Anim(id + " Animation");
+		Child(g, "Detector", typeof(AnimalDetector)).GetComponent<SphereCollider>().isTrigger = true;
+		return Prefab(g);
+	}
+
 	// A player particle prototype for OT.CreateObject: the particle script over a blank animating sprite.
 	static void Proto<T>(string name) where T : PlayerParticle
 	{
@@ -400,18 +437,33 @@ public static class LevelScenes
 	}
 
 	// A uGUI end screen (inactive until shown): level and environment labels, menu / replay / continue buttons.
+	// As a MenuTab the start's screen listing shows it.
 	static T EndScreenOf<T>(Transform canvas, string name, bool win) where T : EndScreen
 	{
-		GameObject g = Make(name, canvas, Vector3.zero, null, 5, typeof(T));
+		GameObject g = Make(name, canvas, Vector3.zero, null, 5, typeof(T), typeof(MenuTab));
 		T screen = g.GetComponent<T>();
 		screen.levelNameLabel = Label(g.transform, "Level Name", 120);
 		screen.environmentNameLabel = Label(g.transform, "Environment Name", 80);
 		Btn(g.transform, "Main Menu", -150, screen.GoToMainMenu);
 		Button replay = Btn(g.transform, "Replay", 0, screen.ReplayLevel);
 		screen.continueButton = Btn(g.transform, "Continue", 150, screen.GoToNextLevel);
-		screen.firstSelected = win ? screen.continueButton : replay;
+		screen.firstSelected = g.GetComponent<MenuTab>().DefaultSelection = win ? screen.continueButton : replay;
 		g.SetActive(false);
 		return screen;
+	}
+
+	// With --pc, the uGUI pause screen (continue / replay / main menu) under the level's menu, which then shows
+	// it instead of its own UIToolkit pause panel.
+	static void PauseScreenOf(PauseMenu menu)
+	{
+		if (!MenuScenes.Pc)
+			return;
+		GameObject g = Make("Pause Screen", menu.transform, Vector3.zero, null, 5, typeof(PauseScreen), typeof(MenuTab));
+		PauseScreen screen = g.GetComponent<PauseScreen>();
+		screen.initialSelection = g.GetComponent<MenuTab>().DefaultSelection = Btn(g.transform, "Continue", -150, screen.Continue);
+		Btn(g.transform, "Replay", 0, screen.Replay);
+		Btn(g.transform, "Main Menu", 150, screen.GoToMainMenu);
+		menu.pauseScreen = screen;
 	}
 
 	static Text Label(Transform parent, string name, float y)
@@ -468,7 +520,7 @@ public class LevelGoal : MonoBehaviour
 			GameObject.FindWithTag("Level").GetComponent<Level>().Win(true, 0);
 	}
 
-	// Holds the player still on the ground while the slideshow runs.
+	// From then on holds the player still on the ground.
 	void Update()
 	{
 		if (player != null && player.OnGround() && !player.Idling)

@@ -60,6 +60,7 @@ public static class MenuScenes
 	{
 		MusicHandler m = SceneKit.Make("MusicHandler", typeof(AudioSource), typeof(MusicHandler)).GetComponent<MusicHandler>();
 		m.levelMusic = Resources.Load<AudioClip>(clip);
+		m.audio.loop = true;
 		return m;
 	}
 
@@ -139,9 +140,9 @@ public static class MenuScenes
 			Chapter("Dark Forest", Baby("Dark Baby", "DarkBaby", "Tenebris infans"), Baby("Bat Goat", "BatGoat", "Capra vespertilio")),
 			Chapter("Dark City", Baby("Fat Cat", "FatCat", "Felis obesus")),
 			Chapter("Moon", Baby("Robo Rex", "RoboRex", "Tyrannus machina")),
-			Chapter("Crow Mart", Baby("Helper Baby", "HelperBaby", "Infans adiutor", true), Baby("Dragon Baby", "DragonBaby", "Draco parvus", true),
-				Baby("Bone Baby", "AltBabySkin1", "Tenebris ossea", true), Baby("Gold Baby", "AltBabySkin2", "Tenebris aurea", true),
-				Baby("Ghost Baby", "AltBabySkin3", "Tenebris umbra", true)) };
+			Chapter("Crow Mart", Baby("Helper Baby", "HelperBaby", "Infans adiutor", true), Baby("Shadow Dragon", "DragonBaby", "Draco umbrae", true),
+				Baby("Night Flyer", "AltBabySkin1", "Tenebris volans", true), Baby("Fairy Grub", "AltBabySkin2", "Larva nympha", true),
+				Baby("Mac", "AltBabySkin3", "Tenebris machina", true)) };
 
 		CollectionsMenu souvenirs = (CollectionsMenu)menu("CollectionsMenu", typeof(CollectionsMenu), "Collection", 8000);
 		souvenirs.collections = Levels.Where(l => l.hidden == LevelHidden.Collection).GroupBy(l => l.environment).Select(g =>
@@ -168,13 +169,7 @@ public static class MenuScenes
 	// Menu skins are the catalogue's ids of group "MenuSkin".
 	static IEnumerable<string> MenuSkins()
 	{
-		return Catalogue().Where(p => p.group == "MenuSkin").Select(p => p.id);
-	}
-
-	static IEnumerable<PurchasableItem> Catalogue()
-	{
-		PurchasableData data = PurchasableData.instance;
-		return data == null ? Enumerable.Empty<PurchasableItem>() : data.items;
+		return PurchasableData.instance.items.Where(p => p.group == "MenuSkin").Select(p => p.id);
 	}
 
 	static CrowmartMenu.PurchasableSet[] ShopSets()
@@ -206,19 +201,20 @@ public static class MenuScenes
 			"details", "A little creature rescued from the darkness.", "purchaseRequired", purchase);
 	}
 
-	// One chapter per transmission set: a page free with its level and pedestal, and a page for orbs.
+	// One chapter per transmission set: a page free with its level and pedestal, and one for orbs
+	// (free only once the last level is done too).
 	static TomeMenu.Chapter[] TomeChapters(UIToolkit art)
 	{
 		return Levels.Where(l => l.hidden == LevelHidden.Transmission).Select(l =>
 		{
 			PedestalSlideshow.SetSlides set = (PedestalSlideshow.SetSlides)Enum.Parse(typeof(PedestalSlideshow.SetSlides), l.hiddenItemName);
 			return SceneKit.New<TomeMenu.Chapter>("pages", new[] {
-				SceneKit.New<TomeMenu.Page>("name", "The " + l.hiddenItemName, "image", "tome_" + l.hiddenItemName + ".png", "manager", art,
+				SceneKit.New<TomeMenu.Page>("name", "Pedestal of " + FriendlyEnvironmentNames.Instance[l.environment], "image", "tome_" + l.hiddenItemName + ".png", "manager", art,
 					"text", "What the pedestal of " + FriendlyEnvironmentNames.Instance[l.environment] + " told.", "cost", 100,
 					"requiredPedestals", new[] { set }, "requiredLevel", l.name),
 				SceneKit.New<TomeMenu.Page>("name", "Secrets of " + FriendlyEnvironmentNames.Instance[l.environment], "image", "", "manager", art,
 					"text", "Old writing about " + FriendlyEnvironmentNames.Instance[l.environment] + ".", "cost", 250,
-					"requiredPedestals", new PedestalSlideshow.SetSlides[0], "requiredLevel", "") });
+					"requiredPedestals", new[] { set }, "requiredLevel", Levels[Levels.Length - 1].name) });
 		}).ToArray();
 	}
 
@@ -244,7 +240,7 @@ public static class MenuScenes
 		Sounds(SceneKit.Make("MenuSound"), menuSounds);
 		Music("MenuMusic");
 
-		GameObject es = SceneKit.Make("EventSystem", typeof(EventSystem), typeof(InControlInputModule), typeof(InControlInputModuleManager));
+		SceneKit.Make("EventSystem", typeof(EventSystem), typeof(InControlInputModule), typeof(InControlInputModuleManager));
 		GameObject canvas = SceneKit.Make("Canvas", typeof(RectTransform));
 
 		MainScreen main = Ui(canvas, "MainScreen", Vector3.zero).AddComponent<MainScreen>();
@@ -339,24 +335,46 @@ public static class MenuScenes
 		return go;
 	}
 
-	// The uGUI controls of the shown PC screens, for the `screen` command; ">" marks the selection.
+	// The shown uGUI controls and texts (PC screens, pause and end screens), grouped by the nearest
+	// object with a CanvasGroup; ">" marks the EventSystem's selection.
 	public static void ListControls()
 	{
-		EventSystem es = EventSystem.current;
-		if (!es) return;
-		GameObject selected = es.currentSelectedGameObject;
-		foreach (MenuTab tab in Object.FindObjectsOfType<MenuTab>())
+		GameObject selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
+		Dictionary<string, List<string>> groups = new Dictionary<string, List<string>>();
+		foreach (Object o in Object.FindObjectsOfType(typeof(Behaviour)))
 		{
-			if (!tab.Interactable) continue;
-			Console.WriteLine("  screen " + tab.name);
-			foreach (Selectable s in tab.GetComponentsInChildren<Selectable>())
+			Selectable s = o as Selectable;
+			Text label = o as Text;
+			if (s == null && (label == null || label.text == "" || label.GetComponentInParent<Selectable>() != null)) continue;
+			Transform screen = null, root = null;
+			bool shown = true;
+			for (Transform t = ((Component)o).transform; t != null; t = t.parent)
+			{
+				root = t;
+				CanvasGroup g = t.GetComponent<CanvasGroup>();
+				if (g == null) continue;
+				shown &= g.alpha > 0;
+				if (screen == null) screen = t;
+			}
+			if (!shown) continue;
+			string line;
+			if (s != null)
 			{
 				LevelSelectLevel level = s.GetComponent<LevelSelectLevel>();
 				string text = level != null ? level.LevelName : string.Join(" | ", s.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t != ""));
 				Toggle toggle = s as Toggle;
-				Console.WriteLine("    " + (s.gameObject == selected ? "> " : "  ") + s.GetType().Name + " \"" + (text == "" ? s.name : text) + "\""
-					+ (toggle != null ? (toggle.isOn ? " on" : " off") : "") + (s.interactable ? "" : " locked"));
+				line = (s.gameObject == selected ? "> " : "  ") + s.GetType().Name + " \"" + (text == "" ? s.name : text) + "\""
+					+ (toggle != null ? (toggle.isOn ? " on" : " off") : "") + (s.interactable ? "" : " locked");
 			}
+			else line = "  text \"" + label.text + "\"";
+			string key = (screen ?? root).name;
+			if (!groups.ContainsKey(key)) groups[key] = new List<string>();
+			groups[key].Add(line);
+		}
+		foreach (KeyValuePair<string, List<string>> g in groups)
+		{
+			Console.WriteLine("  screen " + g.Key);
+			foreach (string line in g.Value) Console.WriteLine("    " + line);
 		}
 	}
 }
@@ -385,8 +403,7 @@ public class RowLayout : MonoBehaviour
 
 	void LateUpdate()
 	{
-		int i = 0;
-		foreach (Transform child in transform)
-			child.localPosition = new Vector3(spacing * i++, 0, 0);
+		for (int i = 0; i < transform.childCount; i++)
+			transform.GetChild(i).localPosition = new Vector3(spacing * i, 0, 0);
 	}
 }

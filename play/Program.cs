@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -29,6 +28,7 @@ public class Runner
 
 	public Runner(params string[] args)
 	{
+		output.Clear();
 		string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".orbgame");
 		bool debug = false;
 		MenuScenes.Pc = false;
@@ -45,14 +45,41 @@ public class Runner
 		tee.Runner = this;
 
 		EngineHost.Reset();
-		if (!Directory.Exists(EngineHost.ResourcesFolder) && Directory.Exists(Path.Combine(AppContext.BaseDirectory, "src", "Resources")))
-			EngineHost.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "src", "Resources");
 		EngineHost.PersistentDataPath = data;
 		EngineHost.DebugBuild = debug;
+		FreshStatics();
 		MenuScenes.Register();
 		LevelScenes.Register();
 		EngineHost.LoadScene("Title");
 		EngineHost.Step(60);
+		StartOutput = output.ToString();
+	}
+
+	public string StartOutput { get; private set; }   // what the start printed up to the main menu
+
+	static Dictionary<FieldInfo, object> initial;
+
+	// Each run starts as a new process would: the game's static fields go back to their first values
+	// and the saved progress is read again from this run's data folder.
+	static void FreshStatics()
+	{
+		const BindingFlags S = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		if (initial == null)
+		{
+			// Reading every static runs the game's type initializers; the progress loads from this run's folder.
+			initial = new Dictionary<FieldInfo, object>();
+			foreach (Type t in typeof(GameProgress).Assembly.GetTypes())
+				if (!t.ContainsGenericParameters && t != typeof(EngineHost))
+					foreach (FieldInfo f in t.GetFields(S))
+						if (!f.IsLiteral && !f.IsInitOnly)
+							try { initial[f] = f.GetValue(null); } catch (TypeInitializationException) { }
+			return;
+		}
+		foreach (KeyValuePair<FieldInfo, object> e in initial) e.Key.SetValue(null, e.Value);
+		typeof(GameProgress).GetField("_localPath", S).SetValue(null, null);
+		GameProgress.persistentDataPath = null;
+		typeof(GameProgress).GetNestedType("GameProgressInstance", BindingFlags.NonPublic).GetField("instance", S | BindingFlags.Instance)
+			.SetValue(null, typeof(GameProgress).GetMethod("LoadFromPath", S).Invoke(null, new object[] { GameProgress.LocalPath }));
 	}
 
 	// Runs one typed command and returns what it printed (Debug.Log lines included).
@@ -86,7 +113,7 @@ public class Runner
 		}
 		catch (Exception e) when (!(e is OutOfMemoryException))
 		{
-			Console.WriteLine("error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
+			Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message);
 		}
 		if (EngineHost.QuitRequested) { Done = true; Console.WriteLine("quit"); }
 		return output.ToString();

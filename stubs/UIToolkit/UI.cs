@@ -1,6 +1,6 @@
 // Stand-in for the UIToolkit plug-in: the UI singleton (touch and mouse dispatch, ListShown), the UIToolkit managers and UIElement.
 // A scene needs nothing: UI.instance is found or made on first use (a GameObject "UI" with UI and, for firstToolkit, a UIToolkit),
-// and every UIToolkit makes sure it exists when it wakes. Every image is a blank 64x64 frame.
+// and every UIToolkit makes sure it exists when it wakes. Every image is a blank frame, 64x64 unless UIToolkit.FrameSizes names it.
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -16,6 +16,9 @@ public class UIToolkit : MonoBehaviour
 	internal List<ITouchable> touchables = new List<ITouchable>();
 	Material _material;
 	[SerializeField] string _config = "";
+
+	// For the start: placeholder sizes by image name; any other image is a blank 64x64 frame.
+	public static readonly Dictionary<string, Vector2> FrameSizes = new Dictionary<string, Vector2>();
 
 	public int layer { get; set; }
 	public Material material { get { return _material ?? (_material = new Material()); } set { _material = value; } }
@@ -46,7 +49,10 @@ public class UIToolkit : MonoBehaviour
 
 	public Rect frameForFilename(string filename)
 	{
-		return new Rect(0, 0, 64, 64);
+		Vector2 size;
+		if (filename == null || !FrameSizes.TryGetValue(filename, out size))
+			size = new Vector2(64, 64);
+		return new Rect(0, 0, size.x, size.y);
 	}
 
 	// xPos/yPos are pixels from the top-left; with gameObjectOriginInCenter the sprite's middle is put there.
@@ -168,7 +174,6 @@ public class UI : MonoBehaviour
 					c._beganTouch = t;
 					c._beganPos = p;
 				}
-				Debug.Log("DBG began " + ((UIObject)cur)._label + " at " + p);
 				cur.onTouchBegan(t, p);
 			}
 			else if (t.phase == TouchPhase.Moved && cur != null)

@@ -66,6 +66,7 @@ public class UIAnimation
 	}
 
 	// Time-scaled animations use Time.deltaTime; the others use real time, so they run while paused.
+	// A destroyed sprite is left alone but the animation still runs out and calls onComplete.
 	public IEnumerator animate()
 	{
 		int run = ++_run;
@@ -76,10 +77,11 @@ public class UIAnimation
 			float elapsed = 0;
 			while (true)
 			{
-				if (run != _run || _sprite._destroyed)
+				if (run != _run)
 					yield break;
 				float t = _duration > 0 ? Mathf.Clamp01(elapsed / _duration) : 1;
-				apply(pass == 0 ? t : 1 - t);
+				if (!_sprite._destroyed)
+					apply(pass == 0 ? t : 1 - t);
 				if (t >= 1)
 					break;
 				yield return null;

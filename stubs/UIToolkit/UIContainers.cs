@@ -40,6 +40,8 @@ public class UIAbstractContainer : UIObject
 			base.hidden = value;
 			foreach (UISprite c in _children)
 				c.hidden = value;
+			if (!value)
+				relayout();
 		}
 	}
 
@@ -114,10 +116,11 @@ public class UIAbstractContainer : UIObject
 			_contentWidth = content;
 			_contentHeight = tallest;
 		}
-		if (_sizeToContent)
+		if (_sizeToContent && (_w != _contentWidth || _h != _contentHeight))
 		{
 			_w = _contentWidth;
 			_h = _contentHeight;
+			resized();
 		}
 		changed();
 		if (!hidden)
@@ -254,7 +257,6 @@ public class UIAbstractTouchableContainer : UIAbstractContainer, ITouchable
 			if (best != null)
 			{
 				_activeTouchable = best;
-				Debug.Log("DBG child " + ((UIObject)best)._label);
 				best.onTouchBegan(_beganTouch, _beganPos);
 				best.highlighted = true;
 			}

@@ -63,7 +63,7 @@ public class UIObject : IPositionable
 	internal UIObject _parentUI;
 	internal List<UIObject> _kids = new List<UIObject>();
 	internal float _w, _h, _pivotX, _pivotY;
-	internal bool _destroyed, _anchored;
+	internal bool _destroyed, _anchored, _moved;
 	internal string _label = "UIObject";
 	int _updates;
 	bool _hidden;
@@ -102,19 +102,21 @@ public class UIObject : IPositionable
 			if (value == _parentUI || value == this)
 				return;
 			Vector3 world = position;
+			bool moved = _moved;
 			if (_parentUI != null)
 				_parentUI._kids.Remove(this);
 			_parentUI = value;
 			if (value != null)
 				value._kids.Add(this);
 			position = world;
+			_moved = moved;
 		}
 	}
 
 	public Vector3 position
 	{
 		get { return _parentUI == null ? _local : _parentUI.position + _local; }
-		set { _local = _parentUI == null ? value : value - _parentUI.position; changed(); }
+		set { _local = _parentUI == null ? value : value - _parentUI.position; _moved = true; changed(); }
 	}
 
 	public Vector3 localPosition { get { return _local; } }
@@ -193,6 +195,7 @@ public class UIObject : IPositionable
 		float w = width, h = height;
 		float left = sx - fx(a.UIxAnchor) * w, top = sy - fy(a.UIyAnchor) * h;
 		position = new Vector3(left + _pivotX * w, -(top + _pivotY * h), position.z);
+		_moved = false;
 	}
 
 	// The inverse: keeps the current place and rewrites the anchor offsets to describe it.

@@ -104,13 +104,13 @@ public class UITextInstance : UIObject
 	public override float width { get { return _chars * UIText.CharWidth * _textScale * scale.x; } }
 	public override float height { get { return UIText.LineHeight * _textScale * (1 + (_lines - 1) * _spacing) * scale.y; } }
 
-	// Alignment moves the text's pivot; an anchored text is placed again around the new pivot.
+	// Alignment moves the text's pivot; a text still where its anchor put it is placed again around the new pivot.
 	public UITextAlignMode alignMode
 	{
 		set
 		{
 			_pivotX = value == UITextAlignMode.Left ? 0 : value == UITextAlignMode.Right ? 1 : 0.5f;
-			if (_anchored)
+			if (_anchored && !_moved)
 				refreshPosition();
 		}
 	}
@@ -120,7 +120,7 @@ public class UITextInstance : UIObject
 		set
 		{
 			_pivotY = value == UITextVerticalAlignMode.Top ? 0 : 0.5f;
-			if (_anchored)
+			if (_anchored && !_moved)
 				refreshPosition();
 		}
 	}

@@ -20,6 +20,7 @@ namespace UnityEngine
 		static List<Action> builders = new List<Action>();
 		internal static Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
 		static List<Coroutine> routines = new List<Coroutine>();
+		static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static List<Object> doomed = new List<Object>();
 		static List<GameObject> deferred = new List<GameObject>();
 		static int building;
@@ -33,7 +34,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in objects) Kill(g);
 			foreach (Object o in prefabs.Values) { GameObject g = o is GameObject ? (GameObject)o : null; if (g) Kill(g); else o.destroyed = true; }
-			objects.Clear(); sceneNames.Clear(); builders.Clear(); prefabs.Clear(); routines.Clear(); doomed.Clear(); deferred.Clear();
+			objects.Clear(); sceneNames.Clear(); builders.Clear(); prefabs.Clear(); routines.Clear(); behaviours.Clear(); doomed.Clear(); deferred.Clear();
 			building = 0; pendingLoad = null; loadedLevel = 0; loadedLevelName = ""; fixedSteps = 0; QuitRequested = false; ExceptionCount = 0;
 			Time.Reset(); Input.Reset(); Physics.Reset(); Resources.cache.Clear(); Screen.Reset(); Application.targetFrameRate = -1;
 			AudioListener.pause = false; Random.rng = new System.Random(1); PlayerPrefs.Forget();
@@ -62,6 +63,12 @@ namespace UnityEngine
 		{
 			g.template = true;
 			g.inScene = false;
+			foreach (Component c in g.comps)
+				if (c is MonoBehaviour)
+				{
+					((MonoBehaviour)c).onEnabled = false;
+					StopRoutines((MonoBehaviour)c, null);
+				}
 			objects.Remove(g);
 			deferred.Remove(g);
 			foreach (Transform t in g.tr.kids) Template(t.go);
@@ -98,17 +105,17 @@ namespace UnityEngine
 			{
 				Time.fixedTime += Time.fixedDelta;
 				Time.inFixed = true;
-				Call("FixedUpdate");
+				Call(0);
 				Physics.Step();
 				fixedSteps++;
 				RunRoutines(2);
 				Time.inFixed = false;
 			}
 			RunStarts();
-			Call("Update");
+			Call(1);
 			RunRoutines(0);
-			Call("LateUpdate");
-			Call("OnGUI");
+			Call(2);
+			Call(3);
 			RunRoutines(3);
 			while (doomed.Count > 0)
 			{
@@ -148,16 +155,10 @@ namespace UnityEngine
 			return l;
 		}
 
+		// enabled behaviours on active scene objects (onEnabled is kept by Refresh), in order of adding
 		internal static List<MonoBehaviour> Behaviours()
 		{
-			List<MonoBehaviour> l = new List<MonoBehaviour>();
-			foreach (GameObject g in Live())
-				foreach (Component c in g.comps)
-				{
-					MonoBehaviour b = c as MonoBehaviour;
-					if (b != null && b.onEnabled) l.Add(b);
-				}
-			return l;
+			return behaviours.FindAll(b => b.onEnabled);
 		}
 
 		internal static Type FindType(string name)
@@ -176,15 +177,26 @@ namespace UnityEngine
 				return null;
 			}
 			if (typeof(Transform).IsAssignableFrom(t)) return t.IsInstanceOfType(g.tr) ? g.tr : SwapTransform(g, t);
-			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				if (r.type != null && !r.type.IsAbstract && g.Get(r.type) == null) AddComponent(g, r.type);
+			adding.Add(t);
+			try
+			{
+				foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
+					if (r.type != null && !r.type.IsAbstract && g.Get(r.type) == null && !adding.Exists(a => r.type.IsAssignableFrom(a))) AddComponent(g, r.type);
+			}
+			finally { adding.Remove(t); }
 			Component c = (Component)Activator.CreateInstance(t, true);
 			c.go = g;
 			Fill(c, 0);
 			g.comps.Add(c);
-			if (c is MonoBehaviour) Refresh(g, (MonoBehaviour)c);
+			if (c is MonoBehaviour)
+			{
+				behaviours.Add((MonoBehaviour)c);
+				Refresh(g, (MonoBehaviour)c);
+			}
 			return c;
 		}
+
+		static List<Type> adding = new List<Type>();
 
 		static Transform SwapTransform(GameObject g, Type t)
 		{
@@ -285,6 +297,7 @@ namespace UnityEngine
 				if (b.onEnabled) { b.onEnabled = false; Send(b, "OnDisable"); }
 				StopRoutines(b, null);
 				if (b.awoken) Send(b, "OnDestroy");
+				behaviours.Remove(b);
 			}
 			c.destroyed = true;
 		}
@@ -311,6 +324,7 @@ namespace UnityEngine
 			if (m == null) return null;
 			try { return m.Invoke(target, args); }
 			catch (TargetInvocationException e) { LogException(e.InnerException); }
+			catch (ArgumentException e) { LogException(e); }
 			return null;
 		}
 
@@ -320,10 +334,19 @@ namespace UnityEngine
 			Console.Out.WriteLine(e.GetType().Name + ": " + e.Message + Environment.NewLine + e.StackTrace);
 		}
 
-		static void Call(string name)
+		static readonly string[] hot = { "FixedUpdate", "Update", "LateUpdate", "OnGUI" };
+		static Dictionary<Type, MethodInfo[]> hotCache = new Dictionary<Type, MethodInfo[]>();
+
+		static void Call(int msg)
 		{
 			foreach (MonoBehaviour b in Behaviours())
-				if (b.onEnabled && !b.destroyed && b.started && FindMethod(b.GetType(), name, 0) != null) Send(b, name);
+			{
+				MethodInfo[] m;
+				if (!hotCache.TryGetValue(b.GetType(), out m)) hotCache[b.GetType()] = m = Array.ConvertAll(hot, h => FindMethod(b.GetType(), h, 0));
+				if (m[msg] == null || !b.onEnabled || b.destroyed || !b.started) continue;
+				try { m[msg].Invoke(b, null); }
+				catch (TargetInvocationException e) { LogException(e.InnerException); }
+			}
 		}
 
 		static void RunStarts()
@@ -514,6 +537,7 @@ namespace UnityEngine
 				d.go = n;
 				if (c is Behaviour) ((Behaviour)d).en = ((Behaviour)c).en;
 				n.comps.Add(d);
+				if (d is MonoBehaviour) behaviours.Add((MonoBehaviour)d);
 				map[c] = d;
 			}
 			foreach (Transform k in g.tr.kids) CloneTree(k.go, n.tr, map);

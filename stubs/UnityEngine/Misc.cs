@@ -270,7 +270,7 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		Material mat;
+		[NonSerialized] Material mat;
 		public bool enabled { get; set; }
 		public Material material { get { return mat ?? (mat = new Material()); } }
 		public Renderer() { enabled = true; }

@@ -34,7 +34,13 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static Object[] FindObjectsOfType(Type t) { return EngineHost.FindAll(t).ToArray(); }
+		public static Object[] FindObjectsOfType(Type t)
+		{
+			List<Object> l = EngineHost.FindAll(t);
+			Object[] a = (Object[])Array.CreateInstance(t, l.Count);
+			l.CopyTo(a);
+			return a;
+		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object { return EngineHost.FindAll(typeof(T)).ConvertAll(o => (T)o).ToArray(); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return EngineHost.Clone(original, true, position, rotation); }

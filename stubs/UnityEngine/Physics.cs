@@ -112,21 +112,18 @@ namespace UnityEngine
 		// after each fixed step: enter / stay / exit between overlapping colliders where one has a Rigidbody
 		internal static void Step()
 		{
-			List<Collider> cols = Live();
-			int n = cols.Count;
-			Bounds[] bs = new Bounds[n];
-			float[] rs = new float[n];
-			Rigidbody[] bodies = new Rigidbody[n];
-			for (int i = 0; i < n; i++)
-			{
-				bs[i] = cols[i].bounds;
-				rs[i] = cols[i] is SphereCollider ? ((SphereCollider)cols[i]).WorldRadius : -1;
-				bodies[i] = cols[i].attached;
-			}
+			Collider[] cols = Live().ToArray();
+			int n = cols.Length;
+			Bounds[] bs = Array.ConvertAll(cols, c => c.bounds);
+			float[] xs = Array.ConvertAll(bs, b => b.min.x);
+			Array.Sort(xs, cols);
+			bs = Array.ConvertAll(cols, c => c.bounds);
+			float[] rs = Array.ConvertAll(cols, c => c is SphereCollider ? ((SphereCollider)c).WorldRadius : -1);
+			Rigidbody[] bodies = Array.ConvertAll(cols, c => c.attached);
 			Dictionary<long, Collider[]> now = new Dictionary<long, Collider[]>();
 			List<object[]> events = new List<object[]>();
 			for (int i = 0; i < n; i++)
-				for (int j = i + 1; j < n; j++)
+				for (int j = i + 1; j < n && bs[j].min.x <= bs[i].max.x; j++)
 				{
 					Collider a = cols[i], b = cols[j];
 					Rigidbody ra = bodies[i], rb = bodies[j];

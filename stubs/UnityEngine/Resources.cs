@@ -25,6 +25,7 @@ namespace UnityEngine
 			{
 				if (type.IsInstanceOfType(o)) return o;
 				if (o is GameObject && typeof(Component).IsAssignableFrom(type)) return ((GameObject)o).Get(type);
+				if (o is Component && type == typeof(GameObject)) return ((Component)o).go;
 			}
 			string key = type.FullName + ":" + path;
 			if (cache.TryGetValue(key, out o) && o) return o;
