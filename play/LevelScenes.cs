@@ -188,7 +188,10 @@ public static class LevelScenes
 			Make("Spawner " + i, spawners.transform, Vector3.zero, null, 0, typeof(BreakawayGameplaySpawner)).transform.localEulerAngles = new Vector3(0, 0, -45 * i);
 		GameObject obstacle = Faller("Junk", "Obstacle", frames, "Hit", typeof(FallingObstacle));
 		obstacle.GetComponent<FallingObstacle>().hitSpriteName = "junk_hit.png";
-		junk.spawnDatas = new[] { New<BreakawayGameplaySpawnController.SpawnData>("name", "Junk", "prefab", Prefab(obstacle)) };
+		GameObject goo = Faller("Goo Junk", "Obstacle", frames, "Hit", typeof(FallingObstacle));
+		Add(goo, typeof(FallingGooObstacle));
+		junk.spawnDatas = new[] { New<BreakawayGameplaySpawnController.SpawnData>("name", "Junk", "prefab", Prefab(obstacle), "chance", 3f),
+			New<BreakawayGameplaySpawnController.SpawnData>("name", "Goo", "prefab", Prefab(goo)) };
 		junk.distanceBetweenCollisionAreas = 50;
 		GameObject pickups = Make("Pickups", spawners.transform, Vector3.zero, null, 0, typeof(Spawner), typeof(FallingSpawnerController));
 		Spawner spawner = pickups.GetComponent<Spawner>();
@@ -212,6 +215,11 @@ public static class LevelScenes
 	{
 		bool endless = d == null;
 		Common(typeof(MusicHandler));
+		// sizes of the art the space HUDs lay out from (drawn for a 640-wide portrait screen): scale 1.5 on 960
+		UIToolkit.FrameSizes["spaceHUD_Container.png"] = new Vector2(640, 136);
+		UIToolkit.FrameSizes["raceHUD_back.png"] = new Vector2(40, 760);
+		UIToolkit.FrameSizes["raceHUD_ship.png"] = new Vector2(40, 60);
+		UIToolkit.FrameSizes["infiniteSpace_EndScreen.png"] = new Vector2(560, 400);
 		Cam(null, true, typeof(BlurEffect), typeof(NoiseEffect), typeof(DesaturateEffect));
 
 		GameObject ship = Make("Player", null, new Vector3(0, -200, 0), "Player", PlayerLayer, typeof(Rigidbody), typeof(AudioSource), typeof(SpaceshipControls));

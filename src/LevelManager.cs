@@ -53,7 +53,7 @@ public static class LevelManager
             LastRequestedLevel = ld.name;
             LoadingScene.Load(ld.name);
         }
-        catch (ArgumentOutOfRangeException) {
+        catch (IndexOutOfRangeException) {
             Debug.LogWarning(string.Format("Level {0} is not in manager.", index));
             Screen.orientation = ScreenRotationManager.preferredLandscape;
             LoadingScene.Load();
