@@ -83,6 +83,7 @@ public static class MenuScenes
 
 	static void TouchMenu()
 	{
+		UIToolkit.FrameSizes["Book.png"] = new Vector2(880, 540);   // the books' and tome's lists are sized from it
 		MainCamera(new Vector3(0, 0, -10));
 		GameObject targets = SceneKit.Make("CameraTargets");
 		Func<string, float, Transform> target = (n, x) => SceneKit.Make(n, targets.transform, new Vector3(x, 0, -10), null, 0).transform;

@@ -303,7 +303,7 @@ public class CrowmartMenu : MenuBase
         orbImage.pixelsFromLeft(Mathf.RoundToInt(-5f * ScaleFactorToFit), Mathf.RoundToInt(10f * ScaleFactorToFit), UIyAnchor.Top, UIxAnchor.Center);
         destructibles.AddLast(orbImage);
 
-        UIButton freeOrbText = AttatchAnimations(BuildButton(_manager, "freeorbs3.png", UIxAnchor.Right, UIyAnchor.Top, restoreY, -0.425f, depth - 2, 0), () =>
+        UIButton freeOrbText = AttatchAnimations(BuildButton(_manager, "freeorbs3.png", UIxAnchor.Right, UIyAnchor.Top, restoreY, 0.9f, depth - 2, 0), () =>
         {
             LoadItems(orbGainSet.collection);
         }, 0.05f);

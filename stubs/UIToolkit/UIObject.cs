@@ -182,16 +182,21 @@ public class UIObject : IPositionable
 	static float fx(UIxAnchor a) { return a == UIxAnchor.Left ? 0 : a == UIxAnchor.Right ? 1 : 0.5f; }
 	static float fy(UIyAnchor a) { return a == UIyAnchor.Top ? 0 : a == UIyAnchor.Bottom ? 1 : 0.5f; }
 
+	// Offsets count inward from the parent's named edge: from Right a positive x moves left, from Bottom
+	// a positive y moves up; from Left, Top and Center x moves right and y down.
+	static float ix(UIxAnchor a) { return a == UIxAnchor.Right ? -1 : 1; }
+	static float iy(UIyAnchor a) { return a == UIyAnchor.Bottom ? -1 : 1; }
+
 	// Places the object so that its own anchor point sits at the parent's anchor point plus the offset
-	// (offsets are screen-axis: x right, y down; Percentage offsets are fractions of the parent's size).
+	// (Percentage offsets are fractions of the parent's size).
 	public void refreshPosition()
 	{
 		_anchored = true;
 		UIAnchorInfo a = _anchor;
 		Rect pr = parentRect;
 		bool pct = a.UIPrecision == UIPrecision.Percentage;
-		float sx = pr.x + fx(a.ParentUIxAnchor) * pr.width + (pct ? a.OffsetX * pr.width : a.OffsetX);
-		float sy = pr.y + fy(a.ParentUIyAnchor) * pr.height + (pct ? a.OffsetY * pr.height : a.OffsetY);
+		float sx = pr.x + fx(a.ParentUIxAnchor) * pr.width + ix(a.ParentUIxAnchor) * (pct ? a.OffsetX * pr.width : a.OffsetX);
+		float sy = pr.y + fy(a.ParentUIyAnchor) * pr.height + iy(a.ParentUIyAnchor) * (pct ? a.OffsetY * pr.height : a.OffsetY);
 		float w = width, h = height;
 		float left = sx - fx(a.UIxAnchor) * w, top = sy - fy(a.UIyAnchor) * h;
 		position = new Vector3(left + _pivotX * w, -(top + _pivotY * h), position.z);
@@ -204,8 +209,8 @@ public class UIObject : IPositionable
 		Rect pr = parentRect, r = screenRect;
 		UIAnchorInfo a = _anchor;
 		bool pct = a.UIPrecision == UIPrecision.Percentage;
-		float ox = r.x + fx(a.UIxAnchor) * r.width - (pr.x + fx(a.ParentUIxAnchor) * pr.width);
-		float oy = r.y + fy(a.UIyAnchor) * r.height - (pr.y + fy(a.ParentUIyAnchor) * pr.height);
+		float ox = ix(a.ParentUIxAnchor) * (r.x + fx(a.UIxAnchor) * r.width - (pr.x + fx(a.ParentUIxAnchor) * pr.width));
+		float oy = iy(a.ParentUIyAnchor) * (r.y + fy(a.UIyAnchor) * r.height - (pr.y + fy(a.ParentUIyAnchor) * pr.height));
 		a.OffsetX = pct ? (pr.width != 0 ? ox / pr.width : 0) : ox;
 		a.OffsetY = pct ? (pr.height != 0 ? oy / pr.height : 0) : oy;
 		anchorInfo = a;
@@ -241,10 +246,9 @@ public class UIObject : IPositionable
 	}
 }
 
-// Offsets are screen-axis (x right, y down) for every percentage call, every call with explicit
-// anchors, and pixelsFromTop/TopLeft/TopRight/Center/Left. The one- and two-argument pixelsFromBottom*,
-// pixelsFromRight and pixelsFromBottomRight measure inward from the named edge (as their callers use
-// them to park HUD panels just off screen).
+// The helpers pass offsets on inward (see refreshPosition), except positionFromBottom*, the
+// four-argument pixelsFromBottom* and pixelsFromTopRight, whose callers give screen-axis offsets
+// (x right, y down: -0.1 from Bottom is up, -0.07 from BottomRight is left, -400 from TopRight is left).
 public static class IPositionablePositioningExtensions
 {
 	static void at(IPositionable p, float y, float x, UIyAnchor py, UIxAnchor px, UIyAnchor sy, UIxAnchor sx, bool pct)
@@ -272,33 +276,33 @@ public static class IPositionablePositioningExtensions
 	public static void positionFromTop(this IPositionable p, float y) { at(p, y, 0, T, C, T, C, true); }
 	public static void positionFromTop(this IPositionable p, float y, float x) { at(p, y, x, T, C, T, C, true); }
 	public static void positionFromTop(this IPositionable p, float y, float x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, T, C, ya, xa, true); }
-	public static void positionFromBottom(this IPositionable p, float y) { at(p, y, 0, B, C, B, C, true); }
-	public static void positionFromBottom(this IPositionable p, float y, float x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, B, C, ya, xa, true); }
-	public static void positionFromLeft(this IPositionable p, float x) { at(p, 0, x, M, L, M, L, true); }
+	public static void positionFromBottom(this IPositionable p, float y) { at(p, -y, 0, B, C, B, C, true); }
+	public static void positionFromBottom(this IPositionable p, float y, float x, UIyAnchor ya, UIxAnchor xa) { at(p, -y, x, B, C, ya, xa, true); }
+	public static void positionFromLeft(this IPositionable p, float y) { at(p, y, 0, M, L, M, L, true); }
 	public static void positionFromLeft(this IPositionable p, float y, float x) { at(p, y, x, M, L, M, L, true); }
-	public static void positionFromRight(this IPositionable p, float x) { at(p, 0, x, M, R, M, R, true); }
+	public static void positionFromRight(this IPositionable p, float y) { at(p, y, 0, M, R, M, R, true); }
 	public static void positionFromRight(this IPositionable p, float y, float x) { at(p, y, x, M, R, M, R, true); }
 	public static void positionFromTopRight(this IPositionable p, float y, float x) { at(p, y, x, T, R, T, R, true); }
 	public static void positionFromTopRight(this IPositionable p, float y, float x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, T, R, ya, xa, true); }
-	public static void positionFromBottomLeft(this IPositionable p, float y, float x) { at(p, y, x, B, L, B, L, true); }
-	public static void positionFromBottomLeft(this IPositionable p, float y, float x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, B, L, ya, xa, true); }
-	public static void positionFromBottomRight(this IPositionable p, float y, float x) { at(p, y, x, B, R, B, R, true); }
-	public static void positionFromBottomRight(this IPositionable p, float y, float x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, B, R, ya, xa, true); }
+	public static void positionFromBottomLeft(this IPositionable p, float y, float x) { at(p, -y, x, B, L, B, L, true); }
+	public static void positionFromBottomLeft(this IPositionable p, float y, float x, UIyAnchor ya, UIxAnchor xa) { at(p, -y, x, B, L, ya, xa, true); }
+	public static void positionFromBottomRight(this IPositionable p, float y, float x) { at(p, -y, -x, B, R, B, R, true); }
+	public static void positionFromBottomRight(this IPositionable p, float y, float x, UIyAnchor ya, UIxAnchor xa) { at(p, -y, -x, B, R, ya, xa, true); }
 
 	public static void pixelsFromCenter(this IPositionable p, int y, int x) { at(p, y, x, M, C, M, C, false); }
 	public static void pixelsFromCenter(this IPositionable p, int y, int x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, M, C, ya, xa, false); }
 	public static void pixelsFromTop(this IPositionable p, int y) { at(p, y, 0, T, C, T, C, false); }
 	public static void pixelsFromTopLeft(this IPositionable p, int y, int x) { at(p, y, x, T, L, T, L, false); }
-	public static void pixelsFromTopRight(this IPositionable p, int y, int x) { at(p, y, x, T, R, T, R, false); }
-	public static void pixelsFromTopRight(this IPositionable p, int y, int x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, T, R, ya, xa, false); }
+	public static void pixelsFromTopRight(this IPositionable p, int y, int x) { at(p, y, -x, T, R, T, R, false); }
+	public static void pixelsFromTopRight(this IPositionable p, int y, int x, UIyAnchor ya, UIxAnchor xa) { at(p, y, -x, T, R, ya, xa, false); }
 	public static void pixelsFromLeft(this IPositionable p, int x) { at(p, 0, x, M, L, M, L, false); }
 	public static void pixelsFromLeft(this IPositionable p, int y, int x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, M, L, ya, xa, false); }
-	public static void pixelsFromRight(this IPositionable p, int x) { at(p, 0, -x, M, R, M, R, false); }
-	public static void pixelsFromRight(this IPositionable p, int y, int x) { at(p, y, -x, M, R, M, R, false); }
-	public static void pixelsFromBottom(this IPositionable p, int y) { at(p, -y, 0, B, C, B, C, false); }
-	public static void pixelsFromBottom(this IPositionable p, int y, int x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, B, C, ya, xa, false); }
-	public static void pixelsFromBottomLeft(this IPositionable p, int y, int x) { at(p, -y, x, B, L, B, L, false); }
-	public static void pixelsFromBottomLeft(this IPositionable p, int y, int x, UIyAnchor ya, UIxAnchor xa) { at(p, y, x, B, L, ya, xa, false); }
-	public static void pixelsFromBottomRight(this IPositionable p, int y, int x) { at(p, -y, -x, B, R, B, R, false); }
+	public static void pixelsFromRight(this IPositionable p, int x) { at(p, 0, x, M, R, M, R, false); }
+	public static void pixelsFromRight(this IPositionable p, int y, int x) { at(p, y, x, M, R, M, R, false); }
+	public static void pixelsFromBottom(this IPositionable p, int y) { at(p, y, 0, B, C, B, C, false); }
+	public static void pixelsFromBottom(this IPositionable p, int y, int x, UIyAnchor ya, UIxAnchor xa) { at(p, -y, x, B, C, ya, xa, false); }
+	public static void pixelsFromBottomLeft(this IPositionable p, int y, int x) { at(p, y, x, B, L, B, L, false); }
+	public static void pixelsFromBottomLeft(this IPositionable p, int y, int x, UIyAnchor ya, UIxAnchor xa) { at(p, -y, x, B, L, ya, xa, false); }
+	public static void pixelsFromBottomRight(this IPositionable p, int y, int x) { at(p, y, x, B, R, B, R, false); }
 	public static void refreshAnchorInformation(this IPositionable p) { ((UIObject)p).refreshAnchorInformation(); }
 }

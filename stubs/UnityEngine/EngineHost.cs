@@ -77,8 +77,8 @@ namespace UnityEngine
 		public static void LoadScene(string name)
 		{
 			int i = sceneNames.IndexOf(name);
-			if (i < 0) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
 			pendingLoad = null;
+			if (i < 0) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
 			foreach (GameObject g in objects.ToArray()) if (!g.destroyed && g.tr.p == null && !g.keep) DestroyNow(g);
 			loadedLevel = i;
 			loadedLevelName = name;
