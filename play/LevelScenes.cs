@@ -146,9 +146,10 @@ public static class LevelScenes
 		if (index > 0)
 			return;
 		// first level, first play: the run swipe when idle for 5 s, the hop swipe from x 14 until over the ledge
-		Make("Run Tutorial", typeof(StartRunningTutorial)).GetComponent<StartRunningTutorial>().toolkit = UI.firstToolkit;
+		// each tutorial has its own toolkit: a tutorial on a completed level destroys its toolkit's object
+		Make("Run Tutorial", typeof(StartRunningTutorial)).GetComponent<StartRunningTutorial>().toolkit = Make("Run Tutorial UI", typeof(UIToolkit)).GetComponent<UIToolkit>();
 		GameObject hop = Make("Hop Tutorial", typeof(TutorialAnimationController));
-		Set(hop.GetComponent<TutorialAnimationController>(), "toolkit", UI.firstToolkit, "frames", new[] { "SwipeUp1.png", "SwipeUp2.png", "SwipeUp3.png", "SwipeUp4.png" });
+		Set(hop.GetComponent<TutorialAnimationController>(), "toolkit", Make("Hop Tutorial UI", typeof(UIToolkit)).GetComponent<UIToolkit>(), "frames", new[] { "SwipeUp1.png", "SwipeUp2.png", "SwipeUp3.png", "SwipeUp4.png" });
 		Box(Make("Start", hop.transform, new Vector3(14, 1, 0), null, 0, typeof(StartTutorial)), 1, 4, true);
 		Box(Make("End", hop.transform, new Vector3(21, 3, 0), null, 0, typeof(EndTutorial)), 2, 6, true);
 	}

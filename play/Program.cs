@@ -69,7 +69,7 @@ public class Runner
 			// Reading every static runs the game's type initializers; the progress loads from this run's folder.
 			initial = new Dictionary<FieldInfo, object>();
 			foreach (Type t in typeof(GameProgress).Assembly.GetTypes())
-				if (!t.ContainsGenericParameters && t != typeof(EngineHost))
+				if (!t.ContainsGenericParameters && t.Namespace != "UnityEngine")
 					foreach (FieldInfo f in t.GetFields(S))
 						if (!f.IsLiteral && !f.IsInitOnly)
 							try { initial[f] = f.GetValue(null); } catch (TypeInitializationException) { }
