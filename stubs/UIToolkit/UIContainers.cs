@@ -186,7 +186,7 @@ public class UIAbstractTouchableContainer : UIAbstractContainer, ITouchable
 	public bool highlighted { get; set; }
 	public float pageWidth { set { _pageWidth = value; } }
 	public Rect touchFrame { get { changed(); return _touchFrame; } }
-	float pageSize { get { return _pageWidth > 0 && !_vertical ? _pageWidth : _vertical ? height : width; } }
+	float pageSize { get { return _pageWidth > 0 && !_vertical ? _pageWidth + spacing : _vertical ? height : width; } }
 	float extent { get { return _vertical ? _minEdgeInset.y : _minEdgeInset.x; } }
 
 	internal override void changed()
