@@ -10,8 +10,8 @@ using static SceneKit;
 // Each makes only the objects the level scripts look up, with the inspector values they need and blank art.
 public static class LevelScenes
 {
-	const float Deep = 10;        // z extent of every collider, so overlaps in the x-y plane never miss on z
-	const int PlayerLayer = 8, PlatformLayer = 9, DarknessLayer = 14, Scrolling = 10;
+	internal const float Deep = 10;        // z extent of every collider, so overlaps in the x-y plane never miss on z
+	internal const int PlayerLayer = 8, PlatformLayer = 9, DarknessLayer = 14, Scrolling = 10;
 
 	// The order platform levels teach abilities in: the n-th platform level grants the first n - 1.
 	static readonly CollectibleAbility[] teaching = {
@@ -143,6 +143,10 @@ public static class LevelScenes
 
 		if (grants.Length > 0)
 			Make("Abilities", typeof(GrantAbilities)).GetComponent<GrantAbilities>().abilities = grants;
+		AnimalPieces.Place(d);
+		CameraPieces.Place(d);
+		EnemyPieces.Place(d);
+		TerrainPieces.Place(d);
 		if (index > 0)
 			return;
 		// first level, first play: the run swipe when idle for 5 s, the hop swipe from x 14 until over the ledge
@@ -345,20 +349,20 @@ public static class LevelScenes
 			cam.GetComponent<OTView>().zoom = 0;
 	}
 
-	static AudioClip Clip(string name)
+	internal static AudioClip Clip(string name)
 	{
 		return Resources.Load<AudioClip>("Sounds/" + name);
 	}
 
 	// A sound script of type T on g holding one placeholder clip per comma-separated sound name.
-	static T Sounds<T>(GameObject g, string names) where T : GenericSoundScript
+	internal static T Sounds<T>(GameObject g, string names) where T : GenericSoundScript
 	{
 		T s = Get<T>(g);
 		s.sounds = names.Split(',').Select(n => New<GenericSoundScript.Sound>("audioName", n, "clip", Clip(n))).ToArray();
 		return s;
 	}
 
-	static BoxCollider Box(GameObject g, float width, float height, bool trigger)
+	internal static BoxCollider Box(GameObject g, float width, float height, bool trigger)
 	{
 		BoxCollider b = Get<BoxCollider>(g);
 		b.size = new Vector3(width, height, Deep);
@@ -366,7 +370,7 @@ public static class LevelScenes
 		return b;
 	}
 
-	static SphereCollider Ball(GameObject g, float radius)
+	internal static SphereCollider Ball(GameObject g, float radius)
 	{
 		SphereCollider s = Get<SphereCollider>(g);
 		s.radius = radius;
@@ -375,14 +379,14 @@ public static class LevelScenes
 	}
 
 	// The object becomes an inactive template that Instantiate clones (and Resources.Load finds under LevelScenes/).
-	static GameObject Prefab(GameObject g)
+	internal static GameObject Prefab(GameObject g)
 	{
 		EngineHost.RegisterPrefab("LevelScenes/" + g.name, g);
 		return g;
 	}
 
 	// A blank animation of the animal framesets over a blank container, both found by name.
-	static OTAnimation Anim(string name)
+	internal static OTAnimation Anim(string name)
 	{
 		GameObject g = Make(name, typeof(OTContainer), typeof(OTAnimation));
 		OTContainer frames = g.GetComponent<OTContainer>();
@@ -412,12 +416,12 @@ public static class LevelScenes
 	}
 
 	// A platform collider spanning x0..x1 and bottom..top, on the platform layer.
-	static void Slab(string name, float x0, float x1, float bottom, float top, string tag)
+	internal static void Slab(string name, float x0, float x1, float bottom, float top, string tag)
 	{
 		Box(Make(name, null, new Vector3((x0 + x1) / 2, (bottom + top) / 2, 0), tag, PlatformLayer), x1 - x0, top - bottom, false);
 	}
 
-	static void OrbAt(string name, float x, float y, Orb.OrbType type, int value)
+	internal static void OrbAt(string name, float x, float y, Orb.OrbType type, int value)
 	{
 		GameObject g = Make(name, null, new Vector3(x, y, 0), "Orb", 0, typeof(AudioSource));
 		Sounds<GenericSoundScript>(g, "OrbCollect");
@@ -428,7 +432,7 @@ public static class LevelScenes
 	}
 
 	// A falling thing: a sprite (sized by FallingObject, so its unit collider grows with it) with a sound.
-	static GameObject Faller(string name, string tag, OTContainer frames, string sound, Type kind)
+	internal static GameObject Faller(string name, string tag, OTContainer frames, string sound, Type kind)
 	{
 		GameObject g = Make(name, null, Vector3.zero, tag, 0, typeof(AudioSource), typeof(OTSprite), typeof(FallingObject));
 		g.GetComponent<OTSprite>().spriteContainer = frames;
@@ -440,7 +444,7 @@ public static class LevelScenes
 	}
 
 	// A space thing scrolling down past the ship; its rigidbody lets the destructor below the screen remove it.
-	static GameObject Scroller(string name, string tag, Type kind)
+	internal static GameObject Scroller(string name, string tag, Type kind)
 	{
 		return Make(name, null, Vector3.zero, tag, Scrolling, typeof(Rigidbody), typeof(OTSprite), typeof(SpaceObject), kind);
 	}
