@@ -12,7 +12,7 @@ public static class TerrainPieces
 		{ "1-8", () => Bush(10) },
 		{ "1-11", () => Owl(6) },
 		{ "2-6", () => BreakableWall(26) },
-		{ "2-8", () => { Bag("Trash Bag", 26, 0.4f, "Platform"); Bag("Falling Trash Bag", 26, 4, null); } },
+		{ "2-8", () => { Bag("Trash Bag", 22.5f, 0.4f, "Platform"); Bag("Falling Trash Bag", 22.5f, 4, null); } },
 		{ "2-12", () => PegAt(27, 2.5f) },
 		{ "2-14", () => Sounds<GenericSoundScript>(Touch("Neon Sign", 26, typeof(AnimatingCollision)), "Play") },
 		{ "2-15", () => Touch("Car Alarm", 26, typeof(AnimatorCollision)) },
