@@ -111,7 +111,7 @@ public static class LevelScenes
 		GameObject baby = Make("Baby", null, new Vector3(38, 0.5f, 0), "Animal", 0, typeof(AudioSource), typeof(AnimalSkinCheck));
 		Sounds<PlatformSound>(baby, "Saved,Cry,Death,Fly");
 		Box(baby, 0.6f, 0.6f, true);
-		AnimalBase animal = Get<AnimalBase>(baby);
+		AnimalBase animal = (AnimalBase)Add(baby, BabyBookName(d.name) == "FatCat" ? typeof(FatCatCustom) : typeof(AnimalBase));
 		animal.babyBookName = BabyBookName(d.name);
 		AnimSprite(baby);
 		Child(baby, "Detector", typeof(AnimalDetector)).GetComponent<SphereCollider>().isTrigger = true;
@@ -147,11 +147,16 @@ public static class LevelScenes
 		CameraPieces.Place(d);
 		EnemyPieces.Place(d);
 		TerrainPieces.Place(d);
-		if (index > 0)
+		if (index > 1)
 			return;
-		// first level, first play: the run swipe when idle for 5 s, the hop swipe from x 14 until over the ledge
+		// first play: the second level's run swipe when idle for 5 s (the first runs in by its intro), the first's hop
+		// swipe from x 14 until over the ledge
 		// each tutorial has its own toolkit: a tutorial on a completed level destroys its toolkit's object
-		Make("Run Tutorial", typeof(StartRunningTutorial)).GetComponent<StartRunningTutorial>().toolkit = Make("Run Tutorial UI", typeof(UIToolkit)).GetComponent<UIToolkit>();
+		if (index == 1)
+		{
+			Make("Run Tutorial", typeof(StartRunningTutorial)).GetComponent<StartRunningTutorial>().toolkit = Make("Run Tutorial UI", typeof(UIToolkit)).GetComponent<UIToolkit>();
+			return;
+		}
 		GameObject hop = Make("Hop Tutorial", typeof(TutorialAnimationController));
 		Set(hop.GetComponent<TutorialAnimationController>(), "toolkit", Make("Hop Tutorial UI", typeof(UIToolkit)).GetComponent<UIToolkit>(), "frames", new[] { "SwipeUp1.png", "SwipeUp2.png", "SwipeUp3.png", "SwipeUp4.png" });
 		Box(Make("Start", hop.transform, new Vector3(14, 1, 0), null, 0, typeof(StartTutorial)), 1, 4, true);
@@ -499,7 +504,7 @@ public static class LevelScenes
 	}
 
 	// The baby-book page each level's baby unlocks (as BabyBookMenu rebuilds old saves).
-	static string BabyBookName(string level)
+	internal static string BabyBookName(string level)
 	{
 		switch (level)
 		{

@@ -94,7 +94,7 @@ public class LevelJobTests
 	[Fact]
 	public void SideKeyStartsTheRun()
 	{
-		Play("1-1");
+		Play("1-2");
 		EngineHost.Step(60);
 		Assert.Equal(PlayerStatus.Idle, Hero.Status);
 		Assert.Equal(0, X, 2);
@@ -264,7 +264,7 @@ public class LevelJobTests
 	[Fact]
 	public void GooHurtsThePlayerWhoLosesAHeart()
 	{
-		Play("1-1");
+		Play("1-2");
 		Assert.Equal(2, Count(Screen, "cw_life.png"));
 		RunTo(32);
 		Assert.Equal(1, Hero.Health);
@@ -295,13 +295,13 @@ public class LevelJobTests
 	[Fact]
 	public void ReplayFromThePauseMenuStartsTheLevelAfresh()
 	{
-		Play("1-1");
+		Play("1-2");
 		r.Do("key d");
 		Until(() => X >= 13);
 		Assert.Null(GameObject.Find("Big Orb 7"));
 		r.Do("key esc");
 		r.Do("tap replay.png");
-		Assert.Equal("1-1", Application.loadedLevelName);
+		Assert.Equal("1-2", Application.loadedLevelName);
 		Assert.Equal(0, X, 2);
 		Assert.Equal(PlayerStatus.Idle, Hero.Status);
 		Assert.NotNull(GameObject.Find("Big Orb 7"));
@@ -341,7 +341,7 @@ public class LevelJobTests
 	[Fact]
 	public void FirstPlayShowsTheRunTutorialUntilThePlayerStarts()
 	{
-		Play("1-1");
+		Play("1-2");
 		Assert.DoesNotContain("SwipeSide", Screen);
 		EngineHost.Step(330);
 		Assert.Contains("sprite \"SwipeSide", Screen);
@@ -354,7 +354,7 @@ public class LevelJobTests
 	[Fact]
 	public void ReplayingAWonLevelKeepsTheHud()
 	{
-		Play("1-1");
+		Play("1-2");
 		RunTo(55);
 		Until(() => Shows("screen Win Screen"), 120);
 		r.Do("key left");
