@@ -10,7 +10,7 @@ public static class AnimalPieces
 	public static void Place(LevelDetails d)
 	{
 		if (d.hidden == LevelHidden.Heart || d.hidden == LevelHidden.Collection)
-			Box(Make("Hidden " + d.hiddenItemName, null, new Vector3(20, 3.6f, 0), null, 0, typeof(OTSprite), typeof(HiddenItem)), 0.6f, 0.6f, true)
+			Box(Make("Hidden " + d.hiddenItemName, null, new Vector3(20, 4.2f, 0), null, 0, typeof(OTSprite), typeof(HiddenItem)), 0.6f, 0.6f, true)
 				.GetComponent<HiddenItem>().level = d;
 		Baby(GameObject.Find("Baby"), BabyBookName(d.name));
 		switch (d.name)
@@ -18,8 +18,11 @@ public static class AnimalPieces
 			case "1-1":
 				Box(Make("Intro", null, new Vector3(10, 1, 0), null, 0, typeof(IntroScene)), 1, 4, true);
 				break;
-			case "1-3": case "1-7": case "3-1":
-				Scenery(d.name == "1-3" ? 10 : d.name == "1-7" ? 36 : 50);
+			case "1-3": case "3-1":
+				Scenery(d.name == "1-3" ? 10 : 50);
+				break;
+			case "1-7":
+				BushAt(43);
 				break;
 			case "2-2":
 				// the first level that teaches going left: the mirrored swipe from x 24 until the player turns
@@ -31,7 +34,7 @@ public static class AnimalPieces
 	}
 
 	// What each kind of baby does besides following: the dark baby's tongue takes orbs, the fat cat rolls after
-	// big orbs, the bat goat charges at enemies and the robo rex shoots them (each with a bush to attack).
+	// big orbs, the bat goat charges at enemies and the robo rex shoots them (a bush ahead to shoot).
 	static void Baby(GameObject baby, string kind)
 	{
 		switch (kind)
@@ -42,24 +45,31 @@ public static class AnimalPieces
 				baby.GetComponentInChildren<LizardFlyTongue>().stretchSpeed = 12;
 				break;
 			case "FatCat":
+				baby.GetComponent<AnimalBase>().settings.rotation = New<AnimalSettings.RotationSettings>("maxRotation", 10f, "minRotationSpeed", 0.1f, "maxRotationSpeed", 360f);
 				Set(Get<AnimalOrbCollect>(baby), "willGetBigOrbs", true, "destroyDarkOrbs", true, "hasCollectAnimation", true);
 				break;
-			default:
-				AnimalEnemyAttack attack = Get<AnimalEnemyAttack>(baby);
-				if (kind == "RoboRex")
-				{
-					GameObject shot = Make("Rex Shot", typeof(OTSprite));
-					Ball(Child(shot, "Shot", typeof(Rigidbody), typeof(AnimalProjectile)), 0.3f);
-					attack.projectilePrefab = Prefab(shot);
-				}
-				GameObject bush = Make("Bush", null, new Vector3(43, 0.5f, 0), "Enemy", 0, typeof(AudioSource), typeof(Bush));
-				Sounds<PlatformSound>(bush, "Break");
-				Box(bush, 1, 1, true);
-				Child(bush, "Sprite", typeof(OTSprite));
-				Child(bush, "Leaves", typeof(ParticleSystem));
-				Box(Child(bush, "Attack Detector", typeof(PlayerAttackDetector)), 1, 1, true);
+			case "BatGoat":
+				Get<AnimalEnemyAttack>(baby).hasAttackAnimation = true;
+				break;
+			case "RoboRex":
+				GameObject shot = Make("Rex Shot", typeof(OTSprite));
+				Ball(Child(shot, "Shot", typeof(Rigidbody), typeof(AnimalProjectile)), 0.3f);
+				Get<AnimalEnemyAttack>(baby).projectilePrefab = Prefab(shot);
+				BushAt(43);
 				break;
 		}
+	}
+
+	// A bush (an enemy the baby's shot or the player's attack breaks, flinging its sprite) whose child detects the
+	// player's attack.
+	static void BushAt(float x)
+	{
+		GameObject bush = Make("Bush", null, new Vector3(x, 0.5f, 0), "Enemy", 0, typeof(AudioSource), typeof(Bush));
+		Sounds<PlatformSound>(bush, "Break");
+		Box(bush, 1, 1, true);
+		Child(bush, "Sprite", typeof(OTSprite));
+		Child(bush, "Leaves", typeof(ParticleSystem));
+		Box(Child(bush, "Attack Detector", typeof(PlayerAttackDetector)), 1.6f, 1, true);
 	}
 
 	// Background life along the run: a blinking critter, a swaying plant, a sprite woken from passive, the
