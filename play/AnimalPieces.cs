@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using UnityEngine;
 using static SceneKit;
 using static LevelScenes;

@@ -1,32 +1,15 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static LevelJobTests;
 
 // The hidden items, the intro and the babies' pieces placed in the platform levels, played through the start.
 public class AnimalPieceTests
 {
 	Runner r;
 
-	static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
-	static float X { get { return Player.transform.position.x; } }
 	string Screen { get { return r.Do("screen"); } }
-	static string Saved { get { return File.ReadAllText(GameProgress.LocalPath); } }
-
-	void Play(string level)
-	{
-		r = new Runner("--data", LaunchTests.NewData());
-		LevelManager.LoadLevel(LevelManager.IndexOf(level));
-		EngineHost.Step(30);
-		Assert.Equal(level, Application.loadedLevelName);
-	}
-
-	static void Until(Func<bool> done, int frames = 3000)
-	{
-		for (int i = 0; i < frames && !done(); i++) EngineHost.Step(1);
-		Assert.True(done());
-	}
 
 	// Runs to the end, from x 16 over the ledge by a hop or under the hidden item by a held jump.
 	void RunToTheEnd(bool jump)
@@ -36,13 +19,14 @@ public class AnimalPieceTests
 		r.Do(jump ? "hold w" : "key w");
 		Until(() => X >= 23);
 		r.Do("release w");
-		Until(() => Screen.Contains("screen Win Screen"));
+		Until(() => X >= 55);
+		Until(() => Screen.Contains("screen Win Screen"), 120);
 	}
 
 	[Fact]
 	public void HiddenHeartTouchedIsSavedWithTheWinAndAddsAHeartAndItsMarker()
 	{
-		Play("1-4");
+		r = Enter("1-4");
 		RunToTheEnd(false);
 		Assert.NotNull(GameObject.Find("Hidden Heart1-4"));
 		Assert.DoesNotContain("<Heart ", Saved);
@@ -53,7 +37,7 @@ public class AnimalPieceTests
 		Assert.Contains("<Heart name=\"Heart1-4\"", Saved);
 		r.Do("key enter");  // continue
 		Assert.Equal("1-5", Application.loadedLevelName);
-		Assert.Equal(3, Screen.Split('\n').Count(l => l.Contains("\"cw_life.png\"")));
+		Assert.Equal(3, Count(Screen, "cw_life.png"));
 		r.Do("key esc");
 		r.Do("tap level_select.png");
 		r.Do("frames 30");
@@ -65,12 +49,12 @@ public class AnimalPieceTests
 	[Fact]
 	public void IntroRunsThePlayerInLetterBoxedWithoutMusicUntilItsTrigger()
 	{
-		Play("1-1");
+		r = Enter("1-1");
 		EngineHost.Step(30);
 		string intro = Screen;
 		Assert.Contains("status=Running", intro);
 		Assert.Contains("music: stopped", intro);
-		Assert.Equal(2, intro.Split('\n').Count(l => l.Contains("\"filler.png\" -240") && l.Contains(" 1440 50 ")));
+		Assert.Equal(2, intro.Split('\n').Count(l => l.Contains("\"filler.png\" -240") && l.Contains(" 1440 50 ")));  // the letter box
 		Assert.DoesNotContain("cw_life.png", intro);
 		Assert.False(Player.GetComponent<PlayerControls>().enabled);
 		Until(() => GameObject.Find("Intro") == null);
@@ -86,7 +70,7 @@ public class AnimalPieceTests
 	[Fact]
 	public void LizardFlyTongueCollectsTheBigOrbAheadOfThePlayer()
 	{
-		Play("1-1");
+		r = Enter("1-1");
 		Until(() => X >= 16);
 		r.Do("key w");
 		Transform tongue = GameObject.Find("Baby").GetComponentInChildren<LizardFlyTongue>().transform;

@@ -12,23 +12,30 @@ public class LevelJobTests
 {
 	Runner r;
 
-	static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
+	internal static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
 	static PlatformPlayer Hero { get { return Player.GetComponent<PlatformPlayer>(); } }
-	static float X { get { return Player.transform.position.x; } }
+	internal static float X { get { return Player.transform.position.x; } }
 	static float Y { get { return Player.transform.position.y; } }
 	string Screen { get { return r.Do("screen"); } }
-	static string Saved { get { return File.ReadAllText(GameProgress.LocalPath); } }
+	internal static string Saved { get { return File.ReadAllText(GameProgress.LocalPath); } }
 
 	void Play(string level)
 	{
-		r = new Runner("--data", LaunchTests.NewData());
+		r = Enter(level);
+	}
+
+	// A new run with the level entered as the level select does.
+	internal static Runner Enter(string level)
+	{
+		Runner r = new Runner("--data", LaunchTests.NewData());
 		LevelManager.LoadLevel(LevelManager.IndexOf(level));
 		EngineHost.Step(30);
 		Assert.Equal(level, Application.loadedLevelName);
+		return r;
 	}
 
 	// Steps frames (a few at a time) until the condition holds, at most this many.
-	static void Until(Func<bool> done, int frames = 8000, int every = 1)
+	internal static void Until(Func<bool> done, int frames = 8000, int every = 1)
 	{
 		for (int i = 0; i < frames && !done(); i += every) EngineHost.Step(every);
 		Assert.True(done());
@@ -84,7 +91,7 @@ public class LevelJobTests
 		Until(() => X >= x);
 	}
 
-	static int Count(string screen, string name)
+	internal static int Count(string screen, string name)
 	{
 		return screen.Split('\n').Count(l => l.Contains("\"" + name + "\""));
 	}
