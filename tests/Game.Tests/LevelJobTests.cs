@@ -12,23 +12,30 @@ public class LevelJobTests
 {
 	Runner r;
 
-	static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
+	internal static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
 	static PlatformPlayer Hero { get { return Player.GetComponent<PlatformPlayer>(); } }
-	static float X { get { return Player.transform.position.x; } }
+	internal static float X { get { return Player.transform.position.x; } }
 	static float Y { get { return Player.transform.position.y; } }
 	string Screen { get { return r.Do("screen"); } }
-	static string Saved { get { return File.ReadAllText(GameProgress.LocalPath); } }
+	internal static string Saved { get { return File.ReadAllText(GameProgress.LocalPath); } }
 
 	void Play(string level)
 	{
-		r = new Runner("--data", LaunchTests.NewData());
+		r = Enter(level);
+	}
+
+	// A new run with the level entered as the level select does.
+	internal static Runner Enter(string level)
+	{
+		Runner r = new Runner("--data", LaunchTests.NewData());
 		LevelManager.LoadLevel(LevelManager.IndexOf(level));
 		EngineHost.Step(30);
 		Assert.Equal(level, Application.loadedLevelName);
+		return r;
 	}
 
 	// Steps frames (a few at a time) until the condition holds, at most this many.
-	static void Until(Func<bool> done, int frames = 8000, int every = 1)
+	internal static void Until(Func<bool> done, int frames = 8000, int every = 1)
 	{
 		for (int i = 0; i < frames && !done(); i += every) EngineHost.Step(every);
 		Assert.True(done());
@@ -84,7 +91,7 @@ public class LevelJobTests
 		Until(() => X >= x);
 	}
 
-	static int Count(string screen, string name)
+	internal static int Count(string screen, string name)
 	{
 		return screen.Split('\n').Count(l => l.Contains("\"" + name + "\""));
 	}
@@ -94,7 +101,7 @@ public class LevelJobTests
 	[Fact]
 	public void SideKeyStartsTheRun()
 	{
-		Play("1-1");
+		Play("1-2");
 		EngineHost.Step(60);
 		Assert.Equal(PlayerStatus.Idle, Hero.Status);
 		Assert.Equal(0, X, 2);
@@ -264,7 +271,7 @@ public class LevelJobTests
 	[Fact]
 	public void GooHurtsThePlayerWhoLosesAHeart()
 	{
-		Play("1-1");
+		Play("1-2");
 		Assert.Equal(2, Count(Screen, "cw_life.png"));
 		RunTo(32);
 		Assert.Equal(1, Hero.Health);
@@ -295,13 +302,13 @@ public class LevelJobTests
 	[Fact]
 	public void ReplayFromThePauseMenuStartsTheLevelAfresh()
 	{
-		Play("1-1");
+		Play("1-2");
 		r.Do("key d");
 		Until(() => X >= 13);
 		Assert.Null(GameObject.Find("Big Orb 7"));
 		r.Do("key esc");
 		r.Do("tap replay.png");
-		Assert.Equal("1-1", Application.loadedLevelName);
+		Assert.Equal("1-2", Application.loadedLevelName);
 		Assert.Equal(0, X, 2);
 		Assert.Equal(PlayerStatus.Idle, Hero.Status);
 		Assert.NotNull(GameObject.Find("Big Orb 7"));
@@ -341,7 +348,7 @@ public class LevelJobTests
 	[Fact]
 	public void FirstPlayShowsTheRunTutorialUntilThePlayerStarts()
 	{
-		Play("1-1");
+		Play("1-2");
 		Assert.DoesNotContain("SwipeSide", Screen);
 		EngineHost.Step(330);
 		Assert.Contains("sprite \"SwipeSide", Screen);
@@ -354,7 +361,7 @@ public class LevelJobTests
 	[Fact]
 	public void ReplayingAWonLevelKeepsTheHud()
 	{
-		Play("1-1");
+		Play("1-2");
 		RunTo(55);
 		Until(() => Shows("screen Win Screen"), 120);
 		r.Do("key left");
