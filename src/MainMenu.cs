@@ -243,6 +243,7 @@ public class MainMenu : MenuBase
                 else
                 {
                     Options = false;
+                    state = ShowState.Primary;
                 }
                 break;
         }
@@ -921,13 +922,15 @@ public class MainMenu : MenuBase
             text.destroy(); 
         }
 
-        // Every menu widget is restored, including options buttons still faded to zero alpha, so
-        // they come back visible but transparent.
+        // Every menu widget is restored, then the closed options panel hides its buttons again and
+        // back on the start screen quits.
         foreach (UISprite obj in destructables)
         {
             obj.hidden = false;
         }
         startText.hidden = false;
+        Options = false;
+        state = ShowState.Primary;
     }
 
     /// <summary>

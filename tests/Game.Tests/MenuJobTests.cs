@@ -11,7 +11,7 @@ public class MenuJobTests
 
 	// A data folder holding a progress.xml as GameProgress.Save writes it, made of these elements
 	// (<LevelProgress .../>, <Purchase .../>, <Item .../>, <Pedestal .../>, <Baby .../>).
-	static string Seed(string attributes, params string[] parts)
+	internal static string Seed(string attributes, params string[] parts)
 	{
 		string dir = LaunchTests.NewData();
 		StringBuilder b = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?><GameProgress " + attributes + ">");
@@ -27,22 +27,22 @@ public class MenuJobTests
 		return dir;
 	}
 
-	const string Cut1Done = "<LevelProgress name=\"cutScene1\" completed=\"True\"><UnknownProgress /></LevelProgress>";
+	internal const string Cut1Done = "<LevelProgress name=\"cutScene1\" completed=\"True\"><UnknownProgress /></LevelProgress>";
 
-	void Start(string dir = null)
+	internal void Start(string dir = null)
 	{
 		data = dir ?? LaunchTests.NewData();
 		r = new Runner("--data", data);
 	}
 
-	string Do(params string[] commands)
+	internal string Do(params string[] commands)
 	{
 		string o = "";
 		foreach (string c in commands) o = r.Do(c);
 		return o;
 	}
 
-	string Screen(params string[] commands)
+	internal string Screen(params string[] commands)
 	{
 		Do(commands);
 		return r.Do("screen");
@@ -51,14 +51,14 @@ public class MenuJobTests
 	string Saved { get { return File.ReadAllText(GameProgress.LocalPath); } }
 
 	// The listing line of the first element shown with this name or text.
-	static string Line(string screen, string name)
+	internal static string Line(string screen, string name)
 	{
 		foreach (string l in screen.Split('\n'))
 			if (l.Contains("\"" + name + "\"")) return l;
 		return null;
 	}
 
-	static void Shows(string screen, params string[] texts)
+	internal static void Shows(string screen, params string[] texts)
 	{
 		foreach (string t in texts) Assert.Contains("\"" + t + "\"", screen);
 	}
