@@ -211,6 +211,7 @@ public class CrowmartMenu : MenuBase
                     // sprites and handlers are gone first.
                     CleanUp();
                     previousMenu.Load();
+                    previousMenu.enabled = true;
                     state = ShowState.None;
                     StartCoroutine(ConsumeBack());
                 }

@@ -25,4 +25,11 @@ public class MenuFaultTests
 		Assert.True(UserPrefs.Boolean["Music"]);
 		Assert.Contains("quit", m.Do("key esc"));
 	}
+
+	[Fact]
+	public void LevelSelectAnswersItsKeysAfterACrowMartVisit()
+	{
+		m.Start();
+		MenuJobTests.Shows(m.Screen("tap start", "tap story", "tap crowmart.png", "tap back.png", "key esc"), "Select Mode");
+	}
 }
