@@ -589,7 +589,7 @@ public class LevelSelectMenu : MenuBase {
 		
 		primaryScrollable.endUpdates();
 		
-		pageText = _font.addTextInstance(worlds[worldNumber].environments[0].Name, 0, 0, 1.0f * ScaleFactorToFit, depth: 0, color: Color.white);
+		pageText = _font.addTextInstance(worlds[worldNumber].environments[0].shownName, 0, 0, 1.0f * ScaleFactorToFit, depth: 0, color: Color.white);
 		pageText.positionFromTop(0.04f, 0, UIyAnchor.Center, UIxAnchor.Center);
 		
 		
@@ -724,12 +724,13 @@ public class LevelSelectMenu : MenuBase {
 		BuildNewPage();
 		if(unlocked) {
 			worldEnvi.unlocked = true;
+			worldEnvi.shownName = worldEnvi.Name;
 			pageButtonContainer.addChild(BuildPageButton(GetPageButtonName(levelEnvi), levelEnvi));
 		} else {
 			
 			// For a locked environment, every non-space character of its name becomes '?', so
-			// "Dark City" becomes "???? ????". This overwrites worldEnvi.Name on the shared world
-			// data itself, so the page title shows the masked name.
+			// "Dark City" becomes "???? ????". The page title shows the masked name; worldEnvi.Name
+			// keeps the real one for when the world opens.
 			var sb = new StringBuilder(worldEnvi.Name.Length, worldEnvi.Name.Length);
 			//Create the hidden level
 			var split = worldEnvi.Name;
@@ -741,7 +742,7 @@ public class LevelSelectMenu : MenuBase {
 				}
 			}
 			
-			worldEnvi.Name = sb.ToString();
+			worldEnvi.shownName = sb.ToString();
 			
 			pageButtonContainer.addChild(BuildPageButton("unknown_select.png", levelEnvi));
 		}
@@ -829,7 +830,7 @@ public class LevelSelectMenu : MenuBase {
 		
 		if(pageText != null)
 		{
-			pageText.text = worlds[activeWorld - 1].GetEnvironment(currentEnvironment).Name;
+			pageText.text = worlds[activeWorld - 1].GetEnvironment(currentEnvironment).shownName;
 		}
 		
 		for(int i = 0; i < pageButtons.Count; i++) {
@@ -934,6 +935,7 @@ public class LevelSelectMenu : MenuBase {
 		/// </summary>
 		public bool unlocked { get; set; }
 		public bool foundLevels { get; set; }
+		public string shownName { get; set; }
 		
 		public string Name;
 		public string emptyEnvImage;

@@ -32,4 +32,16 @@ public class MenuFaultTests
 		m.Start();
 		MenuJobTests.Shows(m.Screen("tap start", "tap story", "tap crowmart.png", "tap back.png", "key esc"), "Select Mode");
 	}
+
+	[Fact]
+	public void AWorldOpenedInTheSessionShowsItsRealTitle()
+	{
+		string[] done = new string[11];
+		done[0] = MenuJobTests.Cut1Done;
+		for (int i = 1; i <= 10; i++) done[i] = "<LevelProgress name=\"1-" + i + "\" completed=\"True\"><PlatformProgress /></LevelProgress>";
+		m.Start(MenuJobTests.Seed("orbsCollected=\"500\"", done));
+		MenuJobTests.Shows(m.Screen("tap start", "tap story", "tap level_select_arrow.png", "frames 30"), "???? ????");
+		m.Do("tap crowmart.png", "tap crowmart_tabAssist.png", "tap Skip Current Level", "tap back.png");
+		MenuJobTests.Shows(m.Screen("tap level_select_arrow.png", "frames 30"), "Dark City", "worldSelect_DarkCity.png");
+	}
 }
