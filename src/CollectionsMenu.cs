@@ -51,6 +51,7 @@ public class CollectionsMenu : MenuBase
     private LinkedList<UITextInstance> destructibleTexts;
     private LinkedList<UISprite> pageDestructables;
     private UIButton backButton;
+    private UIButton goRightButton, goLeftButton;
     private UISprite largeSprite;
     private UITextInstance text;
     private int currentPage;
@@ -116,10 +117,6 @@ public class CollectionsMenu : MenuBase
         if(collections.Length > 1)
         {
             //load the right and left arrows
-            UIButton goRightButton = null;
-            // Declared before either handler so each lambda can show or hide the other arrow.
-            UIButton goLeftButton = null;
-
             //Right button
             goRightButton = UIButton.create(_manager, pageArrowSpriteName, pageArrowSpriteName, 0, 0, -6);
             ScaleToFit(goRightButton);
@@ -272,8 +269,9 @@ public class CollectionsMenu : MenuBase
     /// </summary>
     private void RevealBase()
     {
+        // An arrow stays hidden where there is no page its way.
         foreach(UISprite destructable in destructables)
-            destructable.hidden = false;
+            destructable.hidden = destructable == goLeftButton && currentPage == 1 || destructable == goRightButton && currentPage == collections.Length;
         
         foreach(UITextInstance destructableText in destructibleTexts)
             destructableText.hidden = false;

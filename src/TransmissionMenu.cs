@@ -45,12 +45,14 @@ public class TransmissionMenu : MenuBase {
   private LinkedList<UISprite> destructables;
   private LinkedList<UISprite> pageDestructibles;
   private LinkedList<UITextInstance> destructibleTexts;
+  private UIButton goRightButton, goLeftButton;
   
   private bool ButtonsVisible {
     set {
       bool invisible = !value;
+      // An arrow stays hidden where there is no page its way.
       foreach(UISprite button in destructables) {
-        button.hidden = invisible;
+        button.hidden = invisible || button == goLeftButton && currentPage == 1 || button == goRightButton && currentPage == pages.Length;
       }
     }
   }
@@ -110,8 +112,6 @@ public class TransmissionMenu : MenuBase {
     
     // Page Toggle Buttons
     if(pages.Length > 1) {
-      UIButton goRightButton = null;
-      UIButton goLeftButton = null;
       goRightButton = UIButton.create(_manager, pageArrowSpriteName, pageArrowSpriteName, 0, 0);
       ScaleToFit(goRightButton);
       goRightButton.positionFromRight(0, .01f);

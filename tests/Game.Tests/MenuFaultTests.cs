@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -43,5 +44,15 @@ public class MenuFaultTests
 		MenuJobTests.Shows(m.Screen("tap start", "tap story", "tap level_select_arrow.png", "frames 30"), "???? ????");
 		m.Do("tap crowmart.png", "tap crowmart_tabAssist.png", "tap Skip Current Level", "tap back.png");
 		MenuJobTests.Shows(m.Screen("tap level_select_arrow.png", "frames 30"), "Dark City", "worldSelect_DarkCity.png");
+	}
+
+	[Fact]
+	public void FirstPagesLeftArrowStaysHiddenAfterALargeViewOrASlideshow()
+	{
+		m.Start(MenuJobTests.Seed("", "<Item name=\"CrowFeather\" />", "<Pedestal slides=\"DarkForest\" />"));
+		string souvenirs = m.Screen("tap start", "tap souvenirs", "tap CrowFeather_small.png", "key esc");
+		Assert.Single(Regex.Matches(souvenirs, "level_select_arrow.png"));
+		string transmissions = m.Screen("tap back.png", "tap transmissions", "tap slideButton_DarkForest.png", "key esc", "frames 60");
+		Assert.Single(Regex.Matches(transmissions, "level_select_arrow.png"));
 	}
 }
