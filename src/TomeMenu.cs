@@ -286,7 +286,7 @@ protected void BuildLockedRow(int chapterIndex, int pageIndex, float xPos, float
   Page testPage = chapters[chapterIndex].pages[pageIndex];
   // A successful purchase records the page and then opens it. Owning the whole-tome purchase also
   // satisfies the prompt.
-  UIButton rowButton = BuildBarButton(xPos, yPos, rowButtonWidth, rowButtonHeight, 0f, () => { if(!PurchaseUtil.InProgress) {PurchaseUtil.MakeTomePurchase(testPage.name, testPage.cost, () => {GameProgress.instance.PurchaseTomePage(testPage.name, true); LoadPage(chapterIndex, pageIndex); }, allPagesPurchase, null);} });
+  UIButton rowButton = BuildBarButton(xPos, yPos, rowButtonWidth, rowButtonHeight, 0f, () => { if(!PurchaseUtil.InProgress) {PurchaseUtil.MakeTomePurchase(testPage.name, testPage.cost, () => {GameProgress.instance.PurchaseTomePage(testPage.name, true); UpdateOrbTotal(); LoadPage(chapterIndex, pageIndex); }, allPagesPurchase, null);} });
   buttonRows.AddLast (rowButton);
   rowButton.setSize(rowButton.width * rowFontScale, rowButton.height);
   
@@ -336,6 +336,7 @@ protected void BuildChapterRow(int chapterIndex, float xPos, float yPos, UIScrol
               GameProgress.instance.PurchaseTomePage(page.name, true);
             }
           }
+          UpdateOrbTotal();
           LoadPage(chapterIndex, firstLocked);
         }, allPagesPurchase, null);
       }

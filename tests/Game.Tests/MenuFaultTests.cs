@@ -55,4 +55,13 @@ public class MenuFaultTests
 		string transmissions = m.Screen("tap back.png", "tap transmissions", "tap slideButton_DarkForest.png", "key esc", "frames 60");
 		Assert.Single(Regex.Matches(transmissions, "level_select_arrow.png"));
 	}
+
+	[Fact]
+	public void TomeOrbCounterShowsTheOrbsLeftAfterAPurchase()
+	{
+		m.Start(MenuJobTests.Seed("orbsCollected=\"400\"", "<Pedestal slides=\"DarkForest\" />"));
+		string page = m.Screen("tap start", "tap tome", "tap ???????? ?? ???? ??????", "dialog Unlock");
+		MenuJobTests.Shows(page, "Pedestal of Dark Forest", "300");
+		Assert.DoesNotContain("\"400\"", page);
+	}
 }
