@@ -228,8 +228,8 @@ public class TransmissionMenu : MenuBase {
       
       if(GameProgress.instance[cutscene.sceneName].completed) {
         string tempString = cutscene.imageName;
-        // Unlocked cutscene buttons get an empty action; locked ones get none.
-        pageDestructibles.AddLast( AttatchAnimations(BuildButton(_manager, tempString, UIxAnchor.Center, UIyAnchor.Middle, columnEnumerator.Current, rowEnumerator.Current), () => {}) );
+        // Unlocked cutscene buttons load their scene; locked ones get no action.
+        pageDestructibles.AddLast( AttatchAnimations(BuildButton(_manager, tempString, UIxAnchor.Center, UIyAnchor.Middle, columnEnumerator.Current, rowEnumerator.Current), () => { PurchaseUtil.LoadGateOrLevel(cutscene.sceneName); }) );
       }
       else {
         pageDestructibles.AddLast( AttatchAnimations(BuildButton(_manager, cutsceneLockedName, UIxAnchor.Center, UIyAnchor.Middle, columnEnumerator.Current, rowEnumerator.Current),null) );

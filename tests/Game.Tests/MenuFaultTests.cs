@@ -64,4 +64,12 @@ public class MenuFaultTests
 		MenuJobTests.Shows(page, "Pedestal of Dark Forest", "300");
 		Assert.DoesNotContain("\"400\"", page);
 	}
+
+	[Fact]
+	public void AnUnlockedCutSceneInTransmissionsPlaysIt()
+	{
+		m.Start(MenuJobTests.Seed("", MenuJobTests.Cut1Done, MenuJobTests.Cut1Done.Replace("cutScene1", "cutScene2")));
+		m.Do("tap start", "tap transmissions", "tap levelSelect_Movie02.png", "frames 60");
+		Assert.Equal("cutScene2", Application.loadedLevelName);
+	}
 }
