@@ -7,7 +7,7 @@ using System.Text;
 using UnityEngine;
 
 // The start: registers the scenes, runs the frame loop and takes typed commands.
-//   dotnet run --project play -- [--data DIR] [--pc] [--debug]
+//   dotnet run --project play -- [--data DIR] [--cloud DIR] [--pc] [--debug]
 public class Runner
 {
 	public int Settle = 30;           // frames stepped after an input command so the game reacts
@@ -31,10 +31,12 @@ public class Runner
 		output.Clear();
 		string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".orbgame");
 		bool debug = false;
+		string cloud = null;
 		MenuScenes.Pc = false;
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+			else if (args[i] == "--cloud" && i + 1 < args.Length) cloud = args[++i];
 			else if (args[i] == "--pc") MenuScenes.Pc = true;
 			else if (args[i] == "--debug") debug = true;
 			else if (args[i] == "--settle" && i + 1 < args.Length) Settle = int.Parse(args[++i]);
@@ -48,6 +50,7 @@ public class Runner
 		EngineHost.PersistentDataPath = data;
 		EngineHost.DebugBuild = debug;
 		FreshStatics();
+		CloudStorage.Folder = cloud;
 		MenuScenes.Register();
 		LevelScenes.Register();
 		EngineHost.LoadScene("Title");

@@ -70,6 +70,10 @@ public sealed class GameProgress : IXmlSerializable, ICloneable {
 	}
 
 	public static void CloudSync() {
+		if (CloudStorage.SavedAt(progressFileName) > File.GetLastWriteTimeUtc(LocalPath)) {
+			instance = LoadFromPath(CloudStorage.PathOf(progressFileName));
+			instance.Save();
+		}
 	}
 
 	/// <summary>
@@ -143,6 +147,7 @@ public sealed class GameProgress : IXmlSerializable, ICloneable {
 
 	private static void CopyToCloud() {
 		if (cloudSave) {
+			CloudStorage.Put(LocalPath);
 		}
 	}
 

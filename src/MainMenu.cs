@@ -206,7 +206,7 @@ public class MainMenu : MenuBase
         // the menu is reopened.
         cameraStart = Camera.main.transform.position;
 
-        if (UserPrefs.Boolean["CloudSave"]) { }
+        if (UserPrefs.Boolean["CloudSave"]) { GameProgress.CloudSync(); }
 
         PurchaseUtil.RequestRealMoneyItems();
         enabled = true;

@@ -72,4 +72,20 @@ public class MenuFaultTests
 		m.Do("tap start", "tap transmissions", "tap levelSelect_Movie02.png", "frames 60");
 		Assert.Equal("cutScene2", Application.loadedLevelName);
 	}
+
+	[Fact]
+	public void ProgressWonWithCloudSaveOnShowsInASecondDataFolderSharingTheCloud()
+	{
+		string cloud = LaunchTests.NewData(), first = LaunchTests.NewData(), second = LaunchTests.NewData();
+		Runner r = new Runner("--data", second, "--cloud", cloud);
+		foreach (string c in new[] { "tap buttonGear1.png", "tap cloud.png" }) r.Do(c);
+		r = new Runner("--data", first, "--cloud", cloud);
+		foreach (string c in new[] { "tap crowmart.png", "tap freeorbs3.png", "tap Watch a Video" }) r.Do(c);
+		Assert.False(File.Exists(Path.Combine(cloud, GameProgress.progressFileName)));
+		foreach (string c in new[] { "key esc", "tap buttonGear1.png", "tap cloud.png", "tap crowmart.png", "tap freeorbs3.png", "tap Watch a Video" }) r.Do(c);
+		Assert.Equal(200, GameProgress.instance.orbsCollected);
+		new Runner("--data", second, "--cloud", cloud);
+		Assert.Equal(200, GameProgress.instance.orbsCollected);
+		Assert.Contains("orbsCollected=\"200\"", File.ReadAllText(Path.Combine(second, GameProgress.progressFileName)));
+	}
 }
