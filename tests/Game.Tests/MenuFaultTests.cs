@@ -20,9 +20,9 @@ public class MenuFaultTests
 	public void AfterTheCreditsTheClosedOptionsStayDeafAndBackQuits()
 	{
 		m.Start();
-		string main = m.Screen("tap buttonGear1.png", "tap i", "key esc");
-		Assert.DoesNotContain("audio.png", main);
-		m.Do("click 128 563");
+		string audio = MenuJobTests.Line(m.Screen("tap buttonGear1.png"), "audio.png");
+		Assert.DoesNotContain("audio.png", m.Screen("tap i", "key esc"));
+		m.Do(audio.Substring(audio.IndexOf("(click ") + 1).TrimEnd(')'));
 		Assert.True(UserPrefs.Boolean["Music"]);
 		Assert.Contains("quit", m.Do("key esc"));
 	}
