@@ -66,6 +66,9 @@ public class FallingLevel : Level
 	protected override void LoseDetails()
 	{
 		music.PlayLoseMusic();
+		// Nothing more spawns once the player is gone: new junk would look for the player.
+		StopAllCoroutines();
+		spawnController.gameObject.SetActive( false );
 
 		FlurryWrapper.EndTimedEvent(
 			PauseMenu.analyticsFullPlayEventName,

@@ -186,7 +186,7 @@ public class InfiniteSpaceHUD : PauseMenu {
 		tipLabel.verticalAlignMode = UITextVerticalAlignMode.Top;
 		_countdown = computerFont.addTextInstance("0", 0, 0, HIGHSCORE_SCALE * ScaleFactor);
 		_countdown.parentUIObject = _container;
-		_countdown.pixelsFromTopRight(Mathf.RoundToInt(96 * ScaleFactor), Mathf.RoundToInt(520 * ScaleFactor));
+		_countdown.pixelsFromTopRight(Mathf.RoundToInt(96 * ScaleFactor), Mathf.RoundToInt(-520 * ScaleFactor));
 		
 		// The HUD starts with the menu, countdown and pause button all hidden; the base class
 		// shows them when play begins.

@@ -30,9 +30,6 @@ public class SpaceDarkness : MonoBehaviour
         spaceship = GameObject.FindWithTag("Player").GetComponent<Spaceship>();
 
         movement = new Vector2(0, 0);
-        // The target speed is the midpoint between normal and boosted speed. For example, 300 and
-        // a multiplier of 3 give (300 + 900) / 2 = 600.
-        speed = (spaceship.ScaledBaseSpeed + (spaceship.ScaledBaseSpeed*spaceship.boostMultiplier))/2;
         noise = Camera.main.GetComponent<NoiseEffect>();
     }
 
@@ -43,6 +40,9 @@ public class SpaceDarkness : MonoBehaviour
 
     protected void Update()
     {
+        // The target speed is the midpoint between normal and boosted speed, following the ship's
+        // base speed. For example, 300 and a multiplier of 3 give (300 + 900) / 2 = 600.
+        speed = (spaceship.ScaledBaseSpeed + (spaceship.ScaledBaseSpeed*spaceship.boostMultiplier))/2;
         // The darkness closes in while the ship is slower than the target speed and falls back
         // while the ship is boosted. 0.025 scales the speed difference into darkness velocity.
         float a = (speed - spaceship.Velocity.y) * 0.025f;

@@ -152,7 +152,7 @@ public class SpaceHUD : PauseMenu {
 		computerFont = new UIText("Computer-Regular", "Computer-Regular_0.png");
 		_countdown = computerFont.addTextInstance("0", 0, 0, 1.5f * ScaleFactor);
 		_countdown.parentUIObject = _container;
-		_countdown.pixelsFromTopRight(Mathf.RoundToInt(96 * ScaleFactor), Mathf.RoundToInt(520 * ScaleFactor));
+		_countdown.pixelsFromTopRight(Mathf.RoundToInt(96 * ScaleFactor), Mathf.RoundToInt(-520 * ScaleFactor));
 
 		tipLabel = computerFont.addTextInstance(string.Empty, 0, 0, ScaleFactor, depth: 5);
 		tipLabel.parentUIObject = _container;

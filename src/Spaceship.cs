@@ -210,15 +210,17 @@ public class Spaceship : MonoBehaviour
         Vector3 position = transform.position;
         Vector3 fin = new Vector3(Mathf.Clamp(position.x + travel, _limitLeft, _limitRight), position.y, position.z);
         float delta = fin.x - position.x;
+        // The forward speed follows the base speed (raised over time in the endless mode); a dead ship stays stopped.
+        float forward = Health > 0 ? ScaledBaseSpeed * (_booster.activeSelf ? boostMultiplier : 1) : 0;
 
         // Move without regard for the forcefield.
         transform.position = fin;
 
         // Apply the velocity
         if (Mathf.Approximately(delta, travel)) {
-            Velocity = new Vector2(0, Velocity.y);
+            Velocity = new Vector2(0, forward);
         } else {
-            Velocity = new Vector2(targetHorizontalVelocity * ((travel - delta) / travel), Velocity.y);
+            Velocity = new Vector2(targetHorizontalVelocity * ((travel - delta) / travel), forward);
         }
     }
 

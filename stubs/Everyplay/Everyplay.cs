@@ -1,4 +1,4 @@
-// Stand-in for the Everyplay replay plug-in: supported, keeps the face-cam state and raises its events; nothing is recorded or uploaded.
+// Stand-in for the Everyplay replay plug-in: supported, keeps the face-cam state, the recording the game starts, pauses, resumes and stops with its metadata (logged), and uploads the last finished recording from the sharing modal.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,23 +11,63 @@ public static class Everyplay
 	public static event FaceCamPermissionDelegate FaceCamRecordingPermission;
 	public static event UploadDidStartDelegate UploadDidStart;
 
-	static bool permission, session;
-	static int videos;
+	static bool permission, session, recording, paused;
+	static int videos;   // finished recordings; the last is the one shared
+	static Dictionary<string, object> metadata, finishedMetadata;
 
 	public static bool IsSupported() { return true; }
 	public static bool IsSingleCoreDevice() { return System.Environment.ProcessorCount == 1; }
 
-	public static void StartRecording() { }
-	public static void StopRecording() { }
-	public static void PauseRecording() { }
-	public static void ResumeRecording() { }
-	public static void SetMetadata(string key, object value) { }
-	public static void SetMetadata(Dictionary<string, object> values) { }
+	// A new recording; its metadata starts empty.
+	public static void StartRecording()
+	{
+		recording = true;
+		paused = false;
+		metadata = new Dictionary<string, object>();
+		Debug.Log("Everyplay: recording started");
+	}
 
-	// The sharing modal's upload starts at once with a new video id.
+	// Ends the recording: it becomes the finished video the sharing modal uploads.
+	public static void StopRecording()
+	{
+		if (!recording) return;
+		recording = false;
+		finishedMetadata = metadata;
+		Debug.Log("Everyplay: recording stopped, video " + ++videos + Listed(finishedMetadata));
+	}
+
+	public static void PauseRecording() { Pause(true); }
+	public static void ResumeRecording() { Pause(false); }
+
+	static void Pause(bool pause)
+	{
+		if (!recording || paused == pause) return;
+		paused = pause;
+		Debug.Log("Everyplay: recording " + (pause ? "paused" : "resumed"));
+	}
+
+	// Metadata goes with the recording made now (or the next one).
+	public static void SetMetadata(string key, object value) { SetMetadata(new Dictionary<string, object> { { key, value } }); }
+
+	public static void SetMetadata(Dictionary<string, object> values)
+	{
+		if (metadata == null) metadata = new Dictionary<string, object>();
+		foreach (KeyValuePair<string, object> v in values) metadata[v.Key] = v.Value;
+	}
+
+	static string Listed(Dictionary<string, object> values)
+	{
+		string s = "";
+		if (values != null)
+			foreach (KeyValuePair<string, object> v in values) s += (s == "" ? " (" : ", ") + v.Key + "=" + v.Value;
+		return s == "" ? "" : s + ")";
+	}
+
+	// The sharing modal uploads the last finished recording; with none, nothing is uploaded.
 	public static void ShowSharingModal()
 	{
-		Debug.Log("Everyplay: sharing video " + ++videos);
+		if (videos == 0) { Debug.Log("Everyplay: no finished recording to share"); return; }
+		Debug.Log("Everyplay: sharing video " + videos + Listed(finishedMetadata));
 		if (UploadDidStart != null) UploadDidStart(videos);
 	}
 

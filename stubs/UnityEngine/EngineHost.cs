@@ -349,15 +349,23 @@ namespace UnityEngine
 			}
 		}
 
+		// One destroyed before its Start (as in its Awake) gets neither Start nor Update.
 		static void RunStarts()
 		{
 			foreach (MonoBehaviour b in Behaviours())
-				if (!b.started && b.onEnabled && !b.destroyed)
+				if (!b.started && b.onEnabled && !b.destroyed && !Doomed(b))
 				{
 					b.started = true;
 					IEnumerator e = Send(b, "Start") as IEnumerator;
 					if (e != null) StartRoutine(b, e, null);
 				}
+		}
+
+		static bool Doomed(MonoBehaviour b)
+		{
+			if (doomed.Contains(b)) return true;
+			for (Transform t = b.go.tr; t != null; t = t.p) if (doomed.Contains(t.go)) return true;
+			return false;
 		}
 
 		// coroutines: kind 0 = next frame or seconds, 2 = fixed step, 3 = end of frame, 4 = waiting on another
