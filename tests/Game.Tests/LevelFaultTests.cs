@@ -119,6 +119,7 @@ public class LevelFaultTests
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!r.Do("screen").Contains("\"everyplay.png\"") && clock.ElapsedMilliseconds < 10000)
 			EngineHost.Step(10);
+		EngineHost.Step(60);   // the end screen's pieces slide in
 		int orbs = GameProgress.instance.orbsCollected;
 		string shared = r.Do("tap everyplay.png");
 		Assert.Contains("Everyplay: no finished recording to share", shared);
