@@ -89,7 +89,6 @@ namespace UnityEngine
 			finally { building--; }
 			Flush();
 			foreach (MonoBehaviour b in Behaviours()) Send(b, "OnLevelWasLoaded", i);
-			Bury();  // the load's frame ends: what Awake destroyed never Starts
 		}
 
 		public static void Step(int frames = 1)
@@ -118,18 +117,13 @@ namespace UnityEngine
 			Call(2);
 			Call(3);
 			RunRoutines(3);
-			Bury();
-			if (pendingLoad != null) LoadScene(pendingLoad);
-		}
-
-		static void Bury()
-		{
 			while (doomed.Count > 0)
 			{
 				Object[] d = doomed.ToArray();
 				doomed.Clear();
 				foreach (Object o in d) DestroyNow(o);
 			}
+			if (pendingLoad != null) LoadScene(pendingLoad);
 		}
 
 		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
