@@ -12,7 +12,7 @@ public static class EnemyPieces
 {
 	static readonly Dictionary<string, Action> levels = new Dictionary<string, Action> {
 		{ "1-4", () => { Thorns(7); DarkFlower(12); } },
-		{ "1-10", () => { Shadow(-6); Activated(6, Crow(18, 1.2f)); Zone<PlatformInfectPlayer>("Goo Puddle", 10, 1.5f); } },
+		{ "1-10", () => { Shadow(-6); Activated(8, Crow(22, 0.9f)); Zone<PlatformInfectPlayer>("Goo Puddle", 4, 1.5f); } },
 		{ "2-1", () => { CityBird(-4); CityBird(5); TrashCan(12); } },
 		{ "2-3", () => Manhole(12) },
 		{ "2-7", () => Saw(12) },
@@ -139,9 +139,11 @@ public static class EnemyPieces
 	}
 
 	// A hazard strip on the ground that hurts (or infects) whoever stands in it.
+	// An infection shows the player's infect texture over the screen.
 	static void Zone<T>(string name, float x, float w) where T : PlatformInjurePlayer
 	{
 		Box(Make(name, null, new Vector3(x, 0.2f, 0), null, 0, typeof(T)), w, 0.4f, true);
+		GameObject.FindWithTag("Player").GetComponent<PlatformPlayer>().infectTexture = Resources.Load<Texture2D>("Infection");
 	}
 
 	// A vent whose steam particles hurt the player they reach.
