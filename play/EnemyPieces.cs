@@ -22,7 +22,7 @@ public static class EnemyPieces
 		{ "3-4", () => GooMonster(12) },
 		{ "3-5", () => TankBot(12) },
 		{ "4-1", () => { Vulture(-5); Vulture(6); Armadillo(-3, 0.5f); Armadillo(10, 2); Gopher(3); } },
-		{ "4-3", () => { Cactus(8); CactusStack(14, 3); Activated(24, FallingBoulder(34)); Activated(47, RollingBoulder(62, 40)); } },
+		{ "4-3", () => { Cactus(8); CactusStack(14, 3); Activated(22, FallingBoulder(27)); Activated(47, RollingBoulder(62, 40)); } },
 	};
 
 	public static void Place(LevelDetails d)
@@ -208,14 +208,22 @@ public static class EnemyPieces
 		c.pullFrame = 3;
 	}
 
+	// The view's bounds (the level's area) that a flown bird leaves and a thrown armadillo drops out of.
+	static void LevelBounds()
+	{
+		OT.view.worldBounds = new Rect(-30, -2, 94, 14);
+	}
+
 	static void CityBird(float x)
 	{
+		LevelBounds();
 		GameObject g = Piece("City Bird at " + x, x, 0.3f, null, "Fly", typeof(Rigidbody), typeof(OTAnimatingSprite), typeof(global::CityBird));
 		Ball(g, 1.5f);
 	}
 
 	static void Vulture(float x)
 	{
+		LevelBounds();
 		GameObject g = Piece("Vulture at " + x, x, 0.4f, null, "Squawk,Fly", typeof(Rigidbody), typeof(OTAnimatingSprite), typeof(global::Vulture));
 		Ball(g, 1.5f);
 	}
@@ -223,6 +231,7 @@ public static class EnemyPieces
 	// Walks within radius, curls up when the player comes near, dies to an attack; the darkness drags it off.
 	static void Armadillo(float x, float radius)
 	{
+		LevelBounds();
 		GameObject g = Piece("Armadillo at " + x, x, 0.4f, "Enemy", "Hit", typeof(Rigidbody), typeof(PlayerDetector), typeof(DarknessPull), typeof(global::Armadillo));
 		Box(g, 2, 0.8f, true);
 		g.GetComponent<global::Armadillo>().moveRadius = radius;

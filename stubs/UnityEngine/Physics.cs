@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): box and sphere colliders in world space, trigger and collision messages, raycasts, layers.
+// Stand-in for the Unity engine (UnityEngine): box and sphere colliders in world space, trigger, collision and particle-collision messages, raycasts, layers.
 using System;
 using System.Collections.Generic;
 
@@ -149,6 +149,9 @@ namespace UnityEngine
 			string msg = (trigger ? "OnTrigger" : "OnCollision") + what;
 			object arg = trigger ? (object)other : new Collision { other = other };
 			Deliver(self.go, msg, arg);
+			// a playing particle system fills its object's collider: its particles hit what overlaps it
+			ParticleSystem ps = self.GetComponent<ParticleSystem>();
+			if (ps != null && ps.playing && ps.enableEmission && what != "Exit") Deliver(self.go, "OnParticleCollision", other.go);
 			Rigidbody r = self.attached;
 			if (r != null && r.go != self.go) Deliver(r.go, msg, arg);
 		}
