@@ -12,11 +12,11 @@ public static class EnemyPieces
 {
 	static readonly Dictionary<string, Action> levels = new Dictionary<string, Action> {
 		{ "1-4", () => { Thorns(7); DarkFlower(12); } },
-		{ "1-10", () => { Shadow(-6); Activated(8, Crow(22, 0.9f)); Zone<PlatformInfectPlayer>("Goo Puddle", 4, 1.5f); } },
+		{ "1-10", () => { Shadow(-6); Activated(8, Crow(22, 0.9f)); Strip<PlatformInfectPlayer>("Goo Puddle", 4, 1.5f); } },
 		{ "2-1", () => { CityBird(-4); CityBird(5); TrashCan(12); } },
 		{ "2-3", () => Manhole(12) },
 		{ "2-7", () => Saw(12) },
-		{ "2-9", () => Zone<PlatformInjurePlayer>("Live Wire", 10, 1.5f) },
+		{ "2-9", () => Strip<PlatformInjurePlayer>("Live Wire", 10, 1.5f) },
 		{ "2-11", () => Steam(10) },
 		{ "2-13", () => Bot<WheelBotBase>("Wheel Bot", 26, "Roll,Start,Jump,Death", null, 12) },
 		{ "3-4", () => GooMonster(12) },
@@ -34,7 +34,7 @@ public static class EnemyPieces
 
 	// ---- helpers ----
 
-	// A piece's object on the ground line at x with its sounds (AudioSource + PlatformSound) and scripts.
+	// A piece's object at (x, y) with its sounds (AudioSource + PlatformSound) and scripts.
 	static GameObject Piece(string name, float x, float y, string tag, string sounds, params Type[] scripts)
 	{
 		GameObject g = Make(name, null, new Vector3(x, y, 0), tag, 0, typeof(AudioSource));
@@ -77,7 +77,7 @@ public static class EnemyPieces
 		GameObject g = Piece(name, x, h / 2, null, sounds, ai);
 		GameObject s = Zone(g, "Sprite", w, h, 0, 0, typeof(OTAnimatingSprite), sprite);
 		s.tag = "Enemy";
-		Zone(g, "Shake Detector", 10, 4, 0, 0, typeof(LandMineShakeDetector));
+		Zone(g, "Shake Detector", 8, 4, 0, 0, typeof(LandMineShakeDetector));
 		return s;
 	}
 
@@ -140,7 +140,7 @@ public static class EnemyPieces
 
 	// A hazard strip on the ground that hurts (or infects) whoever stands in it.
 	// An infection shows the player's infect texture over the screen.
-	static void Zone<T>(string name, float x, float w) where T : PlatformInjurePlayer
+	static void Strip<T>(string name, float x, float w) where T : PlatformInjurePlayer
 	{
 		Box(Make(name, null, new Vector3(x, 0.2f, 0), null, 0, typeof(T)), w, 0.4f, true);
 		GameObject.FindWithTag("Player").GetComponent<PlatformPlayer>().infectTexture = Resources.Load<Texture2D>("Infection");
@@ -157,7 +157,7 @@ public static class EnemyPieces
 	static void GooMonster(float x)
 	{
 		GameObject g = Piece("Goo Monster", x, 0.75f, null, "Shaking,Attack,Death", typeof(GooMonsterScript));
-		Box(g, 3, 1.5f, true);
+		Box(g, 2.4f, 1.5f, true);
 		Box(Child(g, "Sprite", typeof(OTAnimatingSprite), typeof(GooMonsterSprite)), 1.2f, 1.5f, true);
 		GameObject drop = Make("Goo Drop", null, new Vector3(0, 0, 0.5f), null, 0, typeof(OTSprite), typeof(GooDropScript));
 		drop.GetComponent<GooDropScript>().yVelocity = -0.02f;
