@@ -1,29 +1,17 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static LevelJobTests;
 
 // The enemies and hazards the start places in the platform levels, met as a player runs the level.
 public class EnemyPieceTests
 {
 	Runner r;
 
-	static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
-	static PlatformPlayer Hero { get { return Player.GetComponent<PlatformPlayer>(); } }
-	static float X { get { return Player.transform.position.x; } }
-
 	void Play(string level)
 	{
-		r = new Runner("--data", LaunchTests.NewData());
-		LevelManager.LoadLevel(LevelManager.IndexOf(level));
-		EngineHost.Step(30);
-		Assert.Equal(level, Application.loadedLevelName);
+		r = Enter(level);
 		r.Do("key d");
-	}
-
-	static void Until(Func<bool> done, int frames = 1200)
-	{
-		for (int i = 0; i < frames && !done(); i++) EngineHost.Step(1);
-		Assert.True(done());
 	}
 
 	[Fact]

@@ -13,7 +13,7 @@ public class LevelJobTests
 	Runner r;
 
 	internal static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
-	static PlatformPlayer Hero { get { return Player.GetComponent<PlatformPlayer>(); } }
+	internal static PlatformPlayer Hero { get { return Player.GetComponent<PlatformPlayer>(); } }
 	internal static float X { get { return Player.transform.position.x; } }
 	static float Y { get { return Player.transform.position.y; } }
 	string Screen { get { return r.Do("screen"); } }

@@ -1,31 +1,21 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static LevelJobTests;
 
 // Terrain pieces in the levels the start builds, played through the start as a player would.
 public class TerrainPieceTests
 {
 	Runner r;
 
-	static PlatformPlayer Hero { get { return GameObject.FindWithTag("Player").GetComponent<PlatformPlayer>(); } }
-	static float X { get { return Hero.transform.position.x; } }
-
 	// Enters the level as the level select does, runs and jumps the ledge, and runs on until x.
 	void RunTo(string level, float x)
 	{
-		r = new Runner("--data", LaunchTests.NewData());
-		LevelManager.LoadLevel(LevelManager.IndexOf(level));
-		EngineHost.Step(30);
+		r = Enter(level);
 		r.Do("key d");
 		Until(() => X >= 16);
 		r.Do("key w");
 		Until(() => X >= x);
-	}
-
-	static void Until(Func<bool> done, int frames = 600)
-	{
-		for (int i = 0; i < frames && !done(); i++) EngineHost.Step(1);
-		Assert.True(done());
 	}
 
 	[Fact]
