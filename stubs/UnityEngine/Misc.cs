@@ -306,7 +306,9 @@ namespace UnityEngine
 		float offset;
 		public AudioClip clip;
 		public bool ignoreListenerPause, loop, mute, playOnAwake = true;
-		public float maxDistance = 500, minDistance = 1, spread, volume = 1;
+		public float maxDistance = 500, minDistance = 1, spread;
+		float vol = 1;
+		public float volume { get { return vol; } set { vol = Mathf.Clamp01(value); } }
 		public int priority = 128;
 		public AudioRolloffMode rolloffMode;
 		public bool isPlaying { get { return playing && clip != null && (loop || Time.real - started + offset < clip.length); } }
