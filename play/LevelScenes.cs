@@ -34,7 +34,7 @@ public static class LevelScenes
 					build = () => BuildPlatform(d, n);
 					break;
 				case LevelType.Fall:
-					build = BuildFalling;
+					build = () => BuildFalling(d);
 					break;
 				case LevelType.Space:
 					bool first = firstSpace;
@@ -159,10 +159,9 @@ public static class LevelScenes
 	}
 
 	// Falling: the portal at the centre, the player circling it 200 units out, junk and pickups flying outward.
-	static void BuildFalling()
+	static void BuildFalling(LevelDetails d)
 	{
 		Common(typeof(MusicHandler));
-		Cam(null, true, typeof(DesaturateEffect), typeof(BlurEffect));
 		GameObject portal = Make("Portal", typeof(OTSprite));
 		OTContainer frames = Make("Falling Frames", typeof(OTContainer)).GetComponent<OTContainer>();
 
@@ -172,6 +171,8 @@ public static class LevelScenes
 		fall.portal = portal.transform;
 		fall.sprite = AnimSprite(player);
 		Ball(Child(player, "Forcefield", typeof(OTSprite), typeof(FallingForcefield)), 50);
+		// the camera halfway out, turning about the portal with the player so the player stays below it
+		Cam(Make("Camera Target", null, new Vector3(0, -100, 0), null, 0, typeof(FallingCameraTarget)).transform, true, typeof(DesaturateEffect), typeof(BlurEffect));
 
 		GameObject level = Make("Level", null, Vector3.zero, "Level", 0, typeof(AudioSource));
 		Sounds<GenericSoundScript>(level, "ButtonClick,ButtonPress");
@@ -198,6 +199,8 @@ public static class LevelScenes
 		junk.spawnDatas = new[] { New<BreakawayGameplaySpawnController.SpawnData>("name", "Junk", "prefab", Prefab(obstacle), "chance", 3f),
 			New<BreakawayGameplaySpawnController.SpawnData>("name", "Goo", "prefab", Prefab(goo)) };
 		junk.distanceBetweenCollisionAreas = 50;
+		if (d.environment == LevelEnvironment.Moon)
+			BreakingJunk(spawners.transform, frames);
 		GameObject pickups = Make("Pickups", spawners.transform, Vector3.zero, null, 0, typeof(Spawner), typeof(FallingSpawnerController));
 		Spawner spawner = pickups.GetComponent<Spawner>();
 		spawner.randomRotation = true;
@@ -212,6 +215,16 @@ public static class LevelScenes
 		fl.stopSpawningDistance = 2600;
 		tutorials.obstaclesSpawner = junk;
 		tutorials.pickupsSpawner = spawner;
+	}
+
+	// Moon rocks that break on the player, thrown out from the portal every two seconds in any direction.
+	static void BreakingJunk(Transform spawners, OTContainer frames)
+	{
+		GameObject breaking = Faller("Breaking Junk", null, frames, "Hit", typeof(FallingBreakingObstacle));
+		breaking.GetComponent<FallingBreakingObstacle>().breakPrefab = Prefab(Make("Junk Break", typeof(OTAnimatingSprite)));
+		GameObject timed = Make("Breaking Junk Spawner", spawners.transform, Vector3.zero, null, 0, typeof(Spawner), typeof(TimedSpawnerController));
+		timed.GetComponent<Spawner>().randomRotation = true;
+		timed.GetComponent<Spawner>().objects = new[] { New<Spawner.PrefabInfo>("name", "Breaking Junk", "chance", 1f, "prefab", Prefab(breaking)) };
 	}
 
 	// Space (d given) or the endless "InfiniteSpace" (d null): the ship 200 units below the centre steering
