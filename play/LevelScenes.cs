@@ -238,7 +238,8 @@ public static class LevelScenes
 		UIToolkit.FrameSizes["raceHUD_back.png"] = new Vector2(40, 760);
 		UIToolkit.FrameSizes["raceHUD_ship.png"] = new Vector2(40, 60);
 		UIToolkit.FrameSizes["infiniteSpace_EndScreen.png"] = new Vector2(560, 400);
-		Cam(null, true, typeof(BlurEffect), typeof(NoiseEffect), typeof(DesaturateEffect));
+		// the view turned a quarter, its top edge (the screen's right) just short of where things spawn
+		Cam(null, true, typeof(BlurEffect), typeof(NoiseEffect), typeof(DesaturateEffect), typeof(ConstantCameraTop));
 
 		GameObject ship = Make("Player", null, new Vector3(0, -200, 0), "Player", PlayerLayer, typeof(Rigidbody), typeof(AudioSource), typeof(SpaceshipControls));
 		Box(ship, 60, 80, false);
@@ -271,6 +272,8 @@ public static class LevelScenes
 		stars.image = Resources.Load<Texture>("stars");
 		OTFilledSprite haze = Make("Haze", null, new Vector3(0, 0, 9), null, 0, typeof(OTFilledSprite)).GetComponent<OTFilledSprite>();
 		GameObject atmosphere = Make("Atmosphere", null, new Vector3(0, 0, 8), null, 0, typeof(OTSprite));
+		// the opening's clouds: each appears at the camera's height, the level spreads them across the view
+		GameObject[] clouds = { Prefab(Make("Cloud", null, new Vector3(0, 0, 7), null, 0, typeof(OTSprite), typeof(ShiftToCameraOnActivate))) };
 
 		GameObject lanes = Make("Meteors", null, new Vector3(0, 450, 0), null, 0, endless ? typeof(InfiniteSpaceSpawnController) : typeof(SpaceSpawnController));
 		BreakawayGameplaySpawnController meteors = lanes.GetComponent<BreakawayGameplaySpawnController>();
@@ -295,9 +298,11 @@ public static class LevelScenes
 
 		GameObject nebula = Scroller("Nebula", null, typeof(SpaceObject));
 		nebula.GetComponent<SpaceObject>().movementMultiplier = 0.5f;
-		GameObject nebulae = Make("Nebulae", null, new Vector3(0, 450, 0), null, 0, typeof(Spawner), endless ? typeof(InfiniteSpaceSpawnerController) : typeof(SpaceSpawnerController));
+		// when the level turns the nebulae on, a field of three comes in from the top
+		GameObject nebulae = Make("Nebulae", null, new Vector3(0, 600, 0), null, 0, typeof(Spawner), typeof(BatchSpawnerController));
 		nebulae.GetComponent<Spawner>().objects = new[] { New<Spawner.PrefabInfo>("name", "Nebula", "chance", 1f, "prefab", Prefab(Box(nebula, 200, 200, true).gameObject)) };
-		Set(nebulae.GetComponent<SpawnerController>(), "minWait", 2000f, "maxWait", 4000f);
+		nebulae.GetComponent<Spawner>().area = new Vector2(960, 300);
+		nebulae.GetComponent<BatchSpawnerController>().count = 3;
 		nebulae.SetActive(false);
 
 		if (endless)
@@ -305,7 +310,7 @@ public static class LevelScenes
 			PauseScreenOf(Get<InfiniteSpaceHUD>(level));
 			Set(Get<InfiniteSpace>(level), "stars", stars, "haze", haze, "boostStars", Resources.Load<Texture>("stars_boost"), "meteorsSpawner", meteors,
 				"powerupSpawner", power.GetComponent<InfiniteSpaceSpawnerController>(), "nebulaSpawner", nebulae.transform,
-				"atmosphere", atmosphere.GetComponent<OTSprite>(), "friendlyName", "Infinite Space");
+				"atmosphere", atmosphere.GetComponent<OTSprite>(), "friendlyName", "Infinite Space", "cloudPrefabs", clouds);
 			Set(Get<AttitudeController>(level), "toolkit", UI.firstToolkit, "realTime", true);
 			return;
 		}
@@ -324,7 +329,7 @@ public static class LevelScenes
 		if (tutorial)
 			Set(Get<SpaceOne>(level), "atmosphere", atmosphere.transform, "haze", haze.transform, "tutorialMeteorPrefab", meteor,
 				"tutorialMeteorSpawner", lanes.transform.GetChild(2).GetComponent<BreakawayGameplaySpawner>(), "powerupPrefabs", powerups,
-				"spawner", meteors, "tutorialMeteors", meteors.spawnDatas);
+				"spawner", meteors, "tutorialMeteors", meteors.spawnDatas, "cloudPrefabs", clouds, "cloudCount", 4);
 	}
 
 	// Cutscene: the movie (a placeholder MovieTexture with a finite duration), its audio and the skip button.
