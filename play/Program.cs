@@ -144,7 +144,7 @@ public class Runner
 		if (UserDialog.IsOpen)
 			Console.WriteLine("dialog: " + UserDialog.Title + " | " + UserDialog.Message + " | buttons: " + string.Join(", ", UserDialog.Buttons));
 		GameObject music = GameObject.Find("MusicHandler");
-		if (music != null) Console.WriteLine("music: " + (music.GetComponent<AudioSource>().isPlaying ? "playing" : "stopped"));
+		if (music != null) Console.WriteLine("music: " + (music.GetComponent<AudioSource>().isPlaying ? "playing" : "stopped") + string.Format(CultureInfo.InvariantCulture, " volume {0:0.##}", music.GetComponent<AudioSource>().volume));
 		foreach (string s in UI.ListShown()) Console.WriteLine("  " + s + ClickHint(s));
 		MenuScenes.ListControls();
 		GameObject player = GameObject.FindWithTag("Player");
@@ -159,6 +159,8 @@ public class Runner
 					if (pi != null) b.Append(" " + n.ToLowerInvariant() + "=" + pi.GetValue(m));
 				}
 			Console.WriteLine(b);
+			Transform cam = Camera.main.transform;
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera at ({0:0.##}, {1:0.##}) turned {2:0.#} zoom {3:0.##}", cam.position.x, cam.position.y, cam.eulerAngles.z, OT.view.zoom));
 		}
 	}
 
