@@ -217,7 +217,7 @@ public static class LevelScenes
 		tutorials.pickupsSpawner = spawner;
 	}
 
-	// Moon rocks that break on the player, thrown out from the portal every two seconds in any direction.
+	// Moon rocks that break on the player, thrown out from the portal every two seconds in any direction until it dies.
 	static void BreakingJunk(Transform spawners, OTContainer frames)
 	{
 		GameObject breaking = Faller("Breaking Junk", null, frames, "Hit", typeof(FallingBreakingObstacle));
@@ -225,6 +225,7 @@ public static class LevelScenes
 		GameObject timed = Make("Breaking Junk Spawner", spawners.transform, Vector3.zero, null, 0, typeof(Spawner), typeof(TimedSpawnerController));
 		timed.GetComponent<Spawner>().randomRotation = true;
 		timed.GetComponent<Spawner>().objects = new[] { New<Spawner.PrefabInfo>("name", "Breaking Junk", "chance", 1f, "prefab", Prefab(breaking)) };
+		GameObject.FindWithTag("Player").GetComponent<FallPlayer>().Died += () => timed.SetActive(false);  // as the junk's spawning stops with the fall
 	}
 
 	// Space (d given) or the endless "InfiniteSpace" (d null): the ship 200 units below the centre steering
