@@ -225,7 +225,7 @@ public static class LevelScenes
 		GameObject timed = Make("Breaking Junk Spawner", spawners.transform, Vector3.zero, null, 0, typeof(Spawner), typeof(TimedSpawnerController));
 		timed.GetComponent<Spawner>().randomRotation = true;
 		timed.GetComponent<Spawner>().objects = new[] { New<Spawner.PrefabInfo>("name", "Breaking Junk", "chance", 1f, "prefab", Prefab(breaking)) };
-		GameObject.FindWithTag("Player").GetComponent<FallPlayer>().Died += () => timed.SetActive(false);  // as the junk's spawning stops with the fall
+		GameObject.FindWithTag("Player").GetComponent<FallPlayer>().Died += () => timed.SetActive(false);
 	}
 
 	// Space (d given) or the endless "InfiniteSpace" (d null): the ship 200 units below the centre steering
@@ -239,8 +239,8 @@ public static class LevelScenes
 		UIToolkit.FrameSizes["raceHUD_back.png"] = new Vector2(40, 760);
 		UIToolkit.FrameSizes["raceHUD_ship.png"] = new Vector2(40, 60);
 		UIToolkit.FrameSizes["infiniteSpace_EndScreen.png"] = new Vector2(560, 400);
-		// the view turned a quarter, its top edge (the screen's right) just short of where things spawn
-		Cam(null, true, typeof(BlurEffect), typeof(NoiseEffect), typeof(DesaturateEffect), typeof(ConstantCameraTop));
+		Cam(null, true, typeof(BlurEffect), typeof(NoiseEffect), typeof(DesaturateEffect));
+		Get<ConstantCameraTop>(Camera.main.gameObject);  // the view turned a quarter, its top (the screen's right) just short of the spawns
 
 		GameObject ship = Make("Player", null, new Vector3(0, -200, 0), "Player", PlayerLayer, typeof(Rigidbody), typeof(AudioSource), typeof(SpaceshipControls));
 		Box(ship, 60, 80, false);
