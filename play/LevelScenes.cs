@@ -34,7 +34,7 @@ public static class LevelScenes
 					build = () => BuildPlatform(d, n);
 					break;
 				case LevelType.Fall:
-					build = BuildFalling;
+					build = () => BuildFalling(d);
 					break;
 				case LevelType.Space:
 					bool first = firstSpace;
@@ -164,10 +164,9 @@ public static class LevelScenes
 	}
 
 	// Falling: the portal at the centre, the player circling it 200 units out, junk and pickups flying outward.
-	static void BuildFalling()
+	static void BuildFalling(LevelDetails d)
 	{
 		Common(typeof(MusicHandler));
-		Cam(null, true, typeof(DesaturateEffect), typeof(BlurEffect));
 		GameObject portal = Make("Portal", typeof(OTSprite));
 		OTContainer frames = Make("Falling Frames", typeof(OTContainer)).GetComponent<OTContainer>();
 
@@ -177,6 +176,8 @@ public static class LevelScenes
 		fall.portal = portal.transform;
 		fall.sprite = AnimSprite(player);
 		Ball(Child(player, "Forcefield", typeof(OTSprite), typeof(FallingForcefield)), 50);
+		// the camera halfway out, turning about the portal with the player so the player stays below it
+		Cam(Make("Camera Target", null, new Vector3(0, -100, 0), null, 0, typeof(FallingCameraTarget)).transform, true, typeof(DesaturateEffect), typeof(BlurEffect));
 
 		GameObject level = Make("Level", null, Vector3.zero, "Level", 0, typeof(AudioSource));
 		Sounds<GenericSoundScript>(level, "ButtonClick,ButtonPress");
@@ -203,6 +204,8 @@ public static class LevelScenes
 		junk.spawnDatas = new[] { New<BreakawayGameplaySpawnController.SpawnData>("name", "Junk", "prefab", Prefab(obstacle), "chance", 3f),
 			New<BreakawayGameplaySpawnController.SpawnData>("name", "Goo", "prefab", Prefab(goo)) };
 		junk.distanceBetweenCollisionAreas = 50;
+		if (d.environment == LevelEnvironment.Moon)
+			BreakingJunk(spawners.transform, frames);
 		GameObject pickups = Make("Pickups", spawners.transform, Vector3.zero, null, 0, typeof(Spawner), typeof(FallingSpawnerController));
 		Spawner spawner = pickups.GetComponent<Spawner>();
 		spawner.randomRotation = true;
@@ -219,6 +222,17 @@ public static class LevelScenes
 		tutorials.pickupsSpawner = spawner;
 	}
 
+	// Moon rocks that break on the player, thrown out from the portal every two seconds in any direction until it dies.
+	static void BreakingJunk(Transform spawners, OTContainer frames)
+	{
+		GameObject breaking = Faller("Breaking Junk", null, frames, "Hit", typeof(FallingBreakingObstacle));
+		breaking.GetComponent<FallingBreakingObstacle>().breakPrefab = Prefab(Make("Junk Break", typeof(OTAnimatingSprite)));
+		GameObject timed = Make("Breaking Junk Spawner", spawners.transform, Vector3.zero, null, 0, typeof(Spawner), typeof(TimedSpawnerController));
+		timed.GetComponent<Spawner>().randomRotation = true;
+		timed.GetComponent<Spawner>().objects = new[] { New<Spawner.PrefabInfo>("name", "Breaking Junk", "chance", 1f, "prefab", Prefab(breaking)) };
+		GameObject.FindWithTag("Player").GetComponent<FallPlayer>().Died += () => timed.SetActive(false);
+	}
+
 	// Space (d given) or the endless "InfiniteSpace" (d null): the ship 200 units below the centre steering
 	// sideways, meteors and pickups scrolling down, the darkness far below catching up unless boosted.
 	static void BuildSpace(LevelDetails d, bool tutorial)
@@ -231,6 +245,7 @@ public static class LevelScenes
 		UIToolkit.FrameSizes["raceHUD_ship.png"] = new Vector2(40, 60);
 		UIToolkit.FrameSizes["infiniteSpace_EndScreen.png"] = new Vector2(560, 400);
 		Cam(null, true, typeof(BlurEffect), typeof(NoiseEffect), typeof(DesaturateEffect));
+		Get<ConstantCameraTop>(Camera.main.gameObject);  // the view turned a quarter, its top (the screen's right) just short of the spawns
 
 		GameObject ship = Make("Player", null, new Vector3(0, -200, 0), "Player", PlayerLayer, typeof(Rigidbody), typeof(AudioSource), typeof(SpaceshipControls));
 		Box(ship, 60, 80, false);
@@ -263,6 +278,8 @@ public static class LevelScenes
 		stars.image = Resources.Load<Texture>("stars");
 		OTFilledSprite haze = Make("Haze", null, new Vector3(0, 0, 9), null, 0, typeof(OTFilledSprite)).GetComponent<OTFilledSprite>();
 		GameObject atmosphere = Make("Atmosphere", null, new Vector3(0, 0, 8), null, 0, typeof(OTSprite));
+		// the opening's clouds: each appears at the camera's height, the level spreads them across the view
+		GameObject[] clouds = { Prefab(Make("Cloud", null, new Vector3(0, 0, 7), null, 0, typeof(OTSprite), typeof(ShiftToCameraOnActivate))) };
 
 		GameObject lanes = Make("Meteors", null, new Vector3(0, 450, 0), null, 0, endless ? typeof(InfiniteSpaceSpawnController) : typeof(SpaceSpawnController));
 		BreakawayGameplaySpawnController meteors = lanes.GetComponent<BreakawayGameplaySpawnController>();
@@ -287,9 +304,11 @@ public static class LevelScenes
 
 		GameObject nebula = Scroller("Nebula", null, typeof(SpaceObject));
 		nebula.GetComponent<SpaceObject>().movementMultiplier = 0.5f;
-		GameObject nebulae = Make("Nebulae", null, new Vector3(0, 450, 0), null, 0, typeof(Spawner), endless ? typeof(InfiniteSpaceSpawnerController) : typeof(SpaceSpawnerController));
+		// when the level turns the nebulae on, a field of three comes in from the top
+		GameObject nebulae = Make("Nebulae", null, new Vector3(0, 600, 0), null, 0, typeof(Spawner), typeof(BatchSpawnerController));
 		nebulae.GetComponent<Spawner>().objects = new[] { New<Spawner.PrefabInfo>("name", "Nebula", "chance", 1f, "prefab", Prefab(Box(nebula, 200, 200, true).gameObject)) };
-		Set(nebulae.GetComponent<SpawnerController>(), "minWait", 2000f, "maxWait", 4000f);
+		nebulae.GetComponent<Spawner>().area = new Vector2(960, 300);
+		nebulae.GetComponent<BatchSpawnerController>().count = 3;
 		nebulae.SetActive(false);
 
 		if (endless)
@@ -297,7 +316,7 @@ public static class LevelScenes
 			PauseScreenOf(Get<InfiniteSpaceHUD>(level));
 			Set(Get<InfiniteSpace>(level), "stars", stars, "haze", haze, "boostStars", Resources.Load<Texture>("stars_boost"), "meteorsSpawner", meteors,
 				"powerupSpawner", power.GetComponent<InfiniteSpaceSpawnerController>(), "nebulaSpawner", nebulae.transform,
-				"atmosphere", atmosphere.GetComponent<OTSprite>(), "friendlyName", "Infinite Space");
+				"atmosphere", atmosphere.GetComponent<OTSprite>(), "friendlyName", "Infinite Space", "cloudPrefabs", clouds);
 			Set(Get<AttitudeController>(level), "toolkit", UI.firstToolkit, "realTime", true);
 			return;
 		}
@@ -316,7 +335,7 @@ public static class LevelScenes
 		if (tutorial)
 			Set(Get<SpaceOne>(level), "atmosphere", atmosphere.transform, "haze", haze.transform, "tutorialMeteorPrefab", meteor,
 				"tutorialMeteorSpawner", lanes.transform.GetChild(2).GetComponent<BreakawayGameplaySpawner>(), "powerupPrefabs", powerups,
-				"spawner", meteors, "tutorialMeteors", meteors.spawnDatas);
+				"spawner", meteors, "tutorialMeteors", meteors.spawnDatas, "cloudPrefabs", clouds, "cloudCount", 4);
 	}
 
 	// Cutscene: the movie (a placeholder MovieTexture with a finite duration), its audio and the skip button.
