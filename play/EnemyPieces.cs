@@ -11,7 +11,7 @@ using static LevelScenes;
 public static class EnemyPieces
 {
 	static readonly Dictionary<string, Action> levels = new Dictionary<string, Action> {
-		{ "1-4", () => { Thorns(7); DarkFlower(12); } },
+		{ "1-7", () => { Thorns(7); DarkFlower(12); } },
 		{ "1-10", () => { Shadow(-6); Activated(8, Crow(22, 0.9f)); Strip<PlatformInfectPlayer>("Goo Puddle", 4, 1.5f); } },
 		{ "2-1", () => { CityBird(-4); CityBird(5); TrashCan(12); } },
 		{ "2-3", () => Manhole(12) },

@@ -29,7 +29,7 @@ public class EnemyPieceTests
 	[Fact]
 	public void DarkFlowerShakesAsThePlayerNearsThenStrikes()
 	{
-		Play("1-4");
+		Play("1-7");
 		DarkFlowerScript flower = GameObject.Find("Dark Flower").GetComponent<DarkFlowerScript>();
 		Until(() => flower.status != LandMineAIBase.Status.Sitting);
 		Assert.Equal(LandMineAIBase.Status.Shaking, flower.status);
