@@ -32,7 +32,7 @@ public static class AnimalPieces
 	}
 
 	// What each kind of baby does besides following: the dark baby's tongue takes orbs, the fat cat rolls after
-	// big orbs, the bat goat charges at enemies and the robo rex shoots them (a bush ahead to shoot).
+	// big orbs, the bat goat charges at enemies and the robo rex shoots them (a bush ahead to charge or shoot).
 	static void Baby(GameObject baby, string kind)
 	{
 		switch (kind)
@@ -48,6 +48,7 @@ public static class AnimalPieces
 				break;
 			case "BatGoat":
 				Get<AnimalEnemyAttack>(baby).hasAttackAnimation = true;
+				BushAt(43);
 				break;
 			case "RoboRex":
 				GameObject shot = Make("Rex Shot", typeof(OTSprite));
@@ -82,6 +83,8 @@ public static class AnimalPieces
 		Set(Get<RandomAnimator>(critter), "animName", "Blink", "playOnStart", true);
 		GameObject plant = Make("Swaying Plant", g.transform, new Vector3(2, 0, 0), null, 0, typeof(Animation), typeof(AnimationSpeed));
 		plant.GetComponent<Animation>().clip = Resources.Load<AnimationClip>("Sway");
+		plant.GetComponent<Animation>().clip.wrapMode = WrapMode.Loop;
+		plant.GetComponent<Animation>().Play();   // the engine plays an Animation's clip when the scene starts
 		plant.GetComponent<AnimationSpeed>().speed = 0.5f;
 		GameObject glow = Make("Glow", g.transform, new Vector3(4, 1, 0), null, 0, typeof(OTSprite), typeof(UpdatingSprite));
 		glow.GetComponent<OTSprite>().passive = true;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using static SceneKit;
@@ -40,13 +42,13 @@ public static class CameraPieces
 				Piece<CamAdjuster>(At("Camera Zoom Out", 6, 1), "collideSettings", Zone(1, 6), "activationLimit", 1,
 					"orthelloSettings", New<CamAdjuster.OrthelloSettings>("zoomSet", -2f, "zoomSmoothSet", 1f));
 				// dark edges: the vignette floor the animator keeps on the camera, a transmission at the start,
-				// and the screen fading to black on the win
+				// and the screen fading in from black as the level starts
 				Get<VignettingMediator>(Camera.main.gameObject);
 				Piece<VignetteAnimator>(Make("Vignette", typeof(Animation)), "intensity", 0.4f);
 				Piece<TransmissionFlash>(Make("Transmission"), "baseTexture", Resources.Load<Texture2D>("Transmission/Moon"),
 					"blurTexture", Resources.Load<Texture2D>("Transmission/MoonBlur"), "transmissionSound", Clip("Transmission"));
-				CameraFade fade = Piece<CameraFade>(Make("Screen Fade"), "startFaded", false);
-				GameObject.FindWithTag("Level").GetComponent<Level>().OnWin += fade.FadeOut;
+				CameraFade fade = Piece<CameraFade>(Make("Screen Fade"));
+				fade.StartCoroutine(OnceAwake(fade.FadeIn));
 				break;
 		}
 	}
@@ -58,6 +60,13 @@ public static class CameraPieces
 		T piece = Set(Get<T>(g), fields);
 		g.SetActive(true);
 		return piece;
+	}
+
+	// Runs the action on the first frame, once the level's pieces have woken.
+	static IEnumerator OnceAwake(Action action)
+	{
+		yield return null;
+		action();
 	}
 
 	static GameObject At(string name, float x, float y)

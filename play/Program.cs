@@ -140,7 +140,7 @@ public class Runner
 		throw new ArgumentException("unknown key " + name);
 	}
 
-	// Scene name, open dialog, shown UI, the uGUI controls and the player in a level.
+	// Scene name, open dialog, shown UI, what OnGUI drew, the uGUI controls and the player and the baby in a level.
 	void Screen()
 	{
 		Console.WriteLine("scene: " + Application.loadedLevelName);
@@ -149,6 +149,7 @@ public class Runner
 		GameObject music = GameObject.Find("MusicHandler");
 		if (music != null) Console.WriteLine("music: " + (music.GetComponent<AudioSource>().isPlaying ? "playing" : "stopped") + string.Format(CultureInfo.InvariantCulture, " volume {0:0.##}", music.GetComponent<AudioSource>().volume));
 		foreach (string s in UI.ListShown()) Console.WriteLine("  " + s + ClickHint(s));
+		foreach (string s in GUI.Drawn) Console.WriteLine("  " + s);
 		MenuScenes.ListControls();
 		GameObject player = GameObject.FindWithTag("Player");
 		if (player != null)
@@ -162,6 +163,8 @@ public class Runner
 					if (pi != null) b.Append(" " + n.ToLowerInvariant() + "=" + pi.GetValue(m));
 				}
 			Console.WriteLine(b);
+			GameObject baby = GameObject.FindWithTag("Animal");
+			if (baby != null) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "baby: {0} at ({1:0.##}, {2:0.##}) status={3}", baby.name, baby.transform.position.x, baby.transform.position.y, baby.GetComponent<AnimalBase>().status));
 			Transform cam = Camera.main.transform;
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera at ({0:0.##}, {1:0.##}) turned {2:0.#} zoom {3:0.##}", cam.position.x, cam.position.y, cam.eulerAngles.z, OT.view.zoom));
 		}

@@ -32,6 +32,7 @@ public class AnimalOrbCollect : MonoBehaviour {
 		// Only the orb currently targeted ends the chase; touching any other orb while obtaining
 		// leaves the state unchanged.
 		if (orbTransform == _animal.targetTransform) {
+			orbTransform.GetComponent<Orb>().Collect(transform);
 			_animal.moveStatus = AnimalMovement.Following;
 			_animal.ResetTargetObject();
 			if (hasCollectAnimation) {

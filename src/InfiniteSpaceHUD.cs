@@ -203,14 +203,14 @@ public class InfiniteSpaceHUD : PauseMenu {
 	}
 	
 	protected override void ShowPauseMenu() {
-		_container.manager.StartCoroutine(new UIAnimation(_container, slideInDuration, UIAnimationProperty.Position, _container.position, new Vector3(_container.position.x, 0, _container.position.z), Easing.Linear.easeInOut).animate());
+		_container.manager.StartCoroutine(new UIAnimation(_container, slideInDuration, UIAnimationProperty.Position, _container.position, new Vector3(_container.position.x, 0, _container.position.z), Easing.Linear.easeInOut, false).animate());
 		
 		// The tip label and the darkness slide right by the same offset the race bar uses to leave
 		// its off-screen spot, so all three stay lined up while the menu opens.
-		tipLabel.manager.StartCoroutine(new UIAnimation(tipLabel, slideInDuration, UIAnimationProperty.Position, tipLabel.localPosition, tipLabel.localPosition + raceDelta, Easing.Linear.easeInOut).animate());
-		_raceBackground.manager.StartCoroutine(new UIAnimation(_raceBackground, slideInDuration, UIAnimationProperty.Position, _raceBackground.localPosition, new Vector3(0, _raceBackground.localPosition.y, _raceBackground.localPosition.z), Easing.Linear.easeInOut).animate());
-		_raceCap.manager.StartCoroutine(new UIAnimation(_raceCap, slideInDuration, UIAnimationProperty.Position, _raceCap.localPosition, new Vector3(0, _raceCap.localPosition.y, _raceCap.localPosition.z), Easing.Linear.easeInOut).animate());
-		_raceDarkness.manager.StartCoroutine(new UIAnimation(_raceDarkness, slideInDuration, UIAnimationProperty.Position, _raceDarkness.localPosition, _raceDarkness.localPosition + raceDelta, Easing.Linear.easeInOut).animate());
+		tipLabel.manager.StartCoroutine(new UIAnimation(tipLabel, slideInDuration, UIAnimationProperty.Position, tipLabel.localPosition, tipLabel.localPosition + raceDelta, Easing.Linear.easeInOut, false).animate());
+		_raceBackground.manager.StartCoroutine(new UIAnimation(_raceBackground, slideInDuration, UIAnimationProperty.Position, _raceBackground.localPosition, new Vector3(0, _raceBackground.localPosition.y, _raceBackground.localPosition.z), Easing.Linear.easeInOut, false).animate());
+		_raceCap.manager.StartCoroutine(new UIAnimation(_raceCap, slideInDuration, UIAnimationProperty.Position, _raceCap.localPosition, new Vector3(0, _raceCap.localPosition.y, _raceCap.localPosition.z), Easing.Linear.easeInOut, false).animate());
+		_raceDarkness.manager.StartCoroutine(new UIAnimation(_raceDarkness, slideInDuration, UIAnimationProperty.Position, _raceDarkness.localPosition, _raceDarkness.localPosition + raceDelta, Easing.Linear.easeInOut, false).animate());
 	}
 	
 	protected override void HidePauseMenu() {

@@ -954,6 +954,7 @@ public abstract class PauseMenu : MonoBehaviour
 			
 			UIVisible = false;
 			Everyplay.FaceCamSetPreviewVisible(false);
+			Everyplay.StopRecording();
 			
 			if (next)
 			{

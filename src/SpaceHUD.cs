@@ -179,7 +179,8 @@ public class SpaceHUD : PauseMenu {
 			UIAnimationProperty.Position,
 			_container.position,
 			new Vector3(_container.position.x, 0, _container.position.z),
-			Easing.Linear.easeInOut
+			Easing.Linear.easeInOut,
+			false
 		).animate());
 		_raceBackground.manager.StartCoroutine(new UIAnimation(
 			_raceBackground,
@@ -187,7 +188,8 @@ public class SpaceHUD : PauseMenu {
 			UIAnimationProperty.Position,
 			_raceBackground.localPosition,
 			new Vector3(0, _raceBackground.localPosition.y, _raceBackground.localPosition.z),
-			Easing.Linear.easeInOut
+			Easing.Linear.easeInOut,
+			false
 		).animate());
 		_raceCap.manager.StartCoroutine(new UIAnimation(
 			_raceCap,
@@ -195,7 +197,8 @@ public class SpaceHUD : PauseMenu {
 			UIAnimationProperty.Position,
 			_raceCap.localPosition,
 			new Vector3(0, _raceCap.localPosition.y, _raceCap.localPosition.z),
-			Easing.Linear.easeInOut
+			Easing.Linear.easeInOut,
+			false
 		).animate());
 		tipLabel.manager.StartCoroutine(new UIAnimation(
 			tipLabel,
@@ -203,7 +206,8 @@ public class SpaceHUD : PauseMenu {
 			UIAnimationProperty.Position,
 			tipLabel.localPosition,
 			tipLabel.localPosition + raceDelta,
-			Easing.Linear.easeInOut
+			Easing.Linear.easeInOut,
+			false
 		).animate());
 		_raceDarkness.manager.StartCoroutine(new UIAnimation(
 			_raceDarkness,
@@ -211,7 +215,8 @@ public class SpaceHUD : PauseMenu {
 			UIAnimationProperty.Position,
 			_raceDarkness.localPosition,
 			_raceDarkness.localPosition + raceDelta,
-			Easing.Linear.easeInOut
+			Easing.Linear.easeInOut,
+			false
 		).animate());
 	}
 	protected override void HidePauseMenu() {

@@ -91,7 +91,8 @@ public class UISprite : UIObject
 		return _anims[name] = new UISpriteAnimation(this, frameTime, filenames);
 	}
 
-	public void playSpriteAnimation(UISpriteAnimation anim) { playSpriteAnimation(anim, 1, false); }
+	// Without a loop count the animation repeats until stopped.
+	public void playSpriteAnimation(UISpriteAnimation anim) { playSpriteAnimation(anim, -1, false); }
 	public void playSpriteAnimation(string name, int loopCount, bool loopReverse) { playSpriteAnimation(_anims[name], loopCount, loopReverse); }
 
 	// loopCount below zero repeats until stopped.

@@ -115,6 +115,7 @@ namespace UnityEngine
 			Call(1);
 			RunRoutines(0);
 			Call(2);
+			GUI.Drawn.Clear();
 			Call(3);
 			RunRoutines(3);
 			while (doomed.Count > 0)

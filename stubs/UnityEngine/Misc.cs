@@ -201,8 +201,10 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static int depth { get; set; }
-		public static void Label(Rect position, Texture image, GUIStyle style) { }
-		public static void Label(Rect position, string text) { }
+		// What OnGUI drew in the last frame, for the start's screen listing.
+		public static readonly List<string> Drawn = new List<string>();
+		public static void Label(Rect position, Texture image, GUIStyle style) { Drawn.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "gui texture alpha {0:0.##} over {1}x{2}, depth {3}", image is Texture2D t ? t.Alpha : 1, position.width, position.height, depth)); }
+		public static void Label(Rect position, string text) { Drawn.Add("gui label \"" + text + "\""); }
 	}
 
 	public class GUIStyle
@@ -231,6 +233,7 @@ namespace UnityEngine
 		internal Texture2D() { }
 		public Texture2D(int width, int height) { w = width; h = height; pixels = new Color[width * height]; }
 		public void SetPixel(int x, int y, Color c) { if (pixels != null && x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c; }
+		internal float Alpha { get { return pixels != null && pixels.Length > 0 ? pixels[0].a : 1; } }
 		public void Apply() { }
 	}
 
@@ -246,7 +249,8 @@ namespace UnityEngine
 	}
 
 	public class Sprite : Object { internal Sprite() { } }
-	public class AnimationClip : Object { internal float length = 1; }
+	public enum WrapMode { Default, Loop }
+	public class AnimationClip : Object { internal float length = 1; public WrapMode wrapMode; }
 
 	public class AudioClip : Object
 	{
@@ -333,7 +337,7 @@ namespace UnityEngine
 		bool playing;
 		float startedAt;
 		public AnimationClip clip;
-		public bool isPlaying { get { return playing && clip != null && Time.time - startedAt < clip.length; } }
+		public bool isPlaying { get { return playing && clip != null && (clip.wrapMode == WrapMode.Loop || Time.time - startedAt < clip.length); } }
 
 		public AnimationState this[string name]
 		{
@@ -350,6 +354,7 @@ namespace UnityEngine
 			if (clip == null) return false;
 			playing = true;
 			startedAt = Time.time;
+			Debug.Log("Animation: " + name + " plays " + clip.name + (clip.wrapMode == WrapMode.Loop ? " (looping)" : ""));
 			return true;
 		}
 

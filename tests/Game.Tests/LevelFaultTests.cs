@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // Level faults seen in use: the endless run's speed ramp, a lost falling level, the space HUD's
-// counter, a won level's tutorials and the replay share, played through the start.
+// counter, the space pause panel, a won level's tutorials and the replay share, played through the start.
 public class LevelFaultTests
 {
 	Runner r;
@@ -108,10 +108,31 @@ public class LevelFaultTests
 		Assert.Null(GameObject.Find("Hop Tutorial"));
 	}
 
-	// The first run's recording goes on until the scene is left, so at its end no finished
-	// recording exists to share.
+	// The top of a shown element, from the screen listing ("name" x y w h).
+	static int Top(string screen, string name)
+	{
+		return int.Parse(System.Text.RegularExpressions.Regex.Match(screen, "\"" + name + "\" -?\\d+ (-?\\d+)").Groups[1].Value);
+	}
+
 	[Fact]
-	public void SharingWithoutAFinishedRecordingPaysNothing()
+	public void SpacePausePanelSlidesOnScreenAndBackOnPlay()
+	{
+		PlayInfiniteSpace();
+		EngineHost.Step(400);
+		int pauseTop = Top(r.Do("screen"), "spaceButton_Pause.png");
+		r.Do("tap spaceButton_Pause.png");
+		EngineHost.Step(60);
+		string paused = r.Do("screen");
+		Assert.InRange(Top(paused, "spaceButton_Replay.png"), 0, UnityEngine.Screen.height);
+		Assert.InRange(Top(paused, "spaceButton_Menu.png"), 0, UnityEngine.Screen.height);
+		r.Do("tap spaceButton_Play.png");
+		EngineHost.Step(60);
+		Assert.Equal(pauseTop, Top(r.Do("screen"), "spaceButton_Pause.png"));
+	}
+
+	// The end screen shares the recording of the run that just ended and pays for it once.
+	[Fact]
+	public void EndScreenShareUploadsTheRunJustPlayedAndPaysOnce()
 	{
 		PlayInfiniteSpace();
 		for (int i = 0; i < 20000 && Player != null; i += 10) EngineHost.Step(10);
@@ -122,8 +143,9 @@ public class LevelFaultTests
 		EngineHost.Step(60);   // the end screen's pieces slide in
 		int orbs = GameProgress.instance.orbsCollected;
 		string shared = r.Do("tap everyplay.png");
-		Assert.Contains("Everyplay: no finished recording to share", shared);
+		Assert.Contains("Everyplay: sharing video 1 (level=InfiniteSpace, level_name=Infinite Space, distance=" + GameProgress.instance.longestSpace + ")", shared);
+		r.Do("tap everyplay.png");
 		EngineHost.Step(120);
-		Assert.Equal(orbs, GameProgress.instance.orbsCollected);
+		Assert.Equal(orbs + 50, GameProgress.instance.orbsCollected);
 	}
 }
