@@ -31,9 +31,9 @@ public class Orb : MonoBehaviour {
 			level = levelObject.GetComponent<PlatformLevel>();
 	}
 	
+	// A chasing baby collects the orb through its AnimalOrbCollect.
 	private void OnTriggerEnter(Collider other) {
-		AnimalBase animal = other.GetComponent<AnimalBase>();
-		if (other.CompareTag("Player") || (animal != null && animal.targetTransform == transform))
+		if (other.CompareTag("Player"))
 			Collect(other.transform);
 	}
 	
