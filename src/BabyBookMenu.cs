@@ -446,13 +446,13 @@ public class BabyBookMenu : BookBase {
 		                                 rowButtonHeight, 0f, 
 		                                 () =>
 		{
-			// The loop does not stop at the first hit, so LoadPage runs for every unlocked page
-			// and the last unlocked one is what stays shown.
+			// The chapter opens at its first unlocked page.
 			for (int i = 0; i < chapter.pages.Length; ++i)
 			{
                 if (chapter.pages[i].unlocked)
                 {
                     LoadPage(chapterIndex, i);
+                    break;
                 }
 			}
 		},

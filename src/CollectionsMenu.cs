@@ -281,13 +281,15 @@ public class CollectionsMenu : MenuBase
         
         _darkGui.ClearSprites();
 
-        // Both fields keep references to destroyed objects after this, so a later view must assign
-        // them again before use.
+        // Both fields are cleared once destroyed, so closing a view that lacks them does not
+        // destroy the previous view's objects again.
         if(largeSprite != null)
             largeSprite.destroy();
+        largeSprite = null;
 
         if(text != null)
             text.destroy();
+        text = null;
 
         _darkGui.AddBackground(8, 0.6f, "black.png", 1f);
         state = ShowState.Primary;

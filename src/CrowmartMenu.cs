@@ -427,6 +427,8 @@ public class CrowmartMenu : MenuBase
         }
         button.normalTouchOffsets = new UIEdgeOffsets(Mathf.RoundToInt(-16 * ScaleFactorToFit), 0, Mathf.RoundToInt(-16*ScaleFactorToFit), 0);
         item.title = BuildText(purchaseItem.dialogName, fontScale, Color.white, UITextAlignMode.Center, button, currentCollectionTexts, -0.1f, 0);
+        // The last list's toggle sprite was destroyed by CleanupCurrentSet.
+        item.toggleSprite = null;
         UpdateToggleSprite(item, button);
         if(!alreadyPurchased || item.keepCost)
         {
@@ -547,12 +549,14 @@ public class CrowmartMenu : MenuBase
                             // the others lose the price label and icon once bought.
                             if (!item.keepCost)
                             {
-                                destructibleTexts.Remove(item.orbText);
-                                destructibles.Remove(item.orbSprite);
+                                currentCollectionTexts.Remove(item.orbText);
+                                currentCollectionSprites.Remove(item.orbSprite);
                                 item.orbText.parentUIObject = null;
                                 item.orbSprite.parentUIObject = null;
                                 item.orbText.destroy();
                                 item.orbSprite.destroy();
+                                item.orbText = null;
+                                item.orbSprite = null;
                             }
                             else
                             {
@@ -706,8 +710,9 @@ public class CrowmartMenu : MenuBase
     {
         if(item.toggleSprite != null)
         {
-            // The old sprite is destroyed but stays in currentCollectionSprites, so
-            // CleanupCurrentSet later destroys it a second time.
+            // The old sprite leaves currentCollectionSprites as it is destroyed, so
+            // CleanupCurrentSet does not destroy it a second time.
+            currentCollectionSprites.Remove(item.toggleSprite);
             item.toggleSprite.parentUIObject = null;
             item.toggleSprite.destroy();
         }
@@ -780,9 +785,8 @@ public class CrowmartMenu : MenuBase
                 // change twice.
                 lastKnownOrbCount = valueEnd;
                 int anim = valueStart;
-                // The step direction comes from the displayed value, not valueStart, so when the
-                // two differ the loop can head away from valueEnd and never stop on its own.
-                int animSign = Mathf.RoundToInt(Mathf.Sign(valueEnd - animStart));
+                // The step direction leads from valueStart, where the count starts, to valueEnd.
+                int animSign = Mathf.RoundToInt(valueSign);
                 int count = ++updateOrbCountVal;
                 // The token check stops an older animation loop once a newer UpdateOrbCount call
                 // has bumped updateOrbCountVal, so two loops never fight over the counter text;

@@ -808,7 +808,7 @@ public class MainMenu : MenuBase
 
         creditDestructs.AddLast(whiteBar);
 
-        UIText wrapFont = _font;
+        UIText wrapFont = new UIText(_commonManager, font2Name, font2Tex);
         wrapFont.wrapMode = UITextLineWrapMode.Pixels;
         wrapFont.lineWrapWidth = traySprite.width * buttonTapScale;
         wrapFont.lineSpacing *= 1.2f;

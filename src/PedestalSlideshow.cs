@@ -290,6 +290,7 @@ public class PedestalSlideshow : MonoBehaviour
                         button.destroy();
                         if (imageReplacement != null)
                             imageReplacement.destroy();
+                        imageReplacement = null;
 
                         if (newManager != _manager)
                         {

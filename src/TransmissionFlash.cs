@@ -40,8 +40,10 @@ public class TransmissionFlash : MonoBehaviour {
     public float colorDull = 0.4f;
 
     void Awake() {
-        // Throws if no object named MusicHandler exists; the null check later never stops that.
-        _musicHandler = GameObject.Find("MusicHandler").GetComponent<MusicHandler>();
+        // Stays null when no object named MusicHandler exists; the sound is then not played.
+        GameObject musicHandler = GameObject.Find("MusicHandler");
+        if (musicHandler != null)
+            _musicHandler = musicHandler.GetComponent<MusicHandler>();
         if ((baseTexture == null || blurTexture == null)) {
             Debug.LogWarning("TrasmissionImages not set, destroying object");
             Destroy();

@@ -54,6 +54,9 @@ public class TransmissionMenu : MenuBase {
       foreach(UISprite button in destructables) {
         button.hidden = invisible || button == goLeftButton && currentPage == 1 || button == goRightButton && currentPage == pages.Length;
       }
+      foreach(UISprite button in pageDestructibles) {
+        button.hidden = invisible;
+      }
     }
   }
 
@@ -318,6 +321,7 @@ public class TransmissionMenu : MenuBase {
     state = ShowState.Primary;
 
     _darkGui.ClearSprites();
+    _darkGui.AddBackground(3, 0.6f, "black.png", 1f);
     endSlidesButton.destroy();
     ButtonsVisible = true;
   }

@@ -235,6 +235,9 @@ public class UICustomVerticalScrollable : UIScrollableVerticalLayout
 	
 	public void ToggleHiddenScrollable(bool hide) {
 		if (hide) {
+			// A list already hidden keeps the position saved when it was hidden first.
+			if (hidden)
+				return;
 			hidden = true;
 			// Pushing the list back 15 units in z also takes it out of reach while hidden. The old
 			// position is kept so it can be restored.

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Menu faults seen in use (issue 12), played through the start with MenuJobTests' driving helpers.
+// Menu faults seen in use (issues 12 and 25), played through the start with MenuJobTests' driving helpers.
 public class MenuFaultTests
 {
 	readonly MenuJobTests m = new MenuJobTests();
@@ -87,5 +87,23 @@ public class MenuFaultTests
 		new Runner("--data", second, "--cloud", cloud);
 		Assert.Equal(200, GameProgress.instance.orbsCollected);
 		Assert.Contains("orbsCollected=\"200\"", File.ReadAllText(Path.Combine(second, GameProgress.progressFileName)));
+	}
+
+	[Fact]
+	public void OrbCounterEndsOnTheTotalWhenOrbsChangeWhileItCounts()
+	{
+		m.Start(MenuJobTests.Seed("orbsCollected=\"2500\""));
+		m.Do("tap crowmart.png", "tap crowmart_tabAssist.png", "tap Extra Heart", "tap freeorbs3.png", "tap Watch a Video");
+		MenuJobTests.Shows(m.Screen("frames 600"), "600");
+	}
+
+	[Fact]
+	public void TransmissionPageButtonsHideWhileASlideshowPlays()
+	{
+		m.Start(MenuJobTests.Seed("", "<Pedestal slides=\"DarkForest\" />"));
+		string show = m.Screen("tap start", "tap transmissions", "tap slideButton_DarkForest.png");
+		Assert.DoesNotContain("slideButton_DarkForest.png", show);
+		Assert.DoesNotContain("slideButton_Locked.png", show);
+		MenuJobTests.Shows(m.Screen("key esc", "frames 60"), "slideButton_DarkForest.png", "slideButton_Locked.png");
 	}
 }
