@@ -85,8 +85,7 @@ public class AttitudeController : MonoBehaviour
             horizon.eulerAngles = newEulers;
             OT.view.rotation = -newEulers.z;
 
-            float angle = 0.0f;
-            close = true;
+            float angle = Vector2.Angle(desiredGravityVector, attitude);
 
             // The sign of the angle from the desired gravity picks which way the rotate arrow
             // points. Below 180 degrees the mirrored pose is used.
@@ -170,7 +169,7 @@ public class AttitudeController : MonoBehaviour
         desiredGravityVector = (Vector2)(rotateAction * down);
 
         horizon = toolkit.addSprite("attitude_horizon.png",0,0,2,true);
-        horizon.setSize(horizon.width * PauseMenu.ScaleFactor, horizon.width * PauseMenu.ScaleFactor);
+        horizon.setSize(horizon.width * PauseMenu.ScaleFactor, horizon.height * PauseMenu.ScaleFactor);
 
         stationary = toolkit.addSprite("attitude_stationary.png",0,0,2,true);
         stationary.setSize(stationary.width * PauseMenu.ScaleFactor, stationary.height * PauseMenu.ScaleFactor);
@@ -209,8 +208,8 @@ public class AttitudeController : MonoBehaviour
                         stationary.position = new Vector3(Screen.height/2, -Screen.height/2, stationary.position.z);
                         stationary.eulerAngles = new Vector3(0.0f, 0.0f, 90.0f);
 
-                        rotate.position = new Vector3(Screen.height - Screen.height/2, Screen.height/-2, rotate.position.z);
-                        device.position = new Vector3(Screen.height - Screen.height/2, Screen.height/-2, device.position.z);
+                        rotate.position = new Vector3(Screen.width - Screen.height/2, Screen.height/-2, rotate.position.z);
+                        device.position = new Vector3(Screen.width - Screen.height/2, Screen.height/-2, device.position.z);
                         break;
                 }
                 break;

@@ -58,6 +58,7 @@ public class FallPlayer : MonoBehaviour
     public OTAnimatingSprite sprite;
 
     private float rotationSpeed;
+    private float rotationAcceleration;
     private FallingForcefield forcefield;
 
 	public delegate void FallPlayerEvent();
@@ -79,9 +80,8 @@ public class FallPlayer : MonoBehaviour
 
     protected void FixedUpdate()
     {
-        // The return value is discarded; only the ref velocity argument is written back into
-        // rotationSpeed.
-        Mathf.SmoothDamp( rotationSpeed, targetRotationSpeed, ref rotationSpeed, rotationSmoothing );
+        // The speed eases toward the target over about rotationSmoothing seconds.
+        rotationSpeed = Mathf.SmoothDamp( rotationSpeed, targetRotationSpeed, ref rotationAcceleration, rotationSmoothing );
 
         transform.RotateAround(portal.position, transform.forward, rotationSpeed * Time.deltaTime);
 

@@ -483,9 +483,9 @@ public class FallingGUI : PauseMenu {
         splatter.eulerAngles = new Vector3(0, 0, Random.value*360);
         splatter.alphaTo(Random.Range(splatterMinimumFadeInDuration, splatterMaximumFadeInDuration), 1,
                          Easing.Exponential.easeIn);
-        // Splatter sprites are faded out but not destroyed.
+        // Splatter sprites are faded out, then destroyed.
         yield return new WaitForSeconds(splatterDuration);
         splatter.alphaTo(Random.Range(splatterMinimumFadeOutDuration, splatterMaximumFadeOutDuration), 0,
-                         Easing.Sinusoidal.easeIn);
+                         Easing.Sinusoidal.easeIn).onComplete = () => splatter.destroy();
     }
 }

@@ -219,8 +219,8 @@ public class InfiniteSpace : MonoBehaviour {
 			{"distance", dist},
 		});
 
-		// The check uses the unrounded distance, but the stored best is the floored value.
-		if (DistanceTraveled*levelScale > GameProgress.instance.longestSpace) {
+		// The check uses the floored value, the one shown and stored as the best.
+		if (dist > GameProgress.instance.longestSpace) {
 			Debug.Log("No leaderboard on this platform");
 			GameProgress.instance.longestSpace = dist;
 			// The save runs on a background thread; the end screen waits until it reports

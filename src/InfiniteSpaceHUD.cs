@@ -328,12 +328,10 @@ public class InfiniteSpaceHUD : PauseMenu {
 			newMedal.scaleFrom(.5f, starIconScale, Easing.Exponential.easeIn);
 			UIAnimation newMedalFadeIn = newMedal.alphaFrom(.5f, 0, Easing.Linear.easeInOut);
 			newMedalFadeIn.onComplete = delegate {
-				// Comparison here is strict (>) while the medal builder uses >=, so a distance
-				// exactly on a threshold gets the medal sprite but the sound for the tier below
-				// it.
-				if (currentDistance > LevelMetadatas.Instance.infiniteSpace.gold) sound.PlayGenericSound("gold");
-				else if (currentDistance > LevelMetadatas.Instance.infiniteSpace.silver) sound.PlayGenericSound("silver");
-				else if (currentDistance > LevelMetadatas.Instance.infiniteSpace.bronze) sound.PlayGenericSound("bronze");
+				// The thresholds compare as in the medal builder, so the sound matches the medal.
+				if (currentDistance >= LevelMetadatas.Instance.infiniteSpace.gold) sound.PlayGenericSound("gold");
+				else if (currentDistance >= LevelMetadatas.Instance.infiniteSpace.silver) sound.PlayGenericSound("silver");
+				else if (currentDistance >= LevelMetadatas.Instance.infiniteSpace.bronze) sound.PlayGenericSound("bronze");
 			};
 			yield return StartCoroutine(newMedalFadeIn.runningChain());
 			
@@ -349,7 +347,7 @@ public class InfiniteSpaceHUD : PauseMenu {
 		
 		// The new distance label slides from the score spot onto the best-score spot and fades in,
 		// and only after that the old best label is destroyed, so the slot never shows empty.
-		UITextInstance newBestLabel = computerFont.addTextInstance(currentDistance.ToString(), 0, 0, HIGHSCORE_SCALE, FORMER_DEPTH, highScoreColor);
+		UITextInstance newBestLabel = computerFont.addTextInstance(currentDistance.ToString(), 0, 0, HIGHSCORE_SCALE * ScaleFactor, FORMER_DEPTH, highScoreColor);
 		newBestLabel.alignMode = UITextAlignMode.Right;
 		newBestLabel.parentUIObject = finalLabel.parentUIObject;
 		newBestLabel.anchorInfo = previousBestLabel.anchorInfo;
@@ -487,7 +485,9 @@ public class InfiniteSpaceHUD : PauseMenu {
 		popup.positionFrom(popupDuration, popup.localPosition + new Vector3(0, 20 * ScaleFactor, 0), Easing.Sinusoidal.easeOut).onComplete = delegate {
 			popup.positionTo(popupDuration, popup.localPosition - new Vector3(0, 20 * ScaleFactor, 0), Easing.Sinusoidal.easeIn);
 		};
-		popup.alphaFrom(popupDuration, 0, Easing.Linear.easeInOut).autoreverse = true;
+		UIAnimation fade = popup.alphaFrom(popupDuration, 0, Easing.Linear.easeInOut);
+		fade.autoreverse = true;
+		fade.onComplete = delegate { popup.destroy(); };
 	}
 	
 	public void UpdateRaceDarkness() {

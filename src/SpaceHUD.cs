@@ -43,7 +43,7 @@ public class SpaceHUD : PauseMenu {
 
 	public bool CountdownVisible {
 		set {
-			_countdown.hidden = true;
+			_countdown.hidden = !value;
 		}
 	}
 
@@ -55,13 +55,13 @@ public class SpaceHUD : PauseMenu {
 
 	protected override bool GameMenuVisibility {
 		set {
-			// Note the inversion: the race bar parts are hidden when the game menu is shown.
+			// Note the inversion: the parts are hidden when the game menu is not shown.
 			bool visible = !value;
 
 			_raceBackground.hidden = visible;
 			_raceDarkness.hidden = visible;
 			_raceCap.hidden = visible;
-			_container.hidden = true;
+			_container.hidden = visible;
 
 			if (value)
 				UpdateRaceDarkness();
@@ -69,13 +69,13 @@ public class SpaceHUD : PauseMenu {
 	}
 	protected override bool MenuVisibility {
 		set {
-			_pauseButton.hidden = true;
-			_playButton.hidden = true;
+			_pauseButton.hidden = value;
+			_playButton.hidden = !value;
 
-			_replayButton.hidden = true;
-			_stagesButton.hidden = true;
-			_soundButton.hidden = true;
-			_controlsButton.hidden = true;
+			_replayButton.hidden = !value;
+			_stagesButton.hidden = !value;
+			_soundButton.hidden = !value;
+			_controlsButton.hidden = !value;
 		}
 	}
 	public float RaceDarknessProgress {
@@ -91,7 +91,7 @@ public class SpaceHUD : PauseMenu {
 
 	protected override bool PauseButtonVisibility {
 		set {
-			_pauseButton.hidden = true;
+			_pauseButton.hidden = !value;
 		}
 	}
 
@@ -291,8 +291,11 @@ public class SpaceHUD : PauseMenu {
 		_playButton.destroy();
 		_pauseButton.destroy();
 
+		_replayButton.destroy();
+		_stagesButton.destroy();
 		_soundButton.destroy();
 		_controlsButton.destroy();
+		tipLabel.destroy();
 
 		_raceBackground.destroy();
 		_raceCap.destroy();
@@ -359,8 +362,11 @@ public class SpaceHUD : PauseMenu {
 		popup.positionFrom(popupDuration, popup.localPosition + new Vector3(0, 20 * ScaleFactor, 0), Easing.Sinusoidal.easeOut).onComplete = () => {
 			popup.positionTo(popupDuration, popup.localPosition - new Vector3(0, 20 * ScaleFactor, 0), Easing.Sinusoidal.easeIn);
 		};
-		// Autoreverse fades the popup in and then back out over twice popupDuration.
-		popup.alphaFrom(popupDuration, 0, Easing.Linear.easeInOut).autoreverse = true;
+		// Autoreverse fades the popup in and then back out over twice popupDuration, after which
+		// it is destroyed.
+		var fade = popup.alphaFrom(popupDuration, 0, Easing.Linear.easeInOut);
+		fade.autoreverse = true;
+		fade.onComplete = () => popup.destroy();
 	}
 
 	public void UpdateRaceDarkness() {

@@ -107,7 +107,9 @@ public class Spaceship : MonoBehaviour
             // threshold each time we damage the ship.
             // Just one additional compare.
             if (_health == 0) {
-                Die();
+                // A hit at zero health changes nothing, so the ship does not die a second time.
+                if (delta != 0)
+                    Die();
             }
             // otherwise, update the sprite so we show the character
             // the damage they've taken.
