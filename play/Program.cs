@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using UnityEngine;
 
@@ -81,8 +82,12 @@ public class Runner
 		foreach (KeyValuePair<FieldInfo, object> e in initial) e.Key.SetValue(null, e.Value);
 		typeof(GameProgress).GetField("_localPath", S).SetValue(null, null);
 		GameProgress.persistentDataPath = null;
-		typeof(GameProgress).GetNestedType("GameProgressInstance", BindingFlags.NonPublic).GetField("instance", S | BindingFlags.Instance)
-			.SetValue(null, typeof(GameProgress).GetMethod("LoadFromPath", S).Invoke(null, new object[] { GameProgress.LocalPath }));
+		// The progress holder's type initializer runs again, as in a new process (reflection alone would not rerun it).
+		DynamicMethod load = new DynamicMethod("LoadProgress", null, Type.EmptyTypes, typeof(GameProgress).Module, true);
+		ILGenerator il = load.GetILGenerator();
+		il.Emit(OpCodes.Call, typeof(GameProgress).GetNestedType("GameProgressInstance", BindingFlags.NonPublic).TypeInitializer);
+		il.Emit(OpCodes.Ret);
+		load.Invoke(null, null);
 	}
 
 	// Runs one typed command and returns what it printed (Debug.Log lines included).

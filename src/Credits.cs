@@ -66,7 +66,7 @@ public static class Credits {
 
 				XmlAttribute sizetr = levelList[i].Attributes["size"];
 				if ( null != sizetr )
-					creditGroups[ i ].size = float.Parse( sizetr.Value );
+					creditGroups[ i ].size = float.Parse( sizetr.Value, System.Globalization.CultureInfo.InvariantCulture );
 
 				XmlAttribute colortr = levelList[i].Attributes["color"];
 				if ( null != colortr ) {

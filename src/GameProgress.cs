@@ -154,7 +154,12 @@ public sealed class GameProgress : IXmlSerializable, ICloneable {
 	private class GameProgressInstance {
 		internal static GameProgress instance;
 		static GameProgressInstance() {
-			instance = LoadFromPath(LocalPath);
+			try {
+				instance = LoadFromPath(LocalPath);
+			} catch (InvalidOperationException) {
+				// A malformed file loads as fresh progress, as an absent one does.
+				instance = new GameProgress();
+			}
 		}
 	}
 

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -34,5 +36,61 @@ public class ProgressTests
 		Assert.True(q.IsPurchaseActive("MenuSkin1"));
 		Assert.True(q.IsPurchaseStored("HelperBaby") && !q.IsPurchaseActive("HelperBaby"));
 		Assert.False(q.IsPurchaseStored("DragonBaby"));
+	}
+
+	[Fact]
+	public void TruncatedProgressStartsFreshAndTheNextSaveLoadsWhole()
+	{
+		string data = LaunchTests.NewData();
+		new Runner("--data", data);
+		GameProgress.instance.orbsCollected = 4321;
+		GameProgress.instance.Save();
+		string whole = File.ReadAllText(GameProgress.LocalPath);
+		File.WriteAllText(GameProgress.LocalPath, whole.Substring(0, whole.Length / 2));
+
+		Runner r = new Runner("--data", data);
+		Assert.Contains("text \"start\"", r.Do("screen"));
+		Assert.Equal(0, GameProgress.instance.orbsCollected);
+		r.Do("tap crowmart.png");
+		r.Do("tap freeorbs3.png");
+		r.Do("tap Watch a Video");
+		new Runner("--data", data);
+		Assert.Equal(100, GameProgress.instance.orbsCollected);
+	}
+
+	[Fact]
+	public void TitleLoadsTheShopCatalogueAndTipsBeforeLeaving()
+	{
+		Runner r = new Runner("--data", LaunchTests.NewData());
+		Assert.Contains("22 purchasable items.", r.StartOutput);
+		Assert.Contains("4 environments with survival tips.", r.StartOutput);
+	}
+
+	[Fact]
+	public void LoadingALevelOutsideTheListFallsBackToTheMainMenu()
+	{
+		new Runner("--data", LaunchTests.NewData());
+		LevelManager.LoadLevel(LevelManager.IndexOf("no such level"));
+		EngineHost.Step(30);
+		Assert.Equal("MainMenu_PC", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void CreditsKeepTheirSizesUnderACommaLocale()
+	{
+		CultureInfo was = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Runner r = new Runner("--data", LaunchTests.NewData());
+			r.Do("tap buttonGear1.png");
+			r.Do("tap i");
+			MenuJobTests.Shows(r.Do("screen"), "Credits", "Programming", "The programming team");
+			Assert.Equal(0.6f, Credits.creditGroups[2].size);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = was;
+		}
 	}
 }
