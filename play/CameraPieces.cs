@@ -13,9 +13,12 @@ public static class CameraPieces
 		switch (d.name)
 		{
 			case "1-9":
-				// past the ledge the camera holds at x 30 while the player runs through 24..36
-				Piece<CamLockZone>(At("Camera Lock", 30, 5), "collideSettings", Zone(12, 20),
+				// past the ledge the camera holds at x 30 while the player runs through 24..36 (high priority), and
+				// zooms out a little from there through 32..40 (average: it waits while the hold lasts)
+				Piece<CamLockZone>(At("Camera Lock", 30, 5), "collideSettings", Zone(12, 20), "camPriority", CamObjectBase.CamPriority.High,
 					"xLockSettings", New<CamObjectBase.XLockSettings>("xLock", true, "xLockTarget", 30f));
+				Piece<CamLockZone>(At("Camera Zoom", 36, 5), "collideSettings", Zone(8, 20), "camPriority", CamObjectBase.CamPriority.Average,
+					"orthelloSettings", New<CamLockZone.OrthelloSettings>("zoomSet", -1f));
 				// at the wall the camera is pulled up toward the top the player climbs to
 				Piece<CamInterestPoint>(At("Wall Interest", 46, 6), "collideSettings", Zone(8, 16),
 					"baseSettings", New<CamInterestPoint.BaseSettings>("moveStrength", 1f, "maxMoveLerp", 1f, "pullCoordType", CamInterestPoint.PullCoordType.yOnly));

@@ -10,11 +10,11 @@ public class AttackInAirControl : CAndWControl
     {
         controls.DirectionStarted += delegate(object sender, int id, Vector2 direction)
         {
-            // The chosen direction is opposite to the sign of the swipe. A swipe with x > 0
-            // attacks Left.
+            // The chosen direction follows the sign of the swipe. A swipe with x > 0 attacks
+            // Right.
             if (controls.Player.InAir() && controls.Player.Status != PlayerStatus.Sliding && !controls.Player.CheckClimbing()
                 && Mathf.Abs(direction.x) > Mathf.Abs(direction.y))
-                controls.Player.AirAttack(direction.x > 0 ? PlayerDirection.Left : PlayerDirection.Right);
+                controls.Player.AirAttack(direction.x > 0 ? PlayerDirection.Right : PlayerDirection.Left);
         };
     }
 

@@ -32,6 +32,7 @@ public class CamCutscene : CamObjectBase {
 	private float timer;
 	private float zoomVelocity;
 	private Vector2 velocity = new Vector2(0, 0);
+	private float playerSpeed;
 	
 	// ===============
 	// class settings
@@ -295,8 +296,10 @@ if (baseSettings.collisionActivated) {
 		// setup Cutscene Proximity prefab for removal
 		_proximityCheck.DestroySelf();
 		
-		// re-enable player movement
+		// re-enable player movement; a player not yet landed stops waiting and gets its speed back
 		if (baseSettings.disablePlayerMovement) {
+			StopAllCoroutines();
+			player.Settings.movement.runningSpeed = playerSpeed;
 			player.GetComponent<PlayerControls>().enabled = true; 
 			player.GetComponent<PlayerMovement>().enabled = true;
 		}
@@ -339,8 +342,9 @@ if (baseSettings.collisionActivated) {
 
 	private IEnumerator StopPlayer () {
 		player.GetComponent<PlayerControls>().enabled = false; 
-		// The running speed is saved so it can be restored after the player lands.
-		float playerSpeed = player.Settings.movement.runningSpeed;
+		// The running speed is saved so it can be restored after the player lands, or by
+		// EndCutscene when the cutscene ends first.
+		playerSpeed = player.Settings.movement.runningSpeed;
 
 		if (!player.OnGround()) {
 			player.Status = PlayerStatus.Falling;

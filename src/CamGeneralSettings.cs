@@ -332,10 +332,6 @@ public class CamGeneralSettings : MonoBehaviour
                     if (Mathf.Abs(_view.zoom - (orthelloSettings.zoomTarget + zoomPostAmount)) < 0.001f)
                         _view.zoom = orthelloSettings.zoomTarget + zoomPostAmount;
                 }
-
-                // Post zoom lasts one frame; if no object requests it again the view eases back to
-                // the plain target.
-                zoomPostAmount = 0;
                 
                 // Rotation
                 if (rotateRequest)
@@ -370,6 +366,10 @@ public class CamGeneralSettings : MonoBehaviour
 		{
 			targetPosition = new Vector2(camFocus.position.x, camFocus.position.y);
 		}
+
+		// Post zoom lasts one frame; if no object requests it again the view eases back to the
+		// plain target.
+		zoomPostAmount = 0;
 		
 		// Adjust position
 		transform.position = new Vector3(targetPosition.x, targetPosition.y, transform.position.z);
@@ -484,9 +484,9 @@ public class CamGeneralSettings : MonoBehaviour
                 break;
 
             case CamObjectBase.CamPriority.Average:
-				// Average is placed in front of the first Average or High found, or appended at
-				// the end when neither is found. Example: [High, Low] + Average gives [Average,
-				// High, Low].
+				// Average is placed in front of the first Average or Low found, or appended at
+				// the end when neither is found. Example: [High, Low] + Average gives [High,
+				// Average, Low].
 				if(definedPriorities.Count == 0)
 				{
 					definedPriorities.Add(camObject);
@@ -504,7 +504,7 @@ public class CamGeneralSettings : MonoBehaviour
 							// done.
 							i = definedPriorities.Count;        
 						}
-                        else if (definedPriorities[i].camPriority == CamObjectBase.CamPriority.High)
+                        else if (definedPriorities[i].camPriority == CamObjectBase.CamPriority.Low)
                         {
                             definedPriorities.Insert(i, camObject);
                             added = true;

@@ -749,9 +749,8 @@ public abstract class PauseMenu : MonoBehaviour
 		{
 			PauseGame();
 		}
-		// Audio stays paused on resume whenever Pausable is true. Code that wants sound must
-		// unpause it some other way, for example through UnpauseGame.
-		AudioListener.pause = pause || Pausable;
+		// Audio stays paused on resume while the game is paused; UnpauseGame brings it back.
+		AudioListener.pause = pause || pauseState == PauseState.Paused;
 	}
 
 	protected virtual void OnDestroy()

@@ -110,9 +110,8 @@ public class PlatformMenu : PauseMenu {
 
 	protected override bool PauseButtonVisibility {
 		set {
-			// Always hides the pause button and sprite, whatever value is passed.
-			_pauseButton.hidden = true;
-			_pauseSprite.hidden = true;
+			_pauseButton.hidden = !value;
+			_pauseSprite.hidden = !value;
 		}
 	}
 
@@ -217,6 +216,7 @@ public class PlatformMenu : PauseMenu {
 	}
 
 	private HashSet<CollectibleAbility> builtControlPopups = new HashSet<CollectibleAbility>();
+	private HashSet<CollectibleAbility> lockedControlPopups = new HashSet<CollectibleAbility>();
 	private LinkedList<UISprite> lockedControls = new LinkedList<UISprite>();
 	private LinkedList<UITextInstance> controlsLabels = new LinkedList<UITextInstance>();
 	private LinkedList<UISprite> attackPillBackgrounds = new LinkedList<UISprite>();
@@ -713,6 +713,7 @@ public class PlatformMenu : PauseMenu {
 				lockedButton.destroy();
 			}
 			lockedControls.Clear();
+			lockedControlPopups.Clear();
 		}
 
 		// The toolkit, font, background and the two always-available buttons are built once, on
@@ -756,8 +757,8 @@ public class PlatformMenu : PauseMenu {
 			BuildControlsPopup("Controls_QuickFall.png", GetControlsText("fall"), controlsPopupBackgroud, fallButton);
 		}
 
-		// Each call builds a learned ability's button only once; unlearned ones get a fresh locked
-		// backing each show.
+		// Each call builds a learned ability's button, or an unlearned one's locked backing, only
+		// once; the backings are built anew after a new power.
 		BuildPopupForAbility(CollectibleAbility.BigFlap, "jump.png", 61, -150, "Controls_Jump.png", "jump");
 		BuildPopupForAbility(CollectibleAbility.Attack, "attack.png", 190, -150, "Controls_Attack.png", "attack");
 
@@ -797,13 +798,14 @@ public class PlatformMenu : PauseMenu {
 				BuildControlsPopup(popupName, GetControlsText(labelText), controlsPopupBackgroud, controlsButton);
 				builtControlPopups.Add(ability);
 			}
-		} else {
+		} else if (!lockedControlPopups.Contains(ability)) {
 			// the ability isn't available, so build the locked backing
 			UISprite controlBackdrop = controlsPopupToolkit.addSprite("Controls_ButtonBacking_Locked.png", 0, 0, -1);
 			controlBackdrop.setSize(controlBackdrop.width * ScaleFactor, controlBackdrop.height * ScaleFactor);
 			controlBackdrop.parentUIObject = controlsPopupBackgroud;
 			controlBackdrop.pixelsFromCenter(Mathf.RoundToInt(y * ScaleFactor), Mathf.RoundToInt(x * ScaleFactor));
 			lockedControls.AddLast(controlBackdrop);
+			lockedControlPopups.Add(ability);
 		}
 	}
 

@@ -126,6 +126,7 @@ public class PlatformPlayer : MonoBehaviour, ICollidable, IKillable {
 	private Platform slope;
 	private bool attackCooled;
 	private bool started;
+	private bool starting;
 	private DamageElement lastDamageElement;
 	private int attackRecycles;
 
@@ -171,7 +172,8 @@ public class PlatformPlayer : MonoBehaviour, ICollidable, IKillable {
 
 			// The first status other than an idle one starts the game. started only becomes true
 			// at the end of that frame, so ground jumps in the same frame are ignored.
-			if (!started && _status != PlayerStatus.Idle && _status != PlayerStatus.StormIdling) {
+			if (!started && !starting && _status != PlayerStatus.Idle && _status != PlayerStatus.StormIdling) {
+				starting = true;
 				StartCoroutine(DelayStart());
 
 				if (OnPlayerStarted != null)
@@ -865,7 +867,9 @@ public class PlatformPlayer : MonoBehaviour, ICollidable, IKillable {
 
 			Destroy(gameObject);
 		} else {
-			// Temporary health is cleared first so the re-entrant Die call sees both at zero.
+			// Temporary health is cleared first so the re-entrant Die call sees both at zero; the
+			// element is kept for that call's death prefab.
+			lastDamageElement = element;
 			TemporaryHealth = 0;
 			Health = 0;
 		}

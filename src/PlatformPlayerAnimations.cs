@@ -77,7 +77,7 @@ public class PlatformPlayerAnimations : MonoBehaviour {
             Visible = true;
         } else if (Time.realtimeSinceStartup > this.nextToggleVisibility) {
             Visible = !Visible;
-            nextToggleVisibility += Visible ? this.blinkOnDuration : this.blinkOffDuration;
+            nextToggleVisibility = Time.realtimeSinceStartup + (Visible ? this.blinkOnDuration : this.blinkOffDuration);
         }
     }
     #endregion

@@ -21,7 +21,8 @@ public class PlatformSound : GenericSoundScript
 	
 	protected void Start()
 	{
-		this.level = GameObject.FindWithTag("Level").GetComponent<PlatformLevel>();
+		GameObject levelObj = GameObject.FindWithTag("Level");
+		this.level = levelObj != null ? levelObj.GetComponent<PlatformLevel>() : null;
 			
 		if(disableOnWin && this.level != null)
 		{

@@ -66,6 +66,10 @@ public class PlayerInfection : MonoBehaviour
     private void OnDestroy()
     {
         Destroy(_textureGO);
+        // Only the flat texture RemoveInfect made is this component's own; the infection art
+        // is shared.
+        if (_removeInfection)
+            Destroy(_infectTexture);
     }
 
     #endregion
@@ -93,7 +97,8 @@ public class PlayerInfection : MonoBehaviour
         {
             if (_timer >= flashDelay)
             {
-                // Only the component is destroyed; OnDestroy then removes the overlay object.
+                // Only the component is destroyed; OnDestroy then removes the overlay object and
+                // the flat texture.
                 Destroy(this);
             }
             else

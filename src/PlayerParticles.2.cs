@@ -125,9 +125,9 @@ public class PlayerParticles : MonoBehaviour {
 	}
 
 	private IEnumerator ParticleStreak() {
-		// The streak runs only while running, then while sliding; after a status change it ends
-		// and clears the flag.
-		while (this.player.Status == PlayerStatus.Running) {
+		// The streak runs while running or ducking, then while sliding; after a status change it
+		// ends and clears the flag.
+		while (this.player.Status == PlayerStatus.Running || this.player.Status == PlayerStatus.Ducking) {
 			OT.CreateObject("PlayerTrail");
 			yield return new WaitForSeconds(this.streakDelay);
 		}

@@ -121,12 +121,13 @@ public class PlayerSounds : SoundBaseScript {
 		this.paused = true;
 		
 		if (this.dyingAudio.isPlaying) {
-			this.dyingAudio.Play();
+			this.dyingAudio.Pause();
 		}
 	}
 	
 	private void OnUnPause() {
 		this.paused = false;
+		this.dyingAudio.UnPause();
 	}
 
 	private void OnFacingChanged() {

@@ -305,7 +305,7 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		bool playing;
+		bool playing, paused;
 		double started;
 		float offset;
 		public AudioClip clip;
@@ -317,9 +317,10 @@ namespace UnityEngine
 		public AudioRolloffMode rolloffMode;
 		public bool isPlaying { get { return playing && clip != null && (loop || Time.real - started + offset < clip.length); } }
 		public float time { get { return clip == null ? 0 : (float)(Time.real - started + offset) % clip.length; } set { offset = value; started = Time.real; } }
-		public void Play() { playing = true; started = Time.real; offset = 0; }
-		public void Pause() { if (isPlaying) offset = time; playing = false; }
-		public void Stop() { playing = false; offset = 0; }
+		public void Play() { playing = true; paused = false; started = Time.real; offset = 0; }
+		public void Pause() { if (isPlaying) { offset = time; paused = true; } playing = false; }
+		public void UnPause() { if (paused) { playing = true; paused = false; started = Time.real; } }
+		public void Stop() { playing = paused = false; offset = 0; }
 		public void PlayOneShot(AudioClip clip) { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
