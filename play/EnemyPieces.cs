@@ -160,7 +160,7 @@ public static class EnemyPieces
 		Box(g, 2.4f, 1.5f, true);
 		Box(Child(g, "Sprite", typeof(OTAnimatingSprite), typeof(GooMonsterSprite)), 1.2f, 1.5f, true);
 		GameObject drop = Make("Goo Drop", null, new Vector3(0, 0, 0.5f), null, 0, typeof(OTSprite), typeof(GooDropScript));
-		drop.GetComponent<GooDropScript>().yVelocity = -0.02f;
+		drop.GetComponent<GooDropScript>().yVelocity = -1f;
 		GameObject spawner = Make("Goo Drops", g.transform, new Vector3(0, 3, 0), null, 0, typeof(GooDropSpawner));
 		spawner.GetComponent<GooDropSpawner>().gooDropPrefab = Prefab(drop);
 		g.GetComponent<GooMonsterScript>().gooDropletSpawner = spawner;

@@ -13,9 +13,9 @@ public class CollidableUtils : MonoBehaviour {
     {
       float dist = Vector3.Distance(transform.position, platform.Collider.ClosestPointOnBounds(transform.position));
 
-      // A distance of zero means the object is inside or touching that platform's bounds; such
-      // platforms are skipped.
-      if(dist > 0)
+      // A distance of zero means the object is inside or touching that platform's bounds, which
+      // makes it the nearest.
+      if(dist >= 0)
       {
         if(minDist < 0 || dist < minDist)
         {

@@ -14,8 +14,8 @@ public class GooDropScript : MonoBehaviour
     // Update is called once per frame
     void Update () 
     {
-        // Moves by yVelocity each frame, with no Time.deltaTime, so speed depends on frame rate.
-        transform.Translate(0.0f, yVelocity, 0.0f, Space.World);
+        // Moves by yVelocity each second, whatever the frame rate.
+        transform.Translate(0.0f, yVelocity * Time.deltaTime, 0.0f, Space.World);
     }
 
     IEnumerator DestroyTimer()

@@ -107,8 +107,7 @@ public class GooTypeAIBase : MonoBehaviour
                 {
                     StartShake();
                 }
-                // The player stays slowed until OnTriggerExit, and that exit only restores Normal
-                // while the status is Shaking.
+                // The player stays slowed until OnTriggerExit restores Normal.
                 _player.State = PlayerState.Slowed;
             }
         }
@@ -119,9 +118,9 @@ public class GooTypeAIBase : MonoBehaviour
     /// </summary>
     protected virtual void OnTriggerExit(Collider other)
     {
-        // Leaving during Attacking or Cooldown does not end the shake, so maintainShake stays set
-        // and the cycle carries on.
-        if (other.CompareTag("Player") && status == Status.Shaking)
+        // Leaving in any living status ends the shake; an attack under way still plays out and then
+        // cools down to Sitting.
+        if (other.CompareTag("Player") && status != Status.Death)
         {
             _player.State = PlayerState.Normal;
             EndShake();
@@ -214,7 +213,7 @@ public class GooTypeAIBase : MonoBehaviour
         }
 
         maintainShake = false;
-        if (status == Status.Shaking)
+        if (status == Status.Shaking || status == Status.Cooldown)
         {
             status = Status.Sitting;
             _sprite.PlayOnce("Sitting");

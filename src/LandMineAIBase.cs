@@ -221,7 +221,10 @@ public abstract class LandMineAIBase : MonoBehaviour, IKillable
     public virtual void ToggleColliders(bool enable)
     {
         _sprite.collider.enabled = enable;
-        attackDetector.collider.enabled = enable;
+        if (attackDetector != null)
+        {
+            attackDetector.collider.enabled = enable;
+        }
     }
 
     #region Coroutines

@@ -8,9 +8,9 @@ public class Platform {
 	}
 	public static bool IsSliding(GameObject go) {
 		float rotation = go.transform.eulerAngles.z;
-		// Euler z reads as 0 to 360, so any tilt beyond 0.3 degrees, including a small negative
-		// one read near 359, counts as sliding.
-		return rotation <= -0.3f || rotation > 0.3f;
+		// Euler z reads as 0 to 360, so a tilt beyond 0.3 degrees either way counts as sliding; a
+		// negative one reads as 359.7 or less.
+		return rotation <= 359.7f && rotation > 0.3f;
 	}
 	public Rectangle Rectangle {
 		get {

@@ -313,8 +313,9 @@ public abstract class PlatformCollidableAI : MonoBehaviour, ICollidable
             Platform platform = _level.GetPlatformByName(hitInfo.transform.name);
 
             // Verifies the object is not moving on to a sliding platform 
-            // by which it could walk off of because it is sliding.
-            if (platform.IsSliding())
+            // by which it could walk off of because it is sliding, nor onto a
+            // collider the level does not know as a platform.
+            if (platform == null || platform.IsSliding())
             {
                 return false;
             }
@@ -349,7 +350,7 @@ public abstract class PlatformCollidableAI : MonoBehaviour, ICollidable
                         // are able to move on one side of the object, and off the other,
                         // so can safely move.
                         if (BoundingBox.Bottom < platform.Rectangle.Top
-                            || BoundingBox.Top > platform.Rectangle.Bottom)
+                            && BoundingBox.Top > platform.Rectangle.Bottom)
                         {
                             return false;
                         }
@@ -366,7 +367,7 @@ public abstract class PlatformCollidableAI : MonoBehaviour, ICollidable
                         // are able to move on one side of the object, and off the other,
                         // so can safely move.
                         if (BoundingBox.Bottom < platform.Rectangle.Top
-                            || BoundingBox.Top > platform.Rectangle.Bottom)
+                            && BoundingBox.Top > platform.Rectangle.Bottom)
                         {
                             return false;
                         }
@@ -447,9 +448,10 @@ public abstract class PlatformCollidableAI : MonoBehaviour, ICollidable
         }
         if (_sprite.collidable)
         { 
-            // bounds.size is the world-space size, so a scaled sprite gives this collider its
-            // scaled size.
-            _collider.size = _sprite.GetComponent<BoxCollider>().bounds.size;
+            // bounds.size is the world-space size, so it is divided by this object's scale to give
+            // the collider the sprite's size in the world.
+            Vector3 size = _sprite.GetComponent<BoxCollider>().bounds.size, scale = transform.lossyScale;
+            _collider.size = new Vector3(size.x / scale.x, size.y / scale.y, size.z / scale.z);
         }
     }
     #endregion

@@ -78,12 +78,12 @@ public class WheelBotBase : PlatformCollidableAI, IKillable
 
 	protected override void OnTriggerEnter(Collider other)
 	{
-		if (other.CompareTag("Player"))
+		if (other.CompareTag("Player") && status != Status.Death)
 		{
 			_player.Injure(DamageElement.Normal);
 			Die();
 		}
-		else if(status != Status.Sitting && other.CompareTag("Enemy"))
+		else if(status != Status.Sitting && status != Status.Death && other.CompareTag("Enemy"))
 		{
 			// Once moving, ramming another killable enemy destroys both.
 			IKillable target = (IKillable)other.GetComponent(typeof(IKillable));
@@ -273,10 +273,10 @@ public class WheelBotBase : PlatformCollidableAI, IKillable
             moveDirection = Direction.Left;
 	        _sprite.flipHorizontal = false; //Need to flip sprite as it's not designed as such
             velocity.x = -minSpeed;
-            // Turning left negates accel and topSpeed, so their signs follow the direction; this
-            // assumes a single call.
-            accel = -accel;
-            topSpeed = -topSpeed;
+            // Turning left makes accel and topSpeed negative, so their signs follow the direction
+            // however often it is called.
+            accel = -Mathf.Abs(accel);
+            topSpeed = -Mathf.Abs(topSpeed);
         }
     }
 
