@@ -316,16 +316,17 @@ public class AnimalBase : MonoBehaviour, IKillable {
 		case AnimalMovement.Following:
 			
 			// Near the target the desired speed follows the player's speed so the animal keeps
-			// pace. Under minSpeedRequired it stops; up to minSpeed it is raised to minSpeed;
-			// within desiredVelThreshold of the player's speed it takes that speed exactly.
+			// pace. Under minSpeedRequired in size it stops; up to minSpeed it is raised to minSpeed,
+			// keeping its sign; within desiredVelThreshold of the player's speed it takes that speed
+			// exactly.
 			if(Mathf.Abs(transform.position.x - targetPosition.x) < settings.distanceChecks.returnCheckX){
 				direct.x *= Mathf.Abs(_player.velocity.x);
-				if(direct.x < setting.minSpeed){
-					if(direct.x < setting.minSpeedRequired){
+				if(Mathf.Abs(direct.x) < setting.minSpeed){
+					if(Mathf.Abs(direct.x) < setting.minSpeedRequired){
 						direct.x = 0;
 					}
 					else{
-						direct.x = setting.minSpeed;
+						direct.x = Mathf.Sign(direct.x) * setting.minSpeed;
 					}
 				}
 				if(Mathf.Abs(direct.x - _player.velocity.x) < setting.desiredVelThreshold){
@@ -343,12 +344,12 @@ public class AnimalBase : MonoBehaviour, IKillable {
 			
 			if(Mathf.Abs(transform.position.y - targetPosition.y) < settings.distanceChecks.returnCheckY){
 				direct.y *= Mathf.Abs(_player.velocity.y);
-				if(direct.y < setting.minSpeed){
-					if(direct.y < setting.minSpeedRequired){
+				if(Mathf.Abs(direct.y) < setting.minSpeed){
+					if(Mathf.Abs(direct.y) < setting.minSpeedRequired){
 						direct.y = 0;
 					}
 					else{
-						direct.y = setting.minSpeed;
+						direct.y = Mathf.Sign(direct.y) * setting.minSpeed;
 					}
 				}
 				if(Mathf.Abs(direct.y - _player.velocity.y) < setting.desiredVelThreshold){
@@ -642,6 +643,7 @@ public class AnimalBase : MonoBehaviour, IKillable {
 	public void StopDeath(){
 		if(status == AnimalStatus.Death){
 			collider.enabled = true;
+			Vulnerable = true;
 			status = AnimalStatus.Fly;
 			PlayAnimation();
 			_sounds.PlayGenericSound("Saved");

@@ -188,6 +188,7 @@ public class AnimalEnemyAttack : MonoBehaviour {
 		yield return new WaitForSeconds(delay);
 		canAttack = true;
 
+		enemies.RemoveAll (obj => obj == null);
 		if (enemies.Count > 0) {
 			if (projectilePrefab != null) {
 				ShootProjectile ();

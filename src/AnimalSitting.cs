@@ -16,8 +16,8 @@ public class AnimalSitting : MonoBehaviour {
 	public int ringCount = 4;
 	public GameObject CryRingPrefab;
 	/// <summary>
-	/// Stays null when the animal is not Sad at Awake or no prefab is set; the cry loops then
-	/// iterate a null array.
+	/// Stays null when the animal is not Sad at Awake or no prefab is set; the cries then
+	/// activate no rings.
 	/// </summary>
 	private BabyRing[] _rings;
 	public bool singleCryFrame;
@@ -130,8 +130,10 @@ public class AnimalSitting : MonoBehaviour {
 		_sprite.PlayOnce("Cry");
 		_sounds.PlayGenericSound("Cry");
 
-		foreach (BabyRing ring in _rings) {
-			ring.Activate();
+		if (_rings != null) {
+			foreach (BabyRing ring in _rings) {
+				ring.Activate();
+			}
 		}
 
 		// Waits out the cry sound before going back to Sad, so the next cycle does not overlap it.
@@ -152,8 +154,10 @@ public class AnimalSitting : MonoBehaviour {
 				_sprite.PlayOnce("Cry");
 				_sounds.PlayGenericSound("Cry");
 
-				foreach (BabyRing ring in _rings) {
-					ring.Activate();
+				if (_rings != null) {
+					foreach (BabyRing ring in _rings) {
+						ring.Activate();
+					}
 				}
 				yield return new WaitForSeconds (_sounds["Cry"].length);
 				

@@ -257,7 +257,7 @@ public class Armadillo : MonoBehaviour, IKillable
 		}
 		else
 		{
-			_animator.transform.rotation = new Quaternion(0.0f, 0.0f, 0.0f, 0.0f);
+			_animator.transform.rotation = Quaternion.identity;
 		}
 	}
 	

@@ -211,6 +211,7 @@ public class DemonCrow : MonoBehaviour, IAIActivator, IKillable
 	public void Setup(GameObject obj)
 	{
 		status = Status.Flying;
+		Vulnerable = true;
 		collider.enabled = true;
 		transform.position = obj.transform.position;
 		OTAnimatingSprite tempSprite = obj.GetComponent<OTAnimatingSprite>();

@@ -42,7 +42,7 @@ public class Owl : MonoBehaviour {
 			pull.enabled = true;
 			transform.parent.collider.enabled = false;
 			// After a pull the head goes away, the body shows the pulled frame and Update stops.
-			Destroy(headSprite);
+			Destroy(headSprite.gameObject);
 			bodySprite.frameIndex = pulledIndex;
 			enabled = false;
 				

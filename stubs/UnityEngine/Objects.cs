@@ -78,7 +78,11 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public bool CompareTag(string t) { return go.tag == t; }
-		public Component GetComponent(Type t) { return go.Get(t); }
+		public Component GetComponent(Type t)
+		{
+			if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+			return go.Get(t);
+		}
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponents<T>() { return go.All<T>(false, false).ToArray(); }
