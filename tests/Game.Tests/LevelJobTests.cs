@@ -83,7 +83,7 @@ public class LevelJobTests
 	}
 
 	// Runs right from the start, up onto the ledge at 18..22 and on until x.
-	void RunTo(float x)
+	internal static void RunTo(Runner r, float x)
 	{
 		r.Do("key d");
 		Until(() => X >= 16);
@@ -179,7 +179,7 @@ public class LevelJobTests
 	public void AttackKillsTheGooAndFillsTheMeter()
 	{
 		Play("1-2");
-		RunTo(27.5f);
+		RunTo(r, 27.5f);
 		Assert.NotNull(GameObject.Find("Goo"));
 		r.Do("hold d");
 		Assert.Equal(PlayerStatus.Attacking, Hero.Status);
@@ -219,7 +219,7 @@ public class LevelJobTests
 	public void RunnerClimbsTheWallAndGoesOverTheTop()
 	{
 		Play("1-1");
-		RunTo(44);
+		RunTo(r, 44);
 		Until(() => Hero.Status == PlayerStatus.Climb, 120);
 		float x = X, y = Y;
 		EngineHost.Step(20);
@@ -250,7 +250,7 @@ public class LevelJobTests
 	public void BreakingTheCageFreesTheBabyWhoFollowsForTheBabyPoint()
 	{
 		Play("1-2");
-		RunTo(27.5f);
+		RunTo(r, 27.5f);
 		r.Do("key d");
 		Until(() => X >= 36);
 		AnimalBase baby = GameObject.FindWithTag("Animal").GetComponent<AnimalBase>();
@@ -273,7 +273,7 @@ public class LevelJobTests
 	{
 		Play("1-2");
 		Assert.Equal(2, Count(Screen, "cw_life.png"));
-		RunTo(32);
+		RunTo(r, 32);
 		Assert.Equal(1, Hero.Health);
 		Assert.Equal(1, Count(Screen, "cw_life.png"));
 		r.Do("key esc");
@@ -336,7 +336,7 @@ public class LevelJobTests
 	public void ContinueOnTheWinScreenStartsTheNextLevel()
 	{
 		Play("1-1");
-		RunTo(55);
+		RunTo(r, 55);
 		Until(() => Shows("screen Win Screen"), 120);
 		Assert.Contains("> Button \"Continue\"", Screen);
 		r.Do("key enter");
@@ -362,7 +362,7 @@ public class LevelJobTests
 	public void ReplayingAWonLevelKeepsTheHud()
 	{
 		Play("1-2");
-		RunTo(55);
+		RunTo(r, 55);
 		Until(() => Shows("screen Win Screen"), 120);
 		r.Do("key left");
 		Assert.Contains("> Button \"Replay\"", Screen);

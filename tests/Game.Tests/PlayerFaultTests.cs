@@ -8,15 +8,6 @@ public class PlayerFaultTests
 {
 	static T Find<T>() where T : UnityEngine.Object { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }
 
-	// Runs right from the start, up onto the ledge at 18..22 and on until x.
-	static void RunTo(Runner r, float x)
-	{
-		r.Do("key d");
-		Until(() => X >= 16);
-		r.Do("key w");
-		Until(() => X >= x);
-	}
-
 	// One frame with the key down, then one with it up.
 	static void Tap(KeyCode key)
 	{

@@ -12,10 +12,7 @@ public class TerrainPieceTests
 	void RunTo(string level, float x)
 	{
 		r = Enter(level);
-		r.Do("key d");
-		Until(() => X >= 16);
-		r.Do("key w");
-		Until(() => X >= x);
+		LevelJobTests.RunTo(r, x);
 	}
 
 	[Fact]
