@@ -33,8 +33,8 @@ public class AnimalEnemyAttack : MonoBehaviour {
 	/// without charge at the enemy.
 	/// </summary>
 	public void OnEnemySpot(Transform enemy){
-		IKillable k = (IKillable)enemy.GetComponent (typeof(IKillable));
-		if (k != null) {
+		IKillable killable = (IKillable)enemy.GetComponent (typeof(IKillable));
+		if (killable != null) {
 			enemies.Add (enemy);
 			if (canAttack) {
 				if (projectilePrefab != null) {
@@ -65,8 +65,8 @@ public class AnimalEnemyAttack : MonoBehaviour {
 
 			
 			for (int i = 0; i < enemies.Count; i++) {
-				IKillable k = (IKillable)enemies[i].GetComponent (typeof(IKillable));
-				if(k.Vulnerable){
+				IKillable killable = (IKillable)enemies[i].GetComponent (typeof(IKillable));
+				if(killable.Vulnerable){
 					target = enemies[i];
 					break;
 				}
@@ -138,10 +138,10 @@ public class AnimalEnemyAttack : MonoBehaviour {
 				                                 enemyCenter.y - transform.position.y);
 				direction /= direction.magnitude;
 				
-				int layer = 1 << enemy.gameObject.layer;
+				int layerMask = 1 << enemy.gameObject.layer;
 				
 				RaycastHit hitInfo;
-				if (Physics.Raycast (transform.position, new Vector3(direction.x, direction.y, 0), out hitInfo, 3f, layer)) {
+				if (Physics.Raycast (transform.position, new Vector3(direction.x, direction.y, 0), out hitInfo, 3f, layerMask)) {
 					if(hitInfo.collider == enemy.collider)
 					{
 						_base.status = AnimalStatus.Attacking;
