@@ -100,9 +100,9 @@ public class AnimalBase : MonoBehaviour, IKillable {
 		_sounds = GetComponent<PlatformSound>();
 
 
-		GameObject o = GameObject.FindGameObjectWithTag ("TheDarkness");
-		if (o != null) {
-			_darkness = o.GetComponent<TheDarkness>();
+		GameObject darknessObject = GameObject.FindGameObjectWithTag ("TheDarkness");
+		if (darknessObject != null) {
+			_darkness = darknessObject.GetComponent<TheDarkness>();
 		}
 
 		_detector = transform.FindChild("Detector").GetComponent<AnimalDetector>();

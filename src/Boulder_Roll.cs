@@ -23,10 +23,10 @@ public class Boulder_Roll : MonoBehaviour, IAIActivator
 	
 	void Awake()
 	{
-		GameObject tmpObj = GameObject.FindGameObjectWithTag("Player");
-		if(tmpObj != null)
+		GameObject playerObject = GameObject.FindGameObjectWithTag("Player");
+		if(playerObject != null)
 		{
-			_player = tmpObj.GetComponent<PlatformPlayer>();
+			_player = playerObject.GetComponent<PlatformPlayer>();
 		}
 		
 		_sprite = GetComponentInChildren<OTSprite>();
