@@ -13,11 +13,11 @@ public class Breakable : MonoBehaviour {
 	public void OnTriggerStay(Collider other ) {
 		if (other.tag == "Player" && _player.CheckAttacking()) {
 			_player.AttackMadeContact();
-			GameObject brink = (GameObject)Instantiate (BreakPrefab, transform.position, transform.rotation);
+			GameObject breakEffect = (GameObject)Instantiate (BreakPrefab, transform.position, transform.rotation);
 			// Destroy takes effect at the end of the frame, so this object's transform and name
 			// stay usable for the lines below.
 			Destroy (gameObject);
-			OTAnimatingSprite sprite = brink.GetComponent<OTAnimatingSprite>();
+			OTAnimatingSprite sprite = breakEffect.GetComponent<OTAnimatingSprite>();
 			// Appends the crate's name to the break effect's name.
 			sprite.name += name;
 			sprite.position = new Vector2(transform.position.x, transform.position.y);
