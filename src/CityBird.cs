@@ -36,7 +36,7 @@ public class CityBird : MonoBehaviour {
 	private void Start()
 	{
 		_sprite.PlayOnce("Sitting");
-		(_sprite as MonoBehaviour).enabled = false;
+		_sprite.enabled = false;
 	}
 
 	private void OnTriggerEnter(Collider other)
@@ -55,7 +55,7 @@ public class CityBird : MonoBehaviour {
 	private void ScareBird()
 	{
 		scared = true;
-		(_sprite as MonoBehaviour).enabled = true;
+		_sprite.enabled = true;
 		_sound.PlayGenericSound("Fly");
 		SphereCollider coll = GetComponent<SphereCollider>();
 		if(coll != null)
@@ -89,7 +89,7 @@ public class CityBird : MonoBehaviour {
 		}
 		else
 		{
-			(_sprite as MonoBehaviour).enabled = true;
+			_sprite.enabled = true;
 		}
 		
 		this.collider.enabled = false;
