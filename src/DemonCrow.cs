@@ -137,7 +137,7 @@ public class DemonCrow : MonoBehaviour, IAIActivator, IKillable
 					vertDirection = VertDirection.Flipped;
 				}
 			}
-			_sprite.position = (Vector3)new Vector3(startPos.x + xVel, startPos.y + yCalc);
+			_sprite.position = new Vector3(startPos.x + xVel, startPos.y + yCalc);
 			
 			if(enableRotation)
 			{
