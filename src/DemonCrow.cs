@@ -28,7 +28,7 @@ public class DemonCrow : MonoBehaviour, IAIActivator, IKillable
 	private PlatformSound _sound;
 	private const float WaveHeightMultiplier = 0.98f;
 	private Vector2 startPos = new Vector2(0,0);
-	private float xVel;
+	private float xTravelled;
 	private float xAlter;
 	private float refRotate = 0;
 	private float rotation = 0;
@@ -110,9 +110,9 @@ public class DemonCrow : MonoBehaviour, IAIActivator, IKillable
     {
         if (status == Status.Flying)
 		{
-			// xVel is distance travelled along x since Prepare; its sign sets the direction.
-			xVel += waveSpeed*Time.deltaTime;
-			float yCalc = waveHeight*Mathf.Sin(waveWidth*(xVel+xAlter));
+			// xTravelled is the distance travelled along x since Prepare; its sign sets the direction.
+			xTravelled += waveSpeed*Time.deltaTime;
+			float yCalc = waveHeight*Mathf.Sin(waveWidth*(xTravelled+xAlter));
 			if(direction == HoriDirection.Left)
 			{
 				// Vertical direction flips near the crests, at 98% of waveHeight, since the sine
@@ -137,7 +137,7 @@ public class DemonCrow : MonoBehaviour, IAIActivator, IKillable
 					vertDirection = VertDirection.Flipped;
 				}
 			}
-			_sprite.position = new Vector3(startPos.x + xVel, startPos.y + yCalc);
+			_sprite.position = new Vector3(startPos.x + xTravelled, startPos.y + yCalc);
 			
 			if(enableRotation)
 			{
@@ -248,7 +248,7 @@ public class DemonCrow : MonoBehaviour, IAIActivator, IKillable
         // The wave is measured from the position at preparation time.
         startPos.x = _sprite.position.x;
         startPos.y = _sprite.position.y;
-        xVel = 0;
+        xTravelled = 0;
 
         refRotate = 0;
         rotation = 0;
