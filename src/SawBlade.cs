@@ -55,7 +55,7 @@ public class SawBlade : MonoBehaviour {
 	
 	private void Start()
 	{
-		((OTSprite)GetComponent<OTSprite>()).enabled = false;
+		GetComponent<OTSprite>().enabled = false;
 		if(!stationary)
 		{
 			StartCoroutine(MoveSaw());
