@@ -112,14 +112,14 @@ public class TankBot : PlatformCollidableAI, IKillable
             spark1.visible = false;
             spark2.visible = false;
 
-            spark1.onAnimationFinish += delegate(OTObject obj)
+            spark1.onAnimationFinish += delegate(OTObject spark)
             {
-                obj.visible = false;
+                spark.visible = false;
             };
 
-            spark2.onAnimationFinish += delegate(OTObject obj)
+            spark2.onAnimationFinish += delegate(OTObject spark)
             {
-                obj.visible = false;
+                spark.visible = false;
             };
 
             StartCoroutine(AnimateSparks());
@@ -206,11 +206,11 @@ public class TankBot : PlatformCollidableAI, IKillable
     /// </summary>
     public void Die()
     {
-        bool creature = false;
+        bool diesNow = false;
 
         if (status == Status.Standing)
         {
-            creature = true;
+            diesNow = true;
             // Standing and wandering use different death animations.
             _sprite.PlayOnce("Death");
         }
@@ -220,11 +220,11 @@ public class TankBot : PlatformCollidableAI, IKillable
         }
         else if (status == Status.Wandering)
         {
-            creature = true;
+            diesNow = true;
             _sprite.PlayOnce("Death2");
         }
 
-        if (creature)
+        if (diesNow)
         {
             status = Status.Death;
             _sound.PlayGenericSound("Death");
