@@ -332,15 +332,15 @@ public class WheelBotBase : PlatformCollidableAI, IKillable
 	{
 		//Determine ai-player normal trajectory
 		Vector2 playerPos = new Vector2(_player.transform.position.x + _player.velocity.x / 2, _player.transform.position.y + _player.velocity.y / 2);
-		Vector2 pos = new Vector2(playerPos.x - transform.position.x, playerPos.y - transform.position.y); 
-		pos /= pos.magnitude;
+		Vector2 direction = new Vector2(playerPos.x - transform.position.x, playerPos.y - transform.position.y); 
+		direction /= direction.magnitude;
 		
 		//Correct direction check
-		if( (moveDirection == Direction.Left && pos.x < 0.0f)
-	   	|| (moveDirection == Direction.Right && pos.x > 0.0f))
+		if( (moveDirection == Direction.Left && direction.x < 0.0f)
+	   	|| (moveDirection == Direction.Right && direction.x > 0.0f))
 	    {   
 
-			velocity = new Vector2(pos.x * jumpForceX, (pos.y * jumpForceY));
+			velocity = new Vector2(direction.x * jumpForceX, (direction.y * jumpForceY));
 			status = Status.Jumping;
 			onGround = false;
 
