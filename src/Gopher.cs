@@ -44,7 +44,7 @@ public class Gopher : MonoBehaviour {
 
 	}
 
-	private void OnAnimationFinish(OTObject obj){
+	private void OnAnimationFinish(OTObject owner){
 
 		switch(_sprite.animationFrameset){
 		case "PopUp":
