@@ -28,7 +28,7 @@ public class CamCutscene : CamObjectBase {
 	/// <summary>
 	/// Index of the current cutscene target.
 	/// </summary>
-	private int x;
+	private int targetIndex;
 	private float timer;
 	private float zoomVelocity;
 	private Vector2 velocity = new Vector2(0, 0);
@@ -42,8 +42,8 @@ public class CamCutscene : CamObjectBase {
 		public bool collisionActivated = true;
 		public ReturnSettings returnSetting;
 		/// <summary>
-		/// Set from outside, presumably by the proximity check, and reset on every new target; it
-		/// moves the state machine on.
+		/// Set by the proximity check when the focus reaches the target, and reset on every new
+		/// target; it moves the state machine on.
 		/// </summary>
 		public bool collided;
 		public bool haltCameraObjects = true;
@@ -147,7 +147,7 @@ if (baseSettings.collisionActivated) {
 		switch (status) {
 			case Status.Setup : 
 				// reset cutscene vars
-				x = 0;
+				targetIndex = 0;
 				// The zoom at start is kept so the return can restore it.
 				startZoom = OT.view.zoom;
 				targetZoom = startZoom;
@@ -181,7 +181,7 @@ if (baseSettings.collisionActivated) {
 				_proximityCheck.SetCutsceneObject(GetComponent<CamCutscene>());
 				
 				// set first target
-				NewTarget(cutsceneTargets[x].target, cutsceneTargets[x].proximityCheck, cutsceneTargets[x].zoomAdjust, cutsceneTargets[x].zoomSmooth);
+				NewTarget(cutsceneTargets[targetIndex].target, cutsceneTargets[targetIndex].proximityCheck, cutsceneTargets[targetIndex].zoomAdjust, cutsceneTargets[targetIndex].zoomSmooth);
 				
 				// run cutscene loop
 				status = Status.MovingTowards;
@@ -189,8 +189,8 @@ if (baseSettings.collisionActivated) {
 						
 			case Status.MovingTowards : 
 				if (baseSettings.collided == false) {
-					Vector3 cTarget = cutsceneTargets[x].target.transform.position;
-					MoveFocus(new Vector3 (cTarget.x, cTarget.y, camFocus.transform.position.z), cutsceneTargets[x].travelSmooth);
+					Vector3 cTarget = cutsceneTargets[targetIndex].target.transform.position;
+					MoveFocus(new Vector3 (cTarget.x, cTarget.y, camFocus.transform.position.z), cutsceneTargets[targetIndex].travelSmooth);
 				}
 				else {
 					// Wait time is measured from arrival, not from when the cutscene began.
@@ -200,16 +200,16 @@ if (baseSettings.collisionActivated) {
 			break;
 			
 			case Status.Waiting :
-				if (Time.time - timer < cutsceneTargets[x].waitTime) {
-					Vector3 cTarget = cutsceneTargets[x].target.transform.position;
+				if (Time.time - timer < cutsceneTargets[targetIndex].waitTime) {
+					Vector3 cTarget = cutsceneTargets[targetIndex].target.transform.position;
 					// Keeps tracking the target while waiting, so moving targets stay framed.
-					MoveFocus(new Vector3 (cTarget.x, cTarget.y, camFocus.transform.position.z), cutsceneTargets[x].travelSmooth);
+					MoveFocus(new Vector3 (cTarget.x, cTarget.y, camFocus.transform.position.z), cutsceneTargets[targetIndex].travelSmooth);
 				}
 				else {
-					++x;
+					++targetIndex;
 
 					// check if we're at the end of the targets
-					if (x == cutsceneTargets.Length) {
+					if (targetIndex == cutsceneTargets.Length) {
 						// check return setting
 						if (baseSettings.returnSetting == ReturnSettings.Disabled) {
 							EndCutscene();
@@ -223,7 +223,7 @@ if (baseSettings.collisionActivated) {
 					}
 					else {
 						status = Status.MovingTowards;
-						NewTarget(cutsceneTargets[x].target, cutsceneTargets[x].proximityCheck, cutsceneTargets[x].zoomAdjust, cutsceneTargets[x].zoomSmooth);
+						NewTarget(cutsceneTargets[targetIndex].target, cutsceneTargets[targetIndex].proximityCheck, cutsceneTargets[targetIndex].zoomAdjust, cutsceneTargets[targetIndex].zoomSmooth);
 					}
 					timer = Time.time;
 				}
