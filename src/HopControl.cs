@@ -14,8 +14,8 @@ public class HopControl : CAndWControl {
 	}
 
 	protected void Update() {
-		InputControl A = InputManager.ActiveDevice.Action1;
-		if (A.WasPressed) {
+		InputControl jump = InputManager.ActiveDevice.Action1;
+		if (jump.WasPressed) {
 			controls.Player.Hop();
 		}
 	}
