@@ -10,8 +10,8 @@ public class GrantAbilities : MonoBehaviour {
 	/// </summary>
 	protected void Awake() {
 		// Each listed ability is learned before any Start runs in this scene.
-		foreach (var ca in abilities) {
-			GameProgress.instance.Learn(ca);
+		foreach (var ability in abilities) {
+			GameProgress.instance.Learn(ability);
 		}
 	}
 }
