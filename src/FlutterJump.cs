@@ -39,10 +39,10 @@ public class FlutterJump : CAndWControl
         {
             if (controls.Player.Status == PlayerStatus.Jumping && controls.Player.velocity.y > 0 && id == jumpId)
             {
-                CAndWSettings s = controls.Player.Settings;
+                CAndWSettings settings = controls.Player.Settings;
                 // Held jumps cancel gravity by the fraction 1 - min/max. With min 2 and max 4,
                 // half of gravity is pushed back, so the jump reaches the maximum height.
-                controls.Player.ApplyForce(new Vector2(0, s.gravity.acceleration * (1 - s.jump.minHeight / s.jump.maxHeight) * Time.deltaTime));
+                controls.Player.ApplyForce(new Vector2(0, settings.gravity.acceleration * (1 - settings.jump.minHeight / settings.jump.maxHeight) * Time.deltaTime));
             }
         };
         controls.DirectionReleased += delegate(object sender, int id)
@@ -71,8 +71,8 @@ public class FlutterJump : CAndWControl
         {
             if (controls.Player.Status == PlayerStatus.Jumping && controls.Player.velocity.y > 0)
             {
-                CAndWSettings s = controls.Player.Settings;
-                controls.Player.ApplyForce(new Vector2(0, s.gravity.acceleration * (1 - s.jump.minHeight / s.jump.maxHeight) * Time.deltaTime));
+                CAndWSettings settings = controls.Player.Settings;
+                controls.Player.ApplyForce(new Vector2(0, settings.gravity.acceleration * (1 - settings.jump.minHeight / settings.jump.maxHeight) * Time.deltaTime));
             }
         }
         else if (jump.WasReleased && controls.Player.Jumping())
