@@ -33,47 +33,47 @@ public class DarkenedGUI : MonoBehaviour
   /// </summary>
   public UISprite AddCustomSprite(int depth, Color color, string spriteName = defaultName, bool addToDestroy = true)
   {
-    var temp = darkGuiManager.addSprite(spriteName, 0, 0, depth);
+    var sprite = darkGuiManager.addSprite(spriteName, 0, 0, depth);
 
-    temp.color = color;
+    sprite.color = color;
 
     if (addToDestroy)
     {
-      _sprites.AddLast(temp);
+      _sprites.AddLast(sprite);
     }
 
-    return temp;
+    return sprite;
   }
 
 
   public UIButton AddCustomSprite(int depth, Color color, UIxAnchor xAnchor, UIyAnchor yAnchor, string spriteName = defaultName, bool addToDestroy = true)
   {
-    var temp = MenuBase.BuildButton(darkGuiManager, spriteName, xAnchor, yAnchor, 0, 0, depth);
-    temp.color = color;
+    var button = MenuBase.BuildButton(darkGuiManager, spriteName, xAnchor, yAnchor, 0, 0, depth);
+    button.color = color;
 
     if (addToDestroy)
     {
-      _sprites.AddLast(temp);
+      _sprites.AddLast(button);
     }
 
-    return temp;
+    return button;
   }
 
   public UISprite AddBackground(int depth = 10, float alpha = 0.6f, string spriteName = defaultName, float colorValue = 1f)
   {
-    var temp = darkGuiManager.addSprite(spriteName, 0, 0, depth);
+    var background = darkGuiManager.addSprite(spriteName, 0, 0, depth);
     // Sizing at 110% of the screen and centering leaves a margin on every side so no screen edge
     // shows.
-    temp.setSize(Screen.width * 1.1f,
-                 Screen.height * 1.1f);
+    background.setSize(Screen.width * 1.1f,
+                       Screen.height * 1.1f);
 
-    temp.color = new Color(colorValue, colorValue, colorValue, alpha);
-    temp.positionCenter();
+    background.color = new Color(colorValue, colorValue, colorValue, alpha);
+    background.positionCenter();
 
     // Backgrounds are always tracked; there is no opt-out as in the other builders.
-    _sprites.AddLast(temp);
+    _sprites.AddLast(background);
 
-    return temp;
+    return background;
   }
 
   public UIButton AddBackgroundButton(int depth, float alpha, Action callback, string buttonName = defaultName, bool addToDestroy = true)
