@@ -20,13 +20,13 @@ public class GenericSoundScript : SoundBaseScript {
 	public AudioClip this[string soundName] {
 		get {
 			if (sounds != null && sounds.Length > 0) {
-				List<Sound> tempSounds = new List<Sound>();
+				List<Sound> matches = new List<Sound>();
 
 				for (int i = 0; i < sounds.Length; i++)
-					if (soundName == sounds[i].audioName) tempSounds.Add(sounds[i]);
+					if (soundName == sounds[i].audioName) matches.Add(sounds[i]);
 
-				if (tempSounds.Count == 1)  return tempSounds[0].clip;
-				if (tempSounds.Count > 1)  return tempSounds[Random.Range(0, tempSounds.Count)].clip;
+				if (matches.Count == 1)  return matches[0].clip;
+				if (matches.Count > 1)  return matches[Random.Range(0, matches.Count)].clip;
 			}
 			return null;
 		}
@@ -44,12 +44,12 @@ public class GenericSoundScript : SoundBaseScript {
 		PlaySound(this[soundName]);
 	}
 	
-	public void PlaySoundAtPoint(string soundName, Vector3 p) {
+	public void PlaySoundAtPoint(string soundName, Vector3 point) {
 		AudioClip clip = this[soundName];
 
 		// PlayClipAtPoint creates its own temporary source, so only the volume is taken from this
 		// component.
-		if (clip != null) AudioSource.PlayClipAtPoint(clip, p, audio.volume);
+		if (clip != null) AudioSource.PlayClipAtPoint(clip, point, audio.volume);
 	}
 	
 	/// <summary>
@@ -58,9 +58,9 @@ public class GenericSoundScript : SoundBaseScript {
 	/// </summary>
 	public void DisableAudio() {
 		AudioSource[] sources = GetComponents<AudioSource>();
-		foreach (AudioSource s in sources) {
-			s.volume = 0;
-			s.Stop();
+		foreach (AudioSource source in sources) {
+			source.volume = 0;
+			source.Stop();
 		}
 	}
 }
