@@ -199,10 +199,10 @@ public class CamInterestPoint : CamObjectBase
         {
             case DistanceType.Horizontal:
                 // Distance is from this object's center to the trigger object, on the chosen axis.
-                distFromTrigger = Mathf.Abs(base.transform.position.x - lastKnownPosition.x);
+                distFromTrigger = Mathf.Abs(transform.position.x - lastKnownPosition.x);
                 break;
             case DistanceType.Vertical:
-                distFromTrigger = Mathf.Abs(base.transform.position.y - lastKnownPosition.y);
+                distFromTrigger = Mathf.Abs(transform.position.y - lastKnownPosition.y);
                 break;
             case DistanceType.DistanceFormula:
                 distFromTrigger = Vector2.Distance(transform.position, lastKnownPosition);
