@@ -384,12 +384,12 @@ public class CamGeneralSettings : MonoBehaviour
 		if(disableCameraObjects == false)
 		{
 			// Update objects of Ignore status, ignores all other objects that are in the level
-			ignorePriorities.ForEach(delegate(CamObjectBase obj) 
+			ignorePriorities.ForEach(delegate(CamObjectBase camObject) 
 			{
 				// Ignore-priority objects always run, regardless of what the defined-priority list
 				// contains.
-				if(obj.GetObjectType() == CamObjectBase.CamObjectType.Update)
-					obj.UpdateObject();
+				if(camObject.GetObjectType() == CamObjectBase.CamObjectType.Update)
+					camObject.UpdateObject();
 			});
 
 			// Update objects based of defined priority
@@ -436,12 +436,12 @@ public class CamGeneralSettings : MonoBehaviour
 		if(disableCameraObjects == false)
 		{
 			// Update objects of Ignore status, ignores all other objects that are in the level
-			ignorePriorities.ForEach(delegate(CamObjectBase obj) 
+			ignorePriorities.ForEach(delegate(CamObjectBase camObject) 
 			{
 				// Same priority filtering as UpdateCamObjects, but it runs only the OneTime
 				// objects, once per call.
-				if(obj.GetObjectType() == CamObjectBase.CamObjectType.OneTime)
-					obj.UpdateObject();
+				if(camObject.GetObjectType() == CamObjectBase.CamObjectType.OneTime)
+					camObject.UpdateObject();
 			});
 			
 			// Update objects based of defined priority
