@@ -56,12 +56,12 @@ public class SpaceHUD : PauseMenu {
 	protected override bool GameMenuVisibility {
 		set {
 			// Note the inversion: the parts are hidden when the game menu is not shown.
-			bool visible = !value;
+			bool hidden = !value;
 
-			_raceBackground.hidden = visible;
-			_raceDarkness.hidden = visible;
-			_raceCap.hidden = visible;
-			_container.hidden = visible;
+			_raceBackground.hidden = hidden;
+			_raceDarkness.hidden = hidden;
+			_raceCap.hidden = hidden;
+			_container.hidden = hidden;
 
 			if (value)
 				UpdateRaceDarkness();
@@ -131,9 +131,9 @@ public class SpaceHUD : PauseMenu {
 		// the container, so the bar always spans the free vertical space.
 		raceScale = (Screen.height - _container.height) / (_raceBackground.height + _raceCap.height);
 
-		// Slide distance for the tip label and darkness marker when the pause menu opens; the
-		// value 45 matches raceX, so the race bar shifts by exactly its hidden width.
-		raceDelta = new Vector3(45 * raceScale, 0, 0);
+		// Slide distance for the tip label and darkness marker when the pause menu opens; it is
+		// raceX scaled, so the race bar shifts by exactly its hidden width.
+		raceDelta = new Vector3(raceX * raceScale, 0, 0);
 
 		_raceCap.setSize(_raceCap.width * raceScale, _raceCap.height * raceScale);
 		_raceCap.parentUIObject = _container;
@@ -169,8 +169,8 @@ public class SpaceHUD : PauseMenu {
 	#region UI Control
 	protected override void PositionFacecam() {
 		Everyplay.FaceCamSetPreviewOrigin(Everyplay.FaceCamPreviewOrigin.BottomLeft);
-		Everyplay.FaceCamSetPreviewPositionX(13);
-		Everyplay.FaceCamSetPreviewPositionY(13);
+		Everyplay.FaceCamSetPreviewPositionX(FACECAM_X);
+		Everyplay.FaceCamSetPreviewPositionY(FACECAM_Y);
 	}
 	protected override void ShowPauseMenu() {
 		_container.manager.StartCoroutine(new UIAnimation(
