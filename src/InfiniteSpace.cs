@@ -99,9 +99,7 @@ public class InfiniteSpace : MonoBehaviour {
 		enabled = false;
 	}
 	protected void Update() {
-		float deltaDistance = _spaceship.Velocity.y * Time.deltaTime;
-		
-		DistanceTraveled += deltaDistance;
+		DistanceTraveled += _spaceship.Velocity.y * Time.deltaTime;
 
 		_hud.CountdownDistance = Mathf.FloorToInt(DistanceTraveled * levelScale);
 		// One when the darkness has caught up, zero at raceBottomDistance behind, negative beyond
@@ -165,7 +163,7 @@ public class InfiniteSpace : MonoBehaviour {
 		if (cloudPrefabs.Length > 0) {
 			for (int i = 0; i < cloudCount; i++) {
 				int index = Random.Range(0, cloudPrefabs.Length);
-				GameObject cloud = Instantiate(cloudPrefabs[index]) as GameObject;
+				GameObject cloud = Instantiate(cloudPrefabs[index]);
 				Vector3 position = cloud.transform.position;
 				position.x = Random.Range(min, max);
 				cloud.transform.position = position;

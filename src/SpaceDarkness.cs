@@ -45,8 +45,7 @@ public class SpaceDarkness : MonoBehaviour
         speed = (spaceship.ScaledBaseSpeed + (spaceship.ScaledBaseSpeed*spaceship.boostMultiplier))/2;
         // The darkness closes in while the ship is slower than the target speed and falls back
         // while the ship is boosted. 0.025 scales the speed difference into darkness velocity.
-        float a = (speed - spaceship.Velocity.y) * 0.025f;
-        movement.y = a;
+        movement.y = (speed - spaceship.Velocity.y) * 0.025f;
         
         cm.targetVelocity = movement;
         // Both velocities are set so the darkness follows the new value at once, without easing

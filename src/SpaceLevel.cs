@@ -76,8 +76,8 @@ public class SpaceLevel : Level
     protected override void Awake()
     {
         base.Awake();
-        // -1 keeps the screen from dimming during play.
-        Screen.sleepTimeout = -1;
+        // Keeps the screen from dimming during play.
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         _regularStars = stars.image;
         DistanceTraveled = 0;
         _hud = GetComponent<SpaceHUD>();
@@ -159,8 +159,7 @@ public class SpaceLevel : Level
 
     protected void Update()
     {
-        float delta = _spaceship.Velocity.y * Time.deltaTime;
-        DistanceTraveled += delta;
+        DistanceTraveled += _spaceship.Velocity.y * Time.deltaTime;
         // Shown in hundredths of world units: 1234 remaining displays as 12.
         _hud.CountdownDistance = Mathf.RoundToInt((length - DistanceTraveled) * 0.01f);
         // 1 when the darkness is level with the ship, 0 when it is raceBottomDistance behind.
@@ -267,7 +266,7 @@ public class SpaceLevel : Level
         _hud.ShowTip("Approaching\nDestination", 3);
         yield return new WaitForSeconds(1);
 
-        OTSprite endCapSprite = ((GameObject)Instantiate(endCapPrefab)).GetComponent<OTSprite>();
+        OTSprite endCapSprite = Instantiate(endCapPrefab).GetComponent<OTSprite>();
         // Placed one sprite height above the view top, then slid down to the view top over 4
         // seconds while the ship moves to the end.
         endCapSprite.position = new Vector2(0, OT.view.worldRect.yMax + endCapSprite.size.y);

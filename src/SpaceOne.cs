@@ -49,7 +49,7 @@ public class SpaceOne : MonoBehaviour {
 
 	private IEnumerator SpaceOneOpeningCinematic(){
 
-		((OTSprite)atmosphere.GetComponent<OTSprite>()).enabled = false;
+		atmosphere.GetComponent<OTSprite>().enabled = false;
 
 		// Clouds are spread across the view width centred on 0; with a resolution of 960 that is
 		// -480 to 480.
@@ -65,7 +65,7 @@ public class SpaceOne : MonoBehaviour {
 			while(currentCloudCount < cloudCount){
 
 				int cloudIndex = Random.Range(0, cloudPrefabs.Length);
-				GameObject cloud = Instantiate(cloudPrefabs[cloudIndex]) as GameObject;
+				GameObject cloud = Instantiate(cloudPrefabs[cloudIndex]);
 				
 				Vector3 cloudPosition = cloud.transform.position;
 				cloudPosition.x = Random.Range(min, max);
