@@ -124,7 +124,7 @@ public class FallingGUI : PauseMenu {
         // Layouts are written for a 640-pixel-tall screen, so 1280 pixels of height gives a factor
         // of 2.
         ScaleFactor = Screen.height/640f;
-        _boosterSprite = UI.firstToolkit.addSprite("clock_Effect.png", 0, 0, controlsPopupY);
+        _boosterSprite = UI.firstToolkit.addSprite("clock_Effect.png", 0, 0, 15);
         // Scales the boost overlay so its height fills the screen while keeping its aspect ratio.
         float scale = Screen.height/_boosterSprite.height;
         _boosterSprite.setSize(_boosterSprite.width*scale, _boosterSprite.height*scale);
@@ -271,7 +271,7 @@ public class FallingGUI : PauseMenu {
             controlsPopupBackgroud = controlsPopupToolkit.addSprite("controls_background.png", 0, 0);
             controlsPopupBackgroud.setSize(controlsPopupBackgroud.width*ScaleFactor,
                                            controlsPopupBackgroud.height*ScaleFactor);
-            controlsPopupBackgroud.pixelsFromCenter(Mathf.RoundToInt(15*ScaleFactor),
+            controlsPopupBackgroud.pixelsFromCenter(Mathf.RoundToInt(controlsPopupY*ScaleFactor),
                                                     Mathf.RoundToInt(controlsPopupX*ScaleFactor));
         }
         else {
@@ -474,7 +474,7 @@ public class FallingGUI : PauseMenu {
     // Actually spawns the goo spatter.
     private IEnumerator ShowSplatter(Vector2 position) {
         // Splatters use the same depth as the boost overlay.
-        UISprite splatter = UI.firstToolkit.addSprite(splatterImages[Random.Range(0, splatterImages.Length)], 0, 0, controlsPopupY);
+        UISprite splatter = UI.firstToolkit.addSprite(splatterImages[Random.Range(0, splatterImages.Length)], 0, 0, 15);
         splatter.setSize(splatter.width*ScaleFactor, splatter.height*ScaleFactor);
         // Starts transparent and fades in over a random time between the minimum and maximum.
         splatter.color = new Color(1, 1, 1, 0);

@@ -245,7 +245,7 @@ public class InfiniteSpaceHUD : PauseMenu {
 	}
 	
 	protected override void AddHeart() { 
-		AddHeart(UI.firstToolkit, "space_Life.png", _container, SCORE_Y, 180, 102);
+		AddHeart(UI.firstToolkit, "space_Life.png", _container, 32, 180, 102);
 	}
 	protected override void RemoveHeart() {	RemoveHeart("space_LifeLost.png"); }
 	
