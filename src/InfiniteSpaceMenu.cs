@@ -218,9 +218,9 @@ public class InfiniteSpaceMenu : MenuBase
 	private UITextInstance BuildText( string text, float scale, Color color, int depth = -2, float xPos = 0, float yPos = 0 )
 	{
 		// Scale is multiplied by the screen fit factor, so 1.0 means the fitted base size.
-		UITextInstance temp = _font.addTextInstance(text, xPos, yPos, MenuBase.ScaleFactorToFit * scale, depth, color);
-		textDestruct.AddLast(temp);
-		return temp;
+		UITextInstance textInstance = _font.addTextInstance(text, xPos, yPos, MenuBase.ScaleFactorToFit * scale, depth, color);
+		textDestruct.AddLast(textInstance);
+		return textInstance;
 	}
 	
 	// Medal.

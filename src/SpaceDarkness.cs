@@ -9,7 +9,7 @@ using UnityEngine;
 public class SpaceDarkness : MonoBehaviour
 {
     Spaceship spaceship;
-    ConstantMovement cm;
+    ConstantMovement constantMovement;
 
     Vector2 movement;
     float speed;
@@ -26,7 +26,7 @@ public class SpaceDarkness : MonoBehaviour
 
     protected void Awake()
     {
-        cm = GetComponent<ConstantMovement>();
+        constantMovement = GetComponent<ConstantMovement>();
         spaceship = GameObject.FindWithTag("Player").GetComponent<Spaceship>();
 
         movement = new Vector2(0, 0);
@@ -35,7 +35,7 @@ public class SpaceDarkness : MonoBehaviour
 
     protected void Start()
     {
-        spaceship.Death += () => { enabled = false; cm.targetVelocity = Vector2.zero; };
+        spaceship.Death += () => { enabled = false; constantMovement.targetVelocity = Vector2.zero; };
     }
 
     protected void Update()
@@ -47,10 +47,10 @@ public class SpaceDarkness : MonoBehaviour
         // while the ship is boosted. 0.025 scales the speed difference into darkness velocity.
         movement.y = (speed - spaceship.Velocity.y) * 0.025f;
         
-        cm.targetVelocity = movement;
+        constantMovement.targetVelocity = movement;
         // Both velocities are set so the darkness follows the new value at once, without easing
         // towards it.
-        cm.velocity = movement;
+        constantMovement.velocity = movement;
 
         float distanceDifference =
             spaceship.transform.position.y - transform.position.y - closeDistance;

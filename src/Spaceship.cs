@@ -210,13 +210,13 @@ public class Spaceship : MonoBehaviour
         // Extrapolate the target position, do clipping, retrieve the delta.
         float travel = targetHorizontalVelocity * Time.deltaTime;
         Vector3 position = transform.position;
-        Vector3 fin = new Vector3(Mathf.Clamp(position.x + travel, _limitLeft, _limitRight), position.y, position.z);
-        float delta = fin.x - position.x;
+        Vector3 clampedPosition = new Vector3(Mathf.Clamp(position.x + travel, _limitLeft, _limitRight), position.y, position.z);
+        float delta = clampedPosition.x - position.x;
         // The forward speed follows the base speed (raised over time in the endless mode); a dead ship stays stopped.
         float forward = Health > 0 ? ScaledBaseSpeed * (_booster.activeSelf ? boostMultiplier : 1) : 0;
 
         // Move without regard for the forcefield.
-        transform.position = fin;
+        transform.position = clampedPosition;
 
         // Apply the velocity
         if (Mathf.Approximately(delta, travel)) {

@@ -63,7 +63,7 @@ public class Spawner : MonoBehaviour
     public void SpawnObject(int index)
     {
         // Offsets span -area/2 to +area/2, matching the gizmo box; spin is only around z.
-        var o = (GameObject)Instantiate(
+        var spawned = (GameObject)Instantiate(
             objects[index].prefab, 
             new Vector3(
                 transform.position.x + (Random.value * area.x - area.x/2), 
@@ -73,7 +73,7 @@ public class Spawner : MonoBehaviour
 
         if (reparent)
         {
-            o.GetComponent<Transform>().parent = _transform.parent;
+            spawned.GetComponent<Transform>().parent = _transform.parent;
         }
     }
 }
