@@ -8,7 +8,7 @@ public class SpaceExplosion : MonoBehaviour
 	public string animationName;
 	public string container;
 	
-	OTAnimatingSprite _ots;
+	OTAnimatingSprite _sprite;
 	Vector3 _initialPosition;
 	Quaternion _initialRotation;
 	
@@ -19,14 +19,14 @@ public class SpaceExplosion : MonoBehaviour
 		_initialPosition = transform.position;
 		_initialRotation = transform.rotation;
 		
-		_ots = GetComponent<OTAnimatingSprite>();
+		_sprite = GetComponent<OTAnimatingSprite>();
 	}
 	
 	public void Start()
 	{
-		_ots.spriteContainer = OT.ContainerByName(container);
-	    _ots.animation = OT.AnimationByName(animationName);
-	    _ots.position = _initialPosition;
-	    _ots.rotation = _initialRotation.eulerAngles.z;
+		_sprite.spriteContainer = OT.ContainerByName(container);
+	    _sprite.animation = OT.AnimationByName(animationName);
+	    _sprite.position = _initialPosition;
+	    _sprite.rotation = _initialRotation.eulerAngles.z;
 	}
 }
