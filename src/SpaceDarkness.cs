@@ -9,7 +9,7 @@ using UnityEngine;
 public class SpaceDarkness : MonoBehaviour
 {
     Spaceship spaceship;
-    ConstantMovement cm;
+    ConstantMovement constantMovement;
 
     Vector2 movement;
     float speed;
@@ -26,7 +26,7 @@ public class SpaceDarkness : MonoBehaviour
 
     protected void Awake()
     {
-        cm = GetComponent<ConstantMovement>();
+        constantMovement = GetComponent<ConstantMovement>();
         spaceship = GameObject.FindWithTag("Player").GetComponent<Spaceship>();
 
         movement = new Vector2(0, 0);
@@ -35,7 +35,7 @@ public class SpaceDarkness : MonoBehaviour
 
     protected void Start()
     {
-        spaceship.Death += () => { enabled = false; cm.targetVelocity = Vector2.zero; };
+        spaceship.Death += () => { enabled = false; constantMovement.targetVelocity = Vector2.zero; };
     }
 
     protected void Update()
@@ -45,13 +45,12 @@ public class SpaceDarkness : MonoBehaviour
         speed = (spaceship.ScaledBaseSpeed + (spaceship.ScaledBaseSpeed*spaceship.boostMultiplier))/2;
         // The darkness closes in while the ship is slower than the target speed and falls back
         // while the ship is boosted. 0.025 scales the speed difference into darkness velocity.
-        float a = (speed - spaceship.Velocity.y) * 0.025f;
-        movement.y = a;
+        movement.y = (speed - spaceship.Velocity.y) * 0.025f;
         
-        cm.targetVelocity = movement;
+        constantMovement.targetVelocity = movement;
         // Both velocities are set so the darkness follows the new value at once, without easing
         // towards it.
-        cm.velocity = movement;
+        constantMovement.velocity = movement;
 
         float distanceDifference =
             spaceship.transform.position.y - transform.position.y - closeDistance;
