@@ -70,19 +70,18 @@ public class PlatformPlayer : MonoBehaviour, ICollidable, IKillable {
 	public int Health {
 		get { return _health; }
 		set {
-			// This holds the previous health, not a difference. The real change passed to
-			// listeners is _health - delta.
-			int delta = _health;
+			// The change passed to listeners is _health - previousHealth.
+			int previousHealth = _health;
 
 			// Health never goes below zero. Overkill damage is reported only as far as zero, so
 			// going from 1 to -3 reports -1.
 			_health = Mathf.Max(value, 0);
 
-			if (_health < delta && UserPrefs.Boolean["Rumble"])
+			if (_health < previousHealth && UserPrefs.Boolean["Rumble"])
 				InputManager.ActiveDevice.Vibrate(1.0f);
 
-			if (_health != delta && OnHealthChanged != null)
-				OnHealthChanged(_health - delta);
+			if (_health != previousHealth && OnHealthChanged != null)
+				OnHealthChanged(_health - previousHealth);
 
 			// Reaching zero always calls Die, even when temporary health remains. Die then clears
 			// temporary health and sets Health to 0 again, and that second pass through the setter
@@ -94,12 +93,12 @@ public class PlatformPlayer : MonoBehaviour, ICollidable, IKillable {
 	public int TemporaryHealth {
 		get { return _tempHealth; }
 		set {
-			int delta = _tempHealth;
+			int previousTempHealth = _tempHealth;
 
 			_tempHealth = Mathf.Max(value, 0);
 
-			if (_tempHealth != delta && OnTemporaryHealthChanged != null)
-				OnTemporaryHealthChanged(_tempHealth - delta);
+			if (_tempHealth != previousTempHealth && OnTemporaryHealthChanged != null)
+				OnTemporaryHealthChanged(_tempHealth - previousTempHealth);
 		}
 	}
 
@@ -549,8 +548,8 @@ public class PlatformPlayer : MonoBehaviour, ICollidable, IKillable {
 			} else
 				BeginRun();
 		} else if (Status == PlayerStatus.CeilingClimbing) {
-			Platform canCeilingClimb = Handler.CeilingClimbablePlatform();
-			if (canCeilingClimb == null || AgainstEdge || Handler.PastEdge(canCeilingClimb))
+			Platform ceilingPlatform = Handler.CeilingClimbablePlatform();
+			if (ceilingPlatform == null || AgainstEdge || Handler.PastEdge(ceilingPlatform))
 				Status = PlayerStatus.Falling;
 		} else if (GameProgress.instance.IsLearned(CollectibleAbility.CeilingClimb) && !CheckAttacking() && Handler.CheckOnBottom() && Handler.CeilingClimbablePlatform() != null) {
 			Status = PlayerStatus.CeilingClimbing;
@@ -576,7 +575,7 @@ public class PlatformPlayer : MonoBehaviour, ICollidable, IKillable {
 
 	public void UpdateCollider () {
 		// The old width is captured before reshaping, so widening can be detected afterwards.
-		float stretched = _boxCollider.bounds.size.x;
+		float previousWidth = _boxCollider.bounds.size.x;
 		switch (Status) {
 			case PlayerStatus.Jumping:
 			case PlayerStatus.Flying:
@@ -612,17 +611,17 @@ public class PlatformPlayer : MonoBehaviour, ICollidable, IKillable {
 		// After the collider widens, it is pushed away from whichever side lacks room for half its
 		// width. The left side is checked first, and the push is only as far as the missing
 		// clearance.
-		if (_boxCollider.bounds.size.x > stretched) {
-			float delta = _boxCollider.bounds.size.x / 2;
+		if (_boxCollider.bounds.size.x > previousWidth) {
+			float halfWidth = _boxCollider.bounds.size.x / 2;
 
-			float clearance = Handler.RaycastGetHroizontalClearanceFromMiddle(delta, PlayerDirection.Left);
-			if (clearance < delta) {
-				Handler.ApplyMovement(new Vector2(delta - clearance, 0));
+			float clearance = Handler.RaycastGetHroizontalClearanceFromMiddle(halfWidth, PlayerDirection.Left);
+			if (clearance < halfWidth) {
+				Handler.ApplyMovement(new Vector2(halfWidth - clearance, 0));
 				UpdateBoundingBox();
 			} else {
-				clearance = Handler.RaycastGetHroizontalClearanceFromMiddle(delta, PlayerDirection.Right);
-				if (clearance < delta) {
-					Handler.ApplyMovement(new Vector2(clearance - delta ,0));
+				clearance = Handler.RaycastGetHroizontalClearanceFromMiddle(halfWidth, PlayerDirection.Right);
+				if (clearance < halfWidth) {
+					Handler.ApplyMovement(new Vector2(clearance - halfWidth ,0));
 					UpdateBoundingBox();
 				}
 			}
