@@ -292,7 +292,7 @@ public class PlatformMenu : PauseMenu {
 	protected override void Start() {
 		// Layout values are authored for a 640-pixel-high screen; at 1280 pixels tall everything
 		// doubles.
-		ScaleFactor = (float) Screen.height / 640f;
+		ScaleFactor = Screen.height / 640f;
 		
 		// The overlay is built before base.Start so it exists before anything the base class sets
 		// up.
@@ -311,12 +311,12 @@ public class PlatformMenu : PauseMenu {
 
 		hurryUp = new UIText("hurry_up_platform", "hurry_up_platform_0.png");
 
-		_menuBackground = (UISprite)(kitManager.addSprite("filler.png", 0, 0, 1));
+		_menuBackground = kitManager.addSprite("filler.png", 0, 0, 1);
 		_menuBackground.setSize(274 * ScaleFactor, Screen.height + 40 * ScaleFactor);
 		_menuBackground.pixelsFromTopRight(0, 0);
 		_menuBackground.color = Color.black;
 
-		_pauseButton = (UIButton) BuildMenuButton("pause_play_background.png", _menuBackground.parentUIObject, pauseButtonX, pauseButtonY, containerMenuOffsets, PauseGame, 1.0f);
+		_pauseButton = BuildMenuButton("pause_play_background.png", _menuBackground.parentUIObject, pauseButtonX, pauseButtonY, containerMenuOffsets, PauseGame, 1.0f);
 		// Pushed to depth 3 so it layers apart from the menu background.
 		_pauseButton.position = new Vector3(_pauseButton.position.x, _pauseButton.position.y, 3f);
 		_pauseButton.setSize(_pauseButton.width * buttonPressScaleFactor, _pauseButton.height * buttonPressScaleFactor);
@@ -324,7 +324,7 @@ public class PlatformMenu : PauseMenu {
 		_pauseSprite.positionCenter();
 		_pauseSprite.setSize(_pauseSprite.width * buttonPressScaleFactor, _pauseSprite.height * buttonPressScaleFactor);
 		
-		_playButton = (UIButton) BuildMenuButton("pause_play_background.png", _menuBackground, -58, 60, containerMenuOffsets, UnpauseGame, 1.0f);
+		_playButton = BuildMenuButton("pause_play_background.png", _menuBackground, -58, 60, containerMenuOffsets, UnpauseGame, 1.0f);
 		_playButton.setSize(_playButton.width * buttonPressScaleFactor, _playButton.height * buttonPressScaleFactor);
 		_playSprite = BuildMenuSprite("play.png", _playButton, 0, 0);
 		_playSprite.positionFromCenter(0.0f, 0.05f, UIyAnchor.Center, UIxAnchor.Center);
@@ -336,7 +336,7 @@ public class PlatformMenu : PauseMenu {
 		// Touchables
 		_levelNameLabel = PauseMenu.BuildMenuLabel(hurryUp, Application.loadedLevelName, _menuBackground, -135, 50, orbCounterTextScale);
 
-		_menuStripOne = (UISprite)(kitManager.addSprite("filler.png", 0, 0, 0));
+		_menuStripOne = kitManager.addSprite("filler.png", 0, 0, 0);
 		_menuStripOne.parentUIObject = _menuBackground;
 		_menuStripOne.setSize(210 * ScaleFactor, 3 * ScaleFactor);
 		_menuStripOne.positionFromCenter(-0.34f, 0f, UIyAnchor.Center, UIxAnchor.Center);
@@ -354,7 +354,7 @@ public class PlatformMenu : PauseMenu {
 			UpdateVibrateButton();
 		}
 			
-		_menuStripTwo = (UISprite)(kitManager.addSprite("filler.png", 0, 0, 0));
+		_menuStripTwo = kitManager.addSprite("filler.png", 0, 0, 0);
 		_menuStripTwo.parentUIObject = _menuBackground;
 		_menuStripTwo.setSize(210 * ScaleFactor, 3 * ScaleFactor);
 		_menuStripTwo.positionFromCenter(0.07f, 0, UIyAnchor.Center, UIxAnchor.Center);
@@ -374,7 +374,7 @@ public class PlatformMenu : PauseMenu {
 		_orbCountContainer.parent = _menuBackground.parent;
 		_orbCountContainer.parentUIObject = _menuBackground.parentUIObject;
 
-		_orbIcon = (UISprite)(kitManager.addSprite("orb_icon.png", 0, 0));
+		_orbIcon = kitManager.addSprite("orb_icon.png", 0, 0);
 		_orbIcon.setSize(_orbIcon.width * ScaleFactor * 0.5f, _orbIcon.height * ScaleFactor * 0.5f);
 		_orbIcon.parentUIObject = _orbCountContainer;
 		_orbIcon.pixelsFromBottomLeft(-Mathf.RoundToInt(32 * ScaleFactor), Mathf.RoundToInt(32 * ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
@@ -393,7 +393,7 @@ public class PlatformMenu : PauseMenu {
 		_bigOrbCounterContainer.parent = _menuBackground.parent;
 		_bigOrbCounterContainer.parentUIObject = _menuBackground.parentUIObject;
 
-		_bigOrbIcon = (UISprite)(kitManager.addSprite("level_orb.png", 0, 0));
+		_bigOrbIcon = kitManager.addSprite("level_orb.png", 0, 0);
 		_bigOrbIcon.setSize(_bigOrbIcon.width * ScaleFactor, _bigOrbIcon.height * ScaleFactor);
 		_bigOrbIcon.parentUIObject = _bigOrbCounterContainer;
 		_bigOrbIcon.pixelsFromBottom(-Mathf.RoundToInt(32 * ScaleFactor), -Mathf.RoundToInt(48 * ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
@@ -412,7 +412,7 @@ public class PlatformMenu : PauseMenu {
 		attackPillsContainer.client.name = "Attack pills";
 		attackPillsContainer.pixelsFromTopLeft(Mathf.RoundToInt(62 * ScaleFactor), Mathf.RoundToInt(16 * ScaleFactor));
 
-		attackBar = (UISprite)(kitManager.addSprite("filler.png", 0, 0, 3));
+		attackBar = kitManager.addSprite("filler.png", 0, 0, 3);
 		attackBar.parentUIObject = attackPillsContainer;
 		attackBar.color = new Color(0f, 0f, 0f, 0);
 		// One pill per attack chunk; AttackPillsCount relies on this list length as its upper
