@@ -507,8 +507,8 @@ public class PlatformMenu : PauseMenu {
 
 			explodingPill.scaleTo(explodingPillDuration, explodingPillScale, Easing.Quartic.easeOut);
 
-			UIAnimation scaleOut = explodingPill.alphaTo(explodingPillDuration, 0f, Easing.Linear.easeInOut);
-			scaleOut.onComplete = delegate {
+			UIAnimation fadeOut = explodingPill.alphaTo(explodingPillDuration, 0f, Easing.Linear.easeInOut);
+			fadeOut.onComplete = delegate {
 				explodingPill.destroy();
 			};
 		}
@@ -1268,9 +1268,9 @@ public class PlatformMenu : PauseMenu {
 		private bool pulse;
 		private UIAnimation animation;
 
-		public BouncingSprite(UISprite s, float t, Vector3 pulseSize) {
-			this.sprite = s;
-			this.duration = t;
+		public BouncingSprite(UISprite sprite, float duration, Vector3 pulseSize) {
+			this.sprite = sprite;
+			this.duration = duration;
 			this.pulseSize = pulseSize;
 			// The scale at construction is the one restored by Stop and used as the end of each
 			// bounce.
