@@ -1252,7 +1252,7 @@ public class PlatformMenu : PauseMenu {
 
 		foreach (UISprite sprite in orbSprites) {
 			PauseMenu.PulseSprite(sprite, UnityEngine.Random.Range(0.3f, 1.25f),
-				new Color(PauseMenu.buttonPressScaleFactor, PauseMenu.buttonPressScaleFactor, PauseMenu.buttonPressScaleFactor, 0.1f));
+				new Color(0.9f, 0.9f, 0.9f, 0.1f));
 		}
 	}
 
