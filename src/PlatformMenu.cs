@@ -459,10 +459,10 @@ public class PlatformMenu : PauseMenu {
 	public void ShowAttackMeter() {
 		++_attackMeterShowCount;
 		foreach (UISprite backdrop in attackPillBackgrounds) {
-			backdrop.manager.StartCoroutine(new UIAnimation(backdrop, 0.05f, UIAnimationProperty.Alpha, 0, 1, Easing.Linear.easeInOut, false).animate());
+			backdrop.manager.StartCoroutine(new UIAnimation(backdrop, attackMeterFadeInDuration, UIAnimationProperty.Alpha, 0, 1, Easing.Linear.easeInOut, false).animate());
 		}
 
-		attackBar.manager.StartCoroutine(new UIAnimation(attackBar, 0.05f, UIAnimationProperty.Alpha, 0, 1, Easing.Linear.easeInOut, false).animate());
+		attackBar.manager.StartCoroutine(new UIAnimation(attackBar, attackMeterFadeInDuration, UIAnimationProperty.Alpha, 0, 1, Easing.Linear.easeInOut, false).animate());
 	}
 
 	public void AddAttackPill() {
@@ -652,8 +652,8 @@ public class PlatformMenu : PauseMenu {
 		collected.hidden = false;
 		// Flies the collected icon from startPosition into its own laid-out spot while it grows
 		// from zero.
-		collected.positionFromTo(.5f, startPosition, collected.localPosition, Easing.Linear.easeInOut);
-		UIAnimation scale = collected.scaleFromTo(.5f, Vector3.zero, Vector3.one, Easing.Linear.easeInOut);
+		collected.positionFromTo(winScreenPointDuration, startPosition, collected.localPosition, Easing.Linear.easeInOut);
+		UIAnimation scale = collected.scaleFromTo(winScreenPointDuration, Vector3.zero, Vector3.one, Easing.Linear.easeInOut);
 		// The uncollected icon is hidden and the sound played only once the collected icon has
 		// fully grown.
 		scale.onComplete = delegate() {
@@ -968,7 +968,7 @@ public class PlatformMenu : PauseMenu {
 		ScreenRotationManager.AutoRotateLandscape();
 		// Slides the background in from its current spot to sit its width, less 10 scaled pixels,
 		// from the right edge.
-		UIAnimation menuSlideIn = new UIAnimation(_menuBackground, 0.25f, UIAnimationProperty.Position, _menuBackground.position, new Vector3( Screen.width - (_menuBackground.width - 10 * ScaleFactor), _menuBackground.position.y, _menuBackground.position.z ), Easing.Linear.easeInOut, false);
+		UIAnimation menuSlideIn = new UIAnimation(_menuBackground, slideInDuration, UIAnimationProperty.Position, _menuBackground.position, new Vector3( Screen.width - (_menuBackground.width - 10 * ScaleFactor), _menuBackground.position.y, _menuBackground.position.z ), Easing.Linear.easeInOut, false);
 
 		_playSprite.parentUIObject = _menuBackground;
 		menuSlideIn.onComplete += () => {
@@ -1060,10 +1060,10 @@ public class PlatformMenu : PauseMenu {
 	private static UITextInstance BuildPopupText(UIText font, string text, float scale, Vector3 position) {
 		UITextInstance popupText = font.addTextInstance(text, 0, 0, scale * baseTextScale * ScaleFactor, Mathf.RoundToInt(position.z), Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		popupText.pixelsFromCenter(Mathf.RoundToInt(position.y * ScaleFactor), Mathf.RoundToInt(position.x * ScaleFactor));
-		popupText.manager.StartCoroutine(new UIAnimation(popupText, 0.5f, UIAnimationProperty.Scale, Vector3.zero, Vector3.one, Easing.Bounce.easeOut, false).animate());
+		popupText.manager.StartCoroutine(new UIAnimation(popupText, abilityPopupAppearDuration, UIAnimationProperty.Scale, Vector3.zero, Vector3.one, Easing.Bounce.easeOut, false).animate());
 		// Text bounces in from the screen's centre-bottom offset to its set spot while growing
 		// from zero.
-		popupText.manager.StartCoroutine(new UIAnimation(popupText, 0.5f, UIAnimationProperty.Position, new Vector3(Screen.width / 2, Screen.height / -2, popupText.localPosition.z), popupText.localPosition, Easing.Bounce.easeOut, false).animate());
+		popupText.manager.StartCoroutine(new UIAnimation(popupText, abilityPopupAppearDuration, UIAnimationProperty.Position, new Vector3(Screen.width / 2, Screen.height / -2, popupText.localPosition.z), popupText.localPosition, Easing.Bounce.easeOut, false).animate());
 		return popupText;
 	}
 	
@@ -1094,7 +1094,7 @@ public class PlatformMenu : PauseMenu {
 	private IEnumerator HideOrbCount() {
 		int count = _orbCountUpdateCount;
 		// Hide after 3 seconds
-		double hideTime = Time.realtimeSinceStartup + 3;
+		double hideTime = Time.realtimeSinceStartup + orbCountDisplayDuration;
 		// A newer show bumps the update counter, which ends this wait early and skips the hide, so
 		// only the latest show's coroutine slides the counter away.
 		while (count == _orbCountUpdateCount && Time.realtimeSinceStartup < hideTime) {
@@ -1102,7 +1102,7 @@ public class PlatformMenu : PauseMenu {
 		}
 
 		if (count == _orbCountUpdateCount) {
-			_orbCountHideAnim = new UIAnimation(_orbCountContainer, 0.5f, 
+			_orbCountHideAnim = new UIAnimation(_orbCountContainer, orbCountHideDuration, 
 			                                    UIAnimationProperty.Position,
 			                                    _orbCountContainer.localPosition, 
 			                                    new Vector3(_orbCountContainer.localPosition.x, -Screen.height - _orbIcon.localPosition.y - (_orbIcon.height *2), _orbCountContainer.localPosition.z),
@@ -1199,13 +1199,13 @@ public class PlatformMenu : PauseMenu {
 	private IEnumerator HideBigOrbCounter() {
 		int count = _bigOrbCounterUpdateCount;
 		// Hide after 3 seconds
-		double hideTime = Time.realtimeSinceStartup + 3;
+		double hideTime = Time.realtimeSinceStartup + orbCountDisplayDuration;
 		while (count == _bigOrbCounterUpdateCount && Time.realtimeSinceStartup < hideTime) {
 			yield return null;
 		}
 		
 		if (count == _bigOrbCounterUpdateCount) {
-			_bigOrbCounterHideAnim = new UIAnimation(_bigOrbCounterContainer, 0.5f, UIAnimationProperty.Position,
+			_bigOrbCounterHideAnim = new UIAnimation(_bigOrbCounterContainer, orbCountHideDuration, UIAnimationProperty.Position,
 			                                         _bigOrbCounterContainer.localPosition, 
 			                                         new Vector3(_bigOrbCounterContainer.localPosition.x, -Screen.height - _bigOrbIcon.localPosition.y - _bigOrbIcon.height, _bigOrbCounterContainer.localPosition.z),
 			                                         Easing.Linear.easeInOut, false);
