@@ -10,9 +10,9 @@ public abstract class PauseMenu : MonoBehaviour
 	protected const float slideInDuration = 0.25f;
 	protected const float winScreenPopupDuration = 0.5f;
 	protected const float winScreenPointDuration = 0.5f;
-	protected static readonly Color DEATH_MENU_GREY = new Color(0.227451f, 0.227451f, 0.227451f);
+	protected static readonly Color DEATH_MENU_GREY = new Color(DEATH_MENU_GRAY_VALUE, DEATH_MENU_GRAY_VALUE, DEATH_MENU_GRAY_VALUE);
 	
-	protected static readonly Color WIN_MENU_GREY = new Color(0.7568628f, 0.7568628f, 0.7568628f);
+	protected static readonly Color WIN_MENU_GREY = new Color(WIN_MENU_GREY_VALUE, WIN_MENU_GREY_VALUE, WIN_MENU_GREY_VALUE);
 
 	private const float letterBoxSize = 50;
 	protected const float tipDuration = 3;
@@ -33,7 +33,7 @@ public abstract class PauseMenu : MonoBehaviour
 	private const string TWITTER_SPRITE_NAME = "twitter.png";
 	
 	
-	protected static readonly Vector3 PULSE_SECONDARY = new Vector3(2f, 2f, 2f);
+	protected static readonly Vector3 PULSE_SECONDARY = new Vector3(PULSE_VALUE, PULSE_VALUE, PULSE_VALUE);
 	
 	private const float buttonPressTime = 0.05f;
 	protected const float buttonPressScaleFactor = 0.9f; 
