@@ -122,10 +122,10 @@ public abstract class PauseMenu : MonoBehaviour
 		{
 			// The flag is inverted because hidden is the opposite of visible, so UIVisible = true
 			// shows the hearts.
-			bool visible = !value;
+			bool hidden = !value;
 			foreach(var heart in hearts)
 			{
-				heart.hidden = visible;
+				heart.hidden = hidden;
 			}
 			GameMenuVisibility = value;
 		}
