@@ -242,7 +242,7 @@ public class PlatformLevel : Level
 		this.player = GameObject.FindWithTag("Player").GetComponent<PlatformPlayer>();
 		this.playerTransform = this.player.transform;
 		
-		GameObject darknessObj = GameObject.FindWithTag("TheDarkness") as GameObject;
+		GameObject darknessObj = GameObject.FindWithTag("TheDarkness");
 		if(darknessObj != null)
 		{
 			this.darknessTransform = darknessObj.transform;

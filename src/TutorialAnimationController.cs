@@ -106,7 +106,7 @@ public class TutorialAnimationController : MonoBehaviour
     {
         if (toolkit == null && toolkitPrefab != null && !string.IsNullOrEmpty(atlasName))
         {
-            toolkit = ((GameObject)Instantiate(toolkitPrefab)).GetComponent<UIToolkit>();
+            toolkit = Instantiate(toolkitPrefab).GetComponent<UIToolkit>();
             toolkit.name = name;
             toolkit.texturePackerConfigName = atlasName;
             toolkit.transform.parent = UI.instance.transform;
