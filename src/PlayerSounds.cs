@@ -145,7 +145,7 @@ public class PlayerSounds : SoundBaseScript {
 		}
 	}
 
-	private void OnHealthChangedSound(int x) {
+	private void OnHealthChangedSound(int deltaHealth) {
 		// Health 1 across both pools starts the dying loop and the heartbeat; any higher value
 		// stops it, and 0 leaves it as it is.
 		if (this._player.Health + this._player.TemporaryHealth == 1 && !this.dyingAudio.isPlaying) {
