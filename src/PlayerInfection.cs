@@ -109,9 +109,9 @@ public class PlayerInfection : MonoBehaviour
         SetAlpha(_alpha);
     }
 
-    private void SetAlpha(float _alpha)
+    private void SetAlpha(float alpha)
     {
-        _guiImage.color = new Color(1f, 1f, 1f, _alpha);
+        _guiImage.color = new Color(1f, 1f, 1f, alpha);
     }
 
     public void RemoveInfect()
