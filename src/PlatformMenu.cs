@@ -292,7 +292,7 @@ public class PlatformMenu : PauseMenu {
 	protected override void Start() {
 		// Layout values are authored for a 640-pixel-high screen; at 1280 pixels tall everything
 		// doubles.
-		ScaleFactor = (float) Screen.height / 640f;
+		ScaleFactor = Screen.height / 640f;
 		
 		// The overlay is built before base.Start so it exists before anything the base class sets
 		// up.
@@ -311,12 +311,12 @@ public class PlatformMenu : PauseMenu {
 
 		hurryUp = new UIText("hurry_up_platform", "hurry_up_platform_0.png");
 
-		_menuBackground = (UISprite)(kitManager.addSprite("filler.png", 0, 0, 1));
+		_menuBackground = kitManager.addSprite("filler.png", 0, 0, 1);
 		_menuBackground.setSize(274 * ScaleFactor, Screen.height + 40 * ScaleFactor);
 		_menuBackground.pixelsFromTopRight(0, 0);
 		_menuBackground.color = Color.black;
 
-		_pauseButton = (UIButton) BuildMenuButton("pause_play_background.png", _menuBackground.parentUIObject, pauseButtonX, pauseButtonY, containerMenuOffsets, PauseGame, 1.0f);
+		_pauseButton = BuildMenuButton("pause_play_background.png", _menuBackground.parentUIObject, pauseButtonX, pauseButtonY, containerMenuOffsets, PauseGame, 1.0f);
 		// Pushed to depth 3 so it layers apart from the menu background.
 		_pauseButton.position = new Vector3(_pauseButton.position.x, _pauseButton.position.y, 3f);
 		_pauseButton.setSize(_pauseButton.width * buttonPressScaleFactor, _pauseButton.height * buttonPressScaleFactor);
@@ -324,7 +324,7 @@ public class PlatformMenu : PauseMenu {
 		_pauseSprite.positionCenter();
 		_pauseSprite.setSize(_pauseSprite.width * buttonPressScaleFactor, _pauseSprite.height * buttonPressScaleFactor);
 		
-		_playButton = (UIButton) BuildMenuButton("pause_play_background.png", _menuBackground, -58, 60, containerMenuOffsets, UnpauseGame, 1.0f);
+		_playButton = BuildMenuButton("pause_play_background.png", _menuBackground, -58, 60, containerMenuOffsets, UnpauseGame, 1.0f);
 		_playButton.setSize(_playButton.width * buttonPressScaleFactor, _playButton.height * buttonPressScaleFactor);
 		_playSprite = BuildMenuSprite("play.png", _playButton, 0, 0);
 		_playSprite.positionFromCenter(0.0f, 0.05f, UIyAnchor.Center, UIxAnchor.Center);
@@ -336,7 +336,7 @@ public class PlatformMenu : PauseMenu {
 		// Touchables
 		_levelNameLabel = PauseMenu.BuildMenuLabel(hurryUp, Application.loadedLevelName, _menuBackground, -135, 50, orbCounterTextScale);
 
-		_menuStripOne = (UISprite)(kitManager.addSprite("filler.png", 0, 0, 0));
+		_menuStripOne = kitManager.addSprite("filler.png", 0, 0, 0);
 		_menuStripOne.parentUIObject = _menuBackground;
 		_menuStripOne.setSize(210 * ScaleFactor, 3 * ScaleFactor);
 		_menuStripOne.positionFromCenter(-0.34f, 0f, UIyAnchor.Center, UIxAnchor.Center);
@@ -354,7 +354,7 @@ public class PlatformMenu : PauseMenu {
 			UpdateVibrateButton();
 		}
 			
-		_menuStripTwo = (UISprite)(kitManager.addSprite("filler.png", 0, 0, 0));
+		_menuStripTwo = kitManager.addSprite("filler.png", 0, 0, 0);
 		_menuStripTwo.parentUIObject = _menuBackground;
 		_menuStripTwo.setSize(210 * ScaleFactor, 3 * ScaleFactor);
 		_menuStripTwo.positionFromCenter(0.07f, 0, UIyAnchor.Center, UIxAnchor.Center);
@@ -374,7 +374,7 @@ public class PlatformMenu : PauseMenu {
 		_orbCountContainer.parent = _menuBackground.parent;
 		_orbCountContainer.parentUIObject = _menuBackground.parentUIObject;
 
-		_orbIcon = (UISprite)(kitManager.addSprite("orb_icon.png", 0, 0));
+		_orbIcon = kitManager.addSprite("orb_icon.png", 0, 0);
 		_orbIcon.setSize(_orbIcon.width * ScaleFactor * 0.5f, _orbIcon.height * ScaleFactor * 0.5f);
 		_orbIcon.parentUIObject = _orbCountContainer;
 		_orbIcon.pixelsFromBottomLeft(-Mathf.RoundToInt(32 * ScaleFactor), Mathf.RoundToInt(32 * ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
@@ -393,7 +393,7 @@ public class PlatformMenu : PauseMenu {
 		_bigOrbCounterContainer.parent = _menuBackground.parent;
 		_bigOrbCounterContainer.parentUIObject = _menuBackground.parentUIObject;
 
-		_bigOrbIcon = (UISprite)(kitManager.addSprite("level_orb.png", 0, 0));
+		_bigOrbIcon = kitManager.addSprite("level_orb.png", 0, 0);
 		_bigOrbIcon.setSize(_bigOrbIcon.width * ScaleFactor, _bigOrbIcon.height * ScaleFactor);
 		_bigOrbIcon.parentUIObject = _bigOrbCounterContainer;
 		_bigOrbIcon.pixelsFromBottom(-Mathf.RoundToInt(32 * ScaleFactor), -Mathf.RoundToInt(48 * ScaleFactor), UIyAnchor.Center, UIxAnchor.Center);
@@ -412,7 +412,7 @@ public class PlatformMenu : PauseMenu {
 		attackPillsContainer.client.name = "Attack pills";
 		attackPillsContainer.pixelsFromTopLeft(Mathf.RoundToInt(62 * ScaleFactor), Mathf.RoundToInt(16 * ScaleFactor));
 
-		attackBar = (UISprite)(kitManager.addSprite("filler.png", 0, 0, 3));
+		attackBar = kitManager.addSprite("filler.png", 0, 0, 3);
 		attackBar.parentUIObject = attackPillsContainer;
 		attackBar.color = new Color(0f, 0f, 0f, 0);
 		// One pill per attack chunk; AttackPillsCount relies on this list length as its upper
@@ -459,10 +459,10 @@ public class PlatformMenu : PauseMenu {
 	public void ShowAttackMeter() {
 		++_attackMeterShowCount;
 		foreach (UISprite backdrop in attackPillBackgrounds) {
-			backdrop.manager.StartCoroutine(new UIAnimation(backdrop, 0.05f, UIAnimationProperty.Alpha, 0, 1, Easing.Linear.easeInOut, false).animate());
+			backdrop.manager.StartCoroutine(new UIAnimation(backdrop, attackMeterFadeInDuration, UIAnimationProperty.Alpha, 0, 1, Easing.Linear.easeInOut, false).animate());
 		}
 
-		attackBar.manager.StartCoroutine(new UIAnimation(attackBar, 0.05f, UIAnimationProperty.Alpha, 0, 1, Easing.Linear.easeInOut, false).animate());
+		attackBar.manager.StartCoroutine(new UIAnimation(attackBar, attackMeterFadeInDuration, UIAnimationProperty.Alpha, 0, 1, Easing.Linear.easeInOut, false).animate());
 	}
 
 	public void AddAttackPill() {
@@ -507,8 +507,8 @@ public class PlatformMenu : PauseMenu {
 
 			explodingPill.scaleTo(explodingPillDuration, explodingPillScale, Easing.Quartic.easeOut);
 
-			UIAnimation scaleOut = explodingPill.alphaTo(explodingPillDuration, 0f, Easing.Linear.easeInOut);
-			scaleOut.onComplete = delegate {
+			UIAnimation fadeOut = explodingPill.alphaTo(explodingPillDuration, 0f, Easing.Linear.easeInOut);
+			fadeOut.onComplete = delegate {
 				explodingPill.destroy();
 			};
 		}
@@ -652,8 +652,8 @@ public class PlatformMenu : PauseMenu {
 		collected.hidden = false;
 		// Flies the collected icon from startPosition into its own laid-out spot while it grows
 		// from zero.
-		collected.positionFromTo(.5f, startPosition, collected.localPosition, Easing.Linear.easeInOut);
-		UIAnimation scale = collected.scaleFromTo(.5f, Vector3.zero, Vector3.one, Easing.Linear.easeInOut);
+		collected.positionFromTo(winScreenPointDuration, startPosition, collected.localPosition, Easing.Linear.easeInOut);
+		UIAnimation scale = collected.scaleFromTo(winScreenPointDuration, Vector3.zero, Vector3.one, Easing.Linear.easeInOut);
 		// The uncollected icon is hidden and the sound played only once the collected icon has
 		// fully grown.
 		scale.onComplete = delegate() {
@@ -968,7 +968,7 @@ public class PlatformMenu : PauseMenu {
 		ScreenRotationManager.AutoRotateLandscape();
 		// Slides the background in from its current spot to sit its width, less 10 scaled pixels,
 		// from the right edge.
-		UIAnimation menuSlideIn = new UIAnimation(_menuBackground, 0.25f, UIAnimationProperty.Position, _menuBackground.position, new Vector3( Screen.width - (_menuBackground.width - 10 * ScaleFactor), _menuBackground.position.y, _menuBackground.position.z ), Easing.Linear.easeInOut, false);
+		UIAnimation menuSlideIn = new UIAnimation(_menuBackground, slideInDuration, UIAnimationProperty.Position, _menuBackground.position, new Vector3( Screen.width - (_menuBackground.width - 10 * ScaleFactor), _menuBackground.position.y, _menuBackground.position.z ), Easing.Linear.easeInOut, false);
 
 		_playSprite.parentUIObject = _menuBackground;
 		menuSlideIn.onComplete += () => {
@@ -1060,10 +1060,10 @@ public class PlatformMenu : PauseMenu {
 	private static UITextInstance BuildPopupText(UIText font, string text, float scale, Vector3 position) {
 		UITextInstance popupText = font.addTextInstance(text, 0, 0, scale * baseTextScale * ScaleFactor, Mathf.RoundToInt(position.z), Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		popupText.pixelsFromCenter(Mathf.RoundToInt(position.y * ScaleFactor), Mathf.RoundToInt(position.x * ScaleFactor));
-		popupText.manager.StartCoroutine(new UIAnimation(popupText, 0.5f, UIAnimationProperty.Scale, Vector3.zero, Vector3.one, Easing.Bounce.easeOut, false).animate());
+		popupText.manager.StartCoroutine(new UIAnimation(popupText, abilityPopupAppearDuration, UIAnimationProperty.Scale, Vector3.zero, Vector3.one, Easing.Bounce.easeOut, false).animate());
 		// Text bounces in from the screen's centre-bottom offset to its set spot while growing
 		// from zero.
-		popupText.manager.StartCoroutine(new UIAnimation(popupText, 0.5f, UIAnimationProperty.Position, new Vector3(Screen.width / 2, Screen.height / -2, popupText.localPosition.z), popupText.localPosition, Easing.Bounce.easeOut, false).animate());
+		popupText.manager.StartCoroutine(new UIAnimation(popupText, abilityPopupAppearDuration, UIAnimationProperty.Position, new Vector3(Screen.width / 2, Screen.height / -2, popupText.localPosition.z), popupText.localPosition, Easing.Bounce.easeOut, false).animate());
 		return popupText;
 	}
 	
@@ -1094,7 +1094,7 @@ public class PlatformMenu : PauseMenu {
 	private IEnumerator HideOrbCount() {
 		int count = _orbCountUpdateCount;
 		// Hide after 3 seconds
-		double hideTime = Time.realtimeSinceStartup + 3;
+		double hideTime = Time.realtimeSinceStartup + orbCountDisplayDuration;
 		// A newer show bumps the update counter, which ends this wait early and skips the hide, so
 		// only the latest show's coroutine slides the counter away.
 		while (count == _orbCountUpdateCount && Time.realtimeSinceStartup < hideTime) {
@@ -1102,7 +1102,7 @@ public class PlatformMenu : PauseMenu {
 		}
 
 		if (count == _orbCountUpdateCount) {
-			_orbCountHideAnim = new UIAnimation(_orbCountContainer, 0.5f, 
+			_orbCountHideAnim = new UIAnimation(_orbCountContainer, orbCountHideDuration, 
 			                                    UIAnimationProperty.Position,
 			                                    _orbCountContainer.localPosition, 
 			                                    new Vector3(_orbCountContainer.localPosition.x, -Screen.height - _orbIcon.localPosition.y - (_orbIcon.height *2), _orbCountContainer.localPosition.z),
@@ -1199,13 +1199,13 @@ public class PlatformMenu : PauseMenu {
 	private IEnumerator HideBigOrbCounter() {
 		int count = _bigOrbCounterUpdateCount;
 		// Hide after 3 seconds
-		double hideTime = Time.realtimeSinceStartup + 3;
+		double hideTime = Time.realtimeSinceStartup + orbCountDisplayDuration;
 		while (count == _bigOrbCounterUpdateCount && Time.realtimeSinceStartup < hideTime) {
 			yield return null;
 		}
 		
 		if (count == _bigOrbCounterUpdateCount) {
-			_bigOrbCounterHideAnim = new UIAnimation(_bigOrbCounterContainer, 0.5f, UIAnimationProperty.Position,
+			_bigOrbCounterHideAnim = new UIAnimation(_bigOrbCounterContainer, orbCountHideDuration, UIAnimationProperty.Position,
 			                                         _bigOrbCounterContainer.localPosition, 
 			                                         new Vector3(_bigOrbCounterContainer.localPosition.x, -Screen.height - _bigOrbIcon.localPosition.y - _bigOrbIcon.height, _bigOrbCounterContainer.localPosition.z),
 			                                         Easing.Linear.easeInOut, false);
@@ -1252,7 +1252,7 @@ public class PlatformMenu : PauseMenu {
 
 		foreach (UISprite sprite in orbSprites) {
 			PauseMenu.PulseSprite(sprite, UnityEngine.Random.Range(0.3f, 1.25f),
-				new Color(PauseMenu.buttonPressScaleFactor, PauseMenu.buttonPressScaleFactor, PauseMenu.buttonPressScaleFactor, 0.1f));
+				new Color(0.9f, 0.9f, 0.9f, 0.1f));
 		}
 	}
 
@@ -1268,9 +1268,9 @@ public class PlatformMenu : PauseMenu {
 		private bool pulse;
 		private UIAnimation animation;
 
-		public BouncingSprite(UISprite s, float t, Vector3 pulseSize) {
-			this.sprite = s;
-			this.duration = t;
+		public BouncingSprite(UISprite sprite, float duration, Vector3 pulseSize) {
+			this.sprite = sprite;
+			this.duration = duration;
 			this.pulseSize = pulseSize;
 			// The scale at construction is the one restored by Stop and used as the end of each
 			// bounce.

@@ -1,140 +1,142 @@
 using UnityEngine;
 using System.Collections;
 
-public class AttackBurstParticle : PlayerParticleObject
-{
-    protected override void CorrectTransform(Rectangle playerBounds)
-    {
-        if (player.Facing == PlayerDirection.Left)
-            transform.position = new Vector3(playerBounds.Left, playerBounds.Center.y, 0);
-        else
-            transform.position = new Vector3(playerBounds.Right, playerBounds.Center.y, 0);
-    }
-}
+[RequireComponent(typeof(PlatformPlayer))]
+public class PlayerParticles : MonoBehaviour {
 
-public class BigPoofParticle : PlayerShurikenParticle
-{
-    protected override void CorrectTransform(Rectangle playerBounds)
-    {
-        transform.position = player.BoundingBox.BottomCenter;
-    }
-}
+	#region Inspector Variables
+	public float maxVelocity = 7f;
+	public float minVelocity = 4f;
+	public float minVelocitySizeAdjustment = 0.5f;
+	
+	public float streakDelay = 0.15f;
 
-/// <summary>
-/// Positions itself on the player and plays. Start waits one frame so the player's bounds are set
-/// first. Each later enable replays it.
-/// </summary>
-public abstract class PlayerParticle : MonoBehaviour
-{
-    protected PlatformPlayer player;
+    public int flapFeatherCount = 7;
+	#endregion
+	
+	#region Local Variables
+	private PlatformPlayer player;
+	private ParticleSystem feathers;
+    private ParticleEmitter poof;
 
-    private bool started;
+	private PlayerStatus lastKnownStatus;
+	private bool streakActivated;
+	#endregion
+	
+	private void Awake () {
+		this.player = this.GetComponent<PlatformPlayer>();
+		this.feathers = GetComponentInChildren<ParticleSystem>();
+        this.poof = GetComponentInChildren<ParticleEmitter>();
 
-    protected abstract void StartParticle();
+        if (this.feathers != null) {
+            this.feathers.enableEmission = false;
+		    this.feathers.Play();
+        }
+	}
 
-    protected abstract void CorrectTransform(Rectangle playerBounds);
+	private void Start () {
+		this.player.OnLanded += delegate() {
+			if (this.player.Status == PlayerStatus.Diving) {
+				this.CreateBigPoof();
+			} else if (Mathf.Abs(this.player.velocity.y) > this.minVelocity) {
+				this.CreatePoof();
+			}
+		};
 
-    protected virtual void Awake()
-    {
-        started = false;
-        player = GameObject.FindWithTag("Player").GetComponent<PlatformPlayer>();
-    }
+		this.player.OnAttackMakesContact += this.CreateAttackBurst;
+		this.player.FacingChanged += this.CreateTrail;
+		this.player.StatusChanged += this.UpdateParticles;
 
-    private IEnumerator Start()
-    {
-        yield return null;
+        this.player.Flapped +=  delegate() {
+            if (this.poof != null) {
+                this.poof.Emit(this.flapFeatherCount);
+            }
+        };
+	}
 
-        StartParticle();
-
-        started = true;
-    }
-
-    private void OnEnable()
-    {
-        if (started)
-            StartParticle();
-    }
-}
-
-public abstract class PlayerParticleObject : PlayerParticle
-{
-    private OTAnimatingSprite sprite;
-
-    protected static readonly Quaternion flippedHorizontally = Quaternion.Euler(0, 180, 0);
-
-    protected override void Awake()
-    {
-        base.Awake();
-
-        sprite = GetComponentInChildren<OTAnimatingSprite>();
-        sprite.flipHorizontal = false;
-        sprite.onAnimationFinish = OnAnimationFinish;
+    public void CreateAttackBurst() {
+		OT.CreateObject("PlayerAttackBurst");
     }
 
-    protected override void StartParticle()
-    {
-        // Rotation is reset before the subclass places it, since TrailParticle may flip and tilt
-        // it.
-        transform.rotation = Quaternion.identity;
-        CorrectTransform(player.BoundingBox);
-        sprite.transform.localRotation = Quaternion.identity;
-
-        sprite.Play();
+	public void CreatePoof() {
+        if ((this.player.State != PlayerState.Slowed && this.player.IsRunning) ||
+            this.player.Status == PlayerStatus.Walking) {
+                // Dust size scales with landing speed, e.g. at half of maxFallingSpeed the scale
+                // is lerp(0.5, 1, 0.5) = 0.75.
+                float spriteFactor = Mathf.Lerp(this.minVelocitySizeAdjustment, 1,
+                                             Mathf.Abs(this.player.velocity.y
+                                                       / this.player.Settings.gravity.maxFallingSpeed));
+                OT.CreateObject("PlayerPoof").transform.localScale = new Vector3(spriteFactor, spriteFactor, 1.0f);
+        }
     }
 
-    /// <summary>
-    /// The object destroys itself once its animation finishes, so each instance plays only once.
-    /// </summary>
-    private void OnAnimationFinish(OTObject owner)
-    {
-        OT.DestroyObject(gameObject);
-    }
-}
-
-public abstract class PlayerShurikenParticle : PlayerParticle
-{
-    protected ParticleSystem ps;
-
-    protected override void Awake()
-    {
-        base.Awake();
-
-        ps = GetComponent<ParticleSystem>();
+    public void CreateTrail() {
+        if ((this.player.State != PlayerState.Slowed && player.Status == PlayerStatus.Running) ||
+            player.Status == PlayerStatus.Idle ||
+            (player.Status == PlayerStatus.Attacking && player.OnGround())) {
+                OT.CreateObject("PlayerTrail");
+        }
     }
 
-    protected override void StartParticle()
-    {
-        CorrectTransform(player.BoundingBox);
-        ps.Play();
-        StartCoroutine(CleanUp());
+	public void CreateBigPoof() {
+        OT.CreateObject("PlayerBigPoof");
     }
+	
+	public void UpdateParticles() {
+		switch(this.player.Status) {
+		case PlayerStatus.Attacking:
+			if (this.lastKnownStatus == PlayerStatus.Running || 
+                this.lastKnownStatus == PlayerStatus.Walking ||
+                this.lastKnownStatus == PlayerStatus.StormWalking) {
+                    this.CreateTrail();
+            }
+            if (this.feathers != null) {
+                this.feathers.enableEmission = false;
+            }
+			break;
+		case PlayerStatus.Falling:
+		case PlayerStatus.FastFalling:
+		case PlayerStatus.Jumping:
+            if (this.feathers != null) {
+                this.feathers.enableEmission = true;
+            }
+			break;
+		case PlayerStatus.Ducking:
+			// streakActivated stops a second coroutine starting while one is still running.
+			if (!this.streakActivated) {
+				StartCoroutine(this.ParticleStreak());
+				this.streakActivated = true;
+			}
+			break;
+		case PlayerStatus.Sliding:
+			if (!this.streakActivated) {
+				StartCoroutine(this.ParticleStreak());
+				this.streakActivated = true;
+			}
+			break;
+		default:
+            if (this.feathers != null) {
+                this.feathers.enableEmission = false;
+            }
+			break;
+		}
 
-    private IEnumerator CleanUp()
-    {
-        // Stops and destroys the object after one system duration.
-        yield return new WaitForSeconds(ps.duration);
-        ps.Stop();
-        OT.DestroyObject(gameObject);
-    }
-}
+		this.lastKnownStatus = this.player.Status;
+	}
 
-public class PoofParticle : PlayerParticleObject
-{
-    protected override void CorrectTransform(Rectangle playerBounds)
-    {
-        transform.position = new Vector3(playerBounds.Center.x, playerBounds.Bottom, 0);
-    }
-}
-
-public class TrailParticle : PlayerParticleObject
-{
-    protected override void CorrectTransform(Rectangle playerBounds)
-    {
-        transform.position = new Vector3(playerBounds.Center.x, playerBounds.Bottom, transform.position.z);
-        // Faces left by turning 180 degrees around Y. A slide adds a 45 degree tilt.
-        if (player.Facing == PlayerDirection.Left)
-            transform.rotation = flippedHorizontally;
-        if (player.Status == PlayerStatus.Sliding)
-            transform.Rotate(0, 0, -45);
-    }
+	private IEnumerator ParticleStreak() {
+		// The streak runs while running or ducking, then while sliding; after a status change it
+		// ends and clears the flag.
+		while (this.player.Status == PlayerStatus.Running || this.player.Status == PlayerStatus.Ducking) {
+			OT.CreateObject("PlayerTrail");
+			yield return new WaitForSeconds(this.streakDelay);
+		}
+		
+		while (this.player.Status == PlayerStatus.Sliding) {
+			OT.CreateObject("PlayerTrail");
+			yield return new WaitForSeconds(this.streakDelay);
+		}
+		
+		this.streakActivated = false;
+	}
 }
