@@ -112,12 +112,12 @@ public class BabyBookMenu : BookBase {
         // The cover grid walks 3 rows by 3 columns: the column enumerator advances per sprite and
         // wraps, moving on one row. After 9 shown sprites both run out and the loops stop, so at
         // most 9 creatures appear on the cover.
-        var topLefts = ((IEnumerable<float>)indexRow).GetEnumerator();
-        var topRights = ((IEnumerable<float>)indexColumn).GetEnumerator();
-        topLefts.Reset();
-        topLefts.MoveNext();
-        topRights.Reset();
-        topRights.MoveNext();
+        var rowOffsets = ((IEnumerable<float>)indexRow).GetEnumerator();
+        var columnOffsets = ((IEnumerable<float>)indexColumn).GetEnumerator();
+        rowOffsets.Reset();
+        rowOffsets.MoveNext();
+        columnOffsets.Reset();
+        columnOffsets.MoveNext();
         
         bool breakOut = false;
         
@@ -145,16 +145,16 @@ public class BabyBookMenu : BookBase {
 
                 sprite.setSize(sprite.width * .22f, sprite.height * .22f);
 
-                sprite.positionFromCenter(topLefts.Current, topRights.Current);
+                sprite.positionFromCenter(rowOffsets.Current, columnOffsets.Current);
 
                 destructables.AddLast(sprite);
 
-                if (!topRights.MoveNext())
+                if (!columnOffsets.MoveNext())
                 {
-                    topRights.Reset();
-                    topRights.MoveNext();
+                    columnOffsets.Reset();
+                    columnOffsets.MoveNext();
                     
-                    if (!topLefts.MoveNext())
+                    if (!rowOffsets.MoveNext())
                         breakOut = true;
                 }
                 if (breakOut) break;
@@ -256,25 +256,25 @@ public class BabyBookMenu : BookBase {
 		}
 
 		float yOffset = -0.02f;
-		float xOffset = _bottomSideOffset;
+		float rowStep = _bottomSideOffset;
 		
 		BuildSeperatorSprite("Size", 0.9f, .24f, yOffset, 1);
-		yOffset += xOffset;
+		yOffset += rowStep;
 		
 		BuildSeperatorSprite(page.smidgens + " Smidgens", 0.7f, .24f, yOffset, 0);
-		yOffset += xOffset;
+		yOffset += rowStep;
 		
 		BuildSeperatorSprite("Habitat", 0.9f, .24f, yOffset, 1);
-		yOffset += xOffset;
+		yOffset += rowStep;
 		
 		BuildSeperatorSprite(page.habitat, 0.7f, .24f, yOffset, 0);
-		yOffset += xOffset;
+		yOffset += rowStep;
 
 		BuildSeperatorSprite("Behavior", 0.9f, .24f, yOffset, 1);
-		yOffset += xOffset;
+		yOffset += rowStep;
 		
 		BuildSeperatorSprite(page.behavior, 0.7f,.24f, yOffset, 0);
-		yOffset += xOffset;
+		yOffset += rowStep;
 		
 		// Next page search: first the later pages of this chapter, then the first unlocked page of
 		// any later chapter. Locked pages are skipped, and no arrow appears when none is unlocked.
@@ -282,7 +282,7 @@ public class BabyBookMenu : BookBase {
 		{
 			bool nextPage = false;
 			
-			int pieChart = chapterIndex;
+			int nextChapterIndex = chapterIndex;
 			int nextPageIndex = pageIndex;
 			
 			for (int i = pageIndex + 1; i < chapter.pages.Length; ++i)
@@ -297,16 +297,16 @@ public class BabyBookMenu : BookBase {
 			
 			if (!nextPage)
 			{
-				if(pieChart + 1 < chapters.Length)
+				if(nextChapterIndex + 1 < chapters.Length)
 				{
-					for (int i = pieChart + 1; i < chapters.Length; ++i)
+					for (int i = nextChapterIndex + 1; i < chapters.Length; ++i)
 					{
 						for (int j = 0; j < chapters[i].pages.Length; ++j)
 						{
 							if (chapters[i].pages[j].unlocked)
 							{
 								nextPageIndex = j;
-								pieChart = i;
+								nextChapterIndex = i;
 								nextPage = true;
 								break;
 							}
@@ -319,7 +319,7 @@ public class BabyBookMenu : BookBase {
 			}
 			
 			if(nextPage)
-				BuildPageTransitionButton(arrowName, () => {LoadPage(pieChart, nextPageIndex);}, .47f, 0f);
+				BuildPageTransitionButton(arrowName, () => {LoadPage(nextChapterIndex, nextPageIndex);}, .47f, 0f);
 		}
 		
 		// Previous page search mirrors the next search, walking back and taking the last unlocked
@@ -328,7 +328,7 @@ public class BabyBookMenu : BookBase {
 		{
 			bool prevPage = false;
 			
-			int pieChart = chapterIndex;
+			int prevChapterIndex = chapterIndex;
 			int prevPageIndex = pageIndex;
 			
 			for (int i = pageIndex - 1; i >= 0; --i)
@@ -343,16 +343,16 @@ public class BabyBookMenu : BookBase {
 			
 			if (!prevPage)
 			{
-				if (pieChart > 0)
+				if (prevChapterIndex > 0)
 				{
-					for (int i = pieChart - 1; i >= 0; --i)
+					for (int i = prevChapterIndex - 1; i >= 0; --i)
 					{
 						for (int j = chapters[i].pages.Length - 1; j >= 0; --j)
 						{
 							if (chapters[i].pages[j].unlocked)
 							{
 								prevPageIndex = j;
-								pieChart = i;
+								prevChapterIndex = i;
 								prevPage = true;
 								break;
 							}
@@ -365,7 +365,7 @@ public class BabyBookMenu : BookBase {
 			}
 			
 			if (prevPage)
-				BuildPageTransitionButton(arrowName, () => {LoadPage(pieChart, prevPageIndex);}, -.47f, 180);
+				BuildPageTransitionButton(arrowName, () => {LoadPage(prevChapterIndex, prevPageIndex);}, -.47f, 180);
 		}
 		
 		state = ShowState.Secondary;
@@ -496,15 +496,15 @@ public class BabyBookMenu : BookBase {
     {
         for (int i = 0; i < 34; i++)
         {
-            LevelDetails l = LevelMetadatas.Instance.levels[i];
+            LevelDetails level = LevelMetadatas.Instance.levels[i];
 
-            if (l.type == LevelType.Platform && GameProgress.instance[l.name].completed)
+            if (level.type == LevelType.Platform && GameProgress.instance[level.name].completed)
             {
                 // The detail is cast to PlatformProgress without a check; a level of another
                 // detail type would throw here.
-                var detail = (PlatformProgress)GameProgress.instance[l.name].detail;
+                var detail = (PlatformProgress)GameProgress.instance[level.name].detail;
                 
-                switch (l.name)	// Check to see if the babies were collected in one of the levels
+                switch (level.name)	// Check to see if the babies were collected in one of the levels
                 {
                     case "1-6":
                     case "1-11":
@@ -530,7 +530,7 @@ public class BabyBookMenu : BookBase {
                         break;
                 }
             }
-            else if (!GameProgress.instance[l.name].completed)
+            else if (!GameProgress.instance[level.name].completed)
                 break;
         }
 		
