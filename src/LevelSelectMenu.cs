@@ -277,11 +277,11 @@ public class LevelSelectMenu : MenuBase {
 		//BACKBUTTONS
 		_commonManager.material.renderQueue = _manager.material.renderQueue + 1;
 		
-		var buildButton = AttatchAnimations(BuildButton(_manager, crowmartName, 
+		var crowmartButton = AttatchAnimations(BuildButton(_manager, crowmartName, 
 												UIxAnchor.Center, UIyAnchor.Center),
 													()=>{ CleanUp(); GoToMenu(_crowmartMenu); });
-		buildButton.positionFromBottomRight(-0.1f, -0.07f, UIyAnchor.Center, UIxAnchor.Center);
-		destructables.AddLast(buildButton);
+		crowmartButton.positionFromBottomRight(-0.1f, -0.07f, UIyAnchor.Center, UIxAnchor.Center);
+		destructables.AddLast(crowmartButton);
 		
 		var backButton = CreateBackButton(_commonManager, backButtonIconName);
 		
@@ -292,7 +292,7 @@ public class LevelSelectMenu : MenuBase {
 		primaryScrollable.pagingEnabled = true;
 		
 		primaryScrollable.pageWidth = Screen.width;
-		primaryScrollable.setSize(((float)Screen.width) * 0.8f, ((float)Screen.height) * 0.75f);
+		primaryScrollable.setSize(Screen.width * 0.8f, Screen.height * 0.75f);
 		
 		float screenWidth = Screen.width;
 		// The scrollable is 80% of the screen width and is centred. On a 1000 px screen, xPosition
@@ -302,11 +302,11 @@ public class LevelSelectMenu : MenuBase {
 		primaryScrollable.position = new Vector3(xPosition, 0, 0);
 		primaryScrollable.edgeInsets = new UIEdgeInsets(0, 0, 0, -Mathf.RoundToInt(xPosition * 2.0f));
 		
-		// Despite its name, xEnumerator walks levelRows (vertical positions) and yEnumerator walks
-		// the columns. Together they form a 4-column by 3-row grid of 12 buttons per page. Columns
-		// are shifted left by the scrollable's normalized inset, because the pages sit inside the
-		// inset scrollable.
-		IEnumerator<float> xEnumerator = ((IEnumerable<float>)levelRows).GetEnumerator();
+		// rowEnumerator walks levelRows (vertical positions) and columnEnumerator walks the columns.
+		// Together they form a 4-column by 3-row grid of 12 buttons per page. Columns are shifted
+		// left by the scrollable's normalized inset, because the pages sit inside the inset
+		// scrollable.
+		IEnumerator<float> rowEnumerator = ((IEnumerable<float>)levelRows).GetEnumerator();
 		var localLevelColumns = new List<float>(levelColumns.Length);
 		
 		var normalizedXPosition = xPosition / Screen.width;
@@ -314,7 +314,7 @@ public class LevelSelectMenu : MenuBase {
 			localLevelColumns.Add(column - normalizedXPosition);
 		}
 		
-		IEnumerator<float> yEnumerator = localLevelColumns.GetEnumerator();
+		IEnumerator<float> columnEnumerator = localLevelColumns.GetEnumerator();
 		
 		pageButtonContainer.beginUpdates();
 		var environmentCounter = 0;
@@ -334,10 +334,10 @@ public class LevelSelectMenu : MenuBase {
 				
 				environmentCounter++;
 				
-				xEnumerator.Reset();
-				xEnumerator.MoveNext();
-				yEnumerator.Reset();
-				yEnumerator.MoveNext();
+				rowEnumerator.Reset();
+				rowEnumerator.MoveNext();
+				columnEnumerator.Reset();
+				columnEnumerator.MoveNext();
 				
 				currentPage++;
 				
@@ -354,12 +354,12 @@ public class LevelSelectMenu : MenuBase {
 				// The column advances first. When the columns run out, the row advances. When the
 				// rows run out, the 13th level of an environment opens an extra page for the same
 				// environment, which does not get its own tab.
-				if(!yEnumerator.MoveNext()) {
-					yEnumerator.Reset();
-					yEnumerator.MoveNext();
-					if(!xEnumerator.MoveNext()) {
-						xEnumerator.Reset();
-						xEnumerator.MoveNext();
+				if(!columnEnumerator.MoveNext()) {
+					columnEnumerator.Reset();
+					columnEnumerator.MoveNext();
+					if(!rowEnumerator.MoveNext()) {
+						rowEnumerator.Reset();
+						rowEnumerator.MoveNext();
 						
 						currentPage++;
 						environmentPages.Add(currentPage, details.environment);
@@ -402,7 +402,7 @@ public class LevelSelectMenu : MenuBase {
 			// scroll with that page.
 			var blank = pageBlanks.Last.Value;
 			
-			var levelButton = BuildButton(_manager, fileName, UIxAnchor.Center, UIyAnchor.Center, yEnumerator.Current, xEnumerator.Current);
+			var levelButton = BuildButton(_manager, fileName, UIxAnchor.Center, UIyAnchor.Center, columnEnumerator.Current, rowEnumerator.Current);
 			levelButton.setSize(levelButton.width * levelSelectScaler, levelButton.height * levelSelectScaler);
 			levelButton.SetBothOffsets(buttonTouchOffsets);
 			levelButton.centerize();
@@ -733,9 +733,8 @@ public class LevelSelectMenu : MenuBase {
 			// keeps the real one for when the world opens.
 			var sb = new StringBuilder(worldEnvi.Name.Length, worldEnvi.Name.Length);
 			//Create the hidden level
-			var split = worldEnvi.Name;
 			for(int i = 0; i < sb.MaxCapacity; i++) {
-				if(split[i] == ' ') {
+				if(worldEnvi.Name[i] == ' ') {
 				    sb.Append(' ');
 				} else {
 					sb.Append('?');
@@ -760,7 +759,7 @@ public class LevelSelectMenu : MenuBase {
 		var hiddenPoint = BuildPointSprite(parent, buttonList, pageParent, "notification.png", x, y, color, scaler);
 		
 		string spriteName = String.Empty;
-		Color color2 = Color.white;
+		Color iconColor = Color.white;
 		// A hidden collectible's icon is shown when its reveal purchase is active or it has been
 		// collected. It is greyed when it is revealed only by the purchase. Otherwise a grey "?"
 		// is drawn on the marker.
@@ -769,7 +768,7 @@ public class LevelSelectMenu : MenuBase {
 				if(GameProgress.instance.IsPurchaseActive("RevealHearts") || GameProgress.instance.IsHiddenPointCollected(ld)) {
 					spriteName = heartPointName;
 					if(GameProgress.instance.IsPurchaseActive("RevealHearts") && !GameProgress.instance.IsHiddenPointCollected(ld)) {
-						color2 = Color.gray;
+						iconColor = Color.gray;
 					}
 				}
 			} break;
@@ -777,7 +776,7 @@ public class LevelSelectMenu : MenuBase {
 				if(GameProgress.instance.IsPurchaseActive("RevealTransmissions") || GameProgress.instance.IsHiddenPointCollected(ld)) {
 					spriteName = "notification_spaceman.png";
 					if(GameProgress.instance.IsPurchaseActive("RevealTransmissions") && !GameProgress.instance.IsHiddenPointCollected(ld)) {
-						color2 = Color.gray;
+						iconColor = Color.gray;
 					}
 				}
 			} break;
@@ -785,7 +784,7 @@ public class LevelSelectMenu : MenuBase {
 				if(GameProgress.instance.IsPurchaseActive("RevealCollection") || GameProgress.instance.IsHiddenPointCollected(ld)) {
 					spriteName = "notification_collection.png";
 					if(GameProgress.instance.IsPurchaseActive("RevealCollection") && !GameProgress.instance.IsHiddenPointCollected(ld)) {
-						color2 = Color.grey;
+						iconColor = Color.grey;
 					}
 				}
 			} break;
@@ -795,21 +794,21 @@ public class LevelSelectMenu : MenuBase {
 			var hiddenIcon = BuildSprite(_manager, spriteName, UIxAnchor.Center, UIyAnchor.Center, depth: -4);
 			hiddenIcon.parentUIObject = hiddenPoint;
 			hiddenIcon.positionCenter();
-			hiddenIcon.color = color2;
+			hiddenIcon.color = iconColor;
 			hiddenIcon.parentUIObject = pageParent;
-			hiddenPoint.color = color2;
+			hiddenPoint.color = iconColor;
 			buttonList.Add(hiddenIcon);
 			destructables.AddLast(hiddenIcon);
 		} else {
-			var hyphen = _font.addTextInstance("?", 0, 0, 1.0f * ScaleFactorToFit, -4, Color.gray, UITextAlignMode.Center, UITextVerticalAlignMode.Center);
-			hyphen.parentUIObject = hiddenPoint;
-			hyphen.positionFromCenter(_bottomOffset, 0, UIyAnchor.Center, UIxAnchor.Center);
-			hyphen.alignMode = UITextAlignMode.Center;
-			hyphen.verticalAlignMode = UITextVerticalAlignMode.Center;
-			hyphen.parentUIObject = parent;
-			hyphen.parentUIObject = pageParent;
-			buttonList.Add(hyphen);
-			destructableText.AddLast(hyphen);
+			var questionMark = _font.addTextInstance("?", 0, 0, 1.0f * ScaleFactorToFit, -4, Color.gray, UITextAlignMode.Center, UITextVerticalAlignMode.Center);
+			questionMark.parentUIObject = hiddenPoint;
+			questionMark.positionFromCenter(_bottomOffset, 0, UIyAnchor.Center, UIxAnchor.Center);
+			questionMark.alignMode = UITextAlignMode.Center;
+			questionMark.verticalAlignMode = UITextVerticalAlignMode.Center;
+			questionMark.parentUIObject = parent;
+			questionMark.parentUIObject = pageParent;
+			buttonList.Add(questionMark);
+			destructableText.AddLast(questionMark);
 		}
 		
 		return hiddenPoint;
