@@ -145,10 +145,10 @@ public class MainMenu : MenuBase
             {
                 // Builds a copy one shorter: it takes the entries before i, then the entries after
                 // i.
-                MenuEnvironment[] env = new MenuEnvironment[environmentGroups.Length - 1];
-                System.Array.Copy(environmentGroups, env, i);
-                System.Array.Copy(environmentGroups, i + 1, env, i, env.Length - i);
-                environmentGroups = env;
+                MenuEnvironment[] shorter = new MenuEnvironment[environmentGroups.Length - 1];
+                System.Array.Copy(environmentGroups, shorter, i);
+                System.Array.Copy(environmentGroups, i + 1, shorter, i, shorter.Length - i);
+                environmentGroups = shorter;
                 continue;
             }
             i++;
@@ -287,7 +287,7 @@ public class MainMenu : MenuBase
         {
             CleanUp();
             GoToMenu(_crowmartMenu);
-        }, touchOffset) as UIButton;
+        }, touchOffset);
         buyButton.positionFromBottomRight(-0.1f, -0.07f);
         destructables.AddLast(buyButton);
 
@@ -302,7 +302,7 @@ public class MainMenu : MenuBase
         // This advances the cursor down one row. Past the last row it resets to row 0 of the next
         // column, and after the last column it wraps to column 0. For example, the sixth button
         // lands in row 0, column 1.
-        System.Action goRight = () =>
+        System.Action nextSlot = () =>
         {
             if (!rowEnumerator.MoveNext())
             {
@@ -357,7 +357,7 @@ public class MainMenu : MenuBase
 
         soundButton.SetAlpha(0);
         soundButton.positionFromLeft(rowEnumerator.Current, columnEnumerator.Current);
-        goRight();
+        nextSlot();
 
         optionsList.AddLast(soundButton);
         destructables.AddLast(soundButton);
@@ -378,7 +378,7 @@ public class MainMenu : MenuBase
         creditsButton.hidden = true;
 
         creditsButton.positionFromLeft(rowEnumerator.Current, columnEnumerator.Current);
-        goRight();
+        nextSlot();
 
         destructables.AddLast(creditsButton);
 
@@ -418,12 +418,12 @@ public class MainMenu : MenuBase
                     }));
                 }));
             }
-        }, touchOffset) as UIButton;
+        }, touchOffset);
 
         resetButton.hidden = true;
         resetButton.SetAlpha(0);
         resetButton.positionFromLeft(rowEnumerator.Current, columnEnumerator.Current);
-        goRight();
+        nextSlot();
         optionsList.AddLast(resetButton);
         destructables.AddLast(resetButton);
 
@@ -440,7 +440,7 @@ public class MainMenu : MenuBase
         vibrateButton.SetAlpha(0);
         vibrateButton.hidden = true;
         vibrateButton.positionFromLeft(rowEnumerator.Current, columnEnumerator.Current);
-        goRight();
+        nextSlot();
         optionsList.AddLast(vibrateButton);
         destructables.AddLast(vibrateButton);
 
@@ -450,7 +450,7 @@ public class MainMenu : MenuBase
         UpdateEveryplayButtonColor();
         everyplayPrefButton.SetAlpha(0);
         everyplayPrefButton.hidden = true;
-        goRight();
+        nextSlot();
 
         // This keeps the button color in step with the facecam permission result. CleanUp
         // unsubscribes so the event never touches a destroyed button.
@@ -479,7 +479,7 @@ public class MainMenu : MenuBase
         fpsButton.hidden = true;
 
         fpsButton.positionFromLeft(rowEnumerator.Current, columnEnumerator.Current);
-        goRight();
+        nextSlot();
 
         destructables.AddLast(fpsButton);
 
@@ -512,7 +512,7 @@ public class MainMenu : MenuBase
         cloudSaveButton.color = UserPrefs.Boolean["CloudSave"] ? Utility.UI_ENABLED_COLOR : Utility.UI_DISABLED_COLOR;
         cloudSaveButton.SetAlpha(0);
         cloudSaveButton.positionFromLeft(rowEnumerator.Current, columnEnumerator.Current);
-        goRight();
+        nextSlot();
         optionsList.AddLast(cloudSaveButton);
         destructables.AddLast(cloudSaveButton);
 
@@ -530,11 +530,11 @@ public class MainMenu : MenuBase
                                           Application.OpenURL("https://www.facebook.com/100000000000001");
                                       }
                                   }));
-        }, touchOffset) as UIButton;
+        }, touchOffset);
         facebookButton.hidden = true;
         facebookButton.SetAlpha(0);
         facebookButton.positionFromLeft(rowEnumerator.Current, columnEnumerator.Current);
-        goRight();
+        nextSlot();
         optionsList.AddLast(facebookButton);
         destructables.AddLast(facebookButton);
 
@@ -560,11 +560,11 @@ public class MainMenu : MenuBase
                                           Application.OpenURL("https://twitter.com/ExampleGameNews");
                                       }
                                   }));
-        }, touchOffset) as UIButton;
+        }, touchOffset);
         twitterButton.hidden = true;
         twitterButton.SetAlpha(0);
         twitterButton.positionFromLeft(rowEnumerator.Current, columnEnumerator.Current);
-        goRight();
+        nextSlot();
         optionsList.AddLast(twitterButton);
         destructables.AddLast(twitterButton);
 
@@ -779,7 +779,7 @@ public class MainMenu : MenuBase
         startText.hidden = true;
 
         LinkedList<UISprite> creditDestructs = new LinkedList<UISprite>();
-        LinkedList<UITextInstance> creditsText = new LinkedList<UITextInstance>();
+        LinkedList<UITextInstance> creditTexts = new LinkedList<UITextInstance>();
 
         _darkGui.AddBackground(baseCreditsDepth + 7, 0.75f);
 
@@ -831,7 +831,7 @@ public class MainMenu : MenuBase
             text.position = new Vector3(text.xPos, -yPos, text.position.z);
             yPos += (int)(text.height + 10);
             text.parentUIObject = traySprite;
-            creditsText.AddLast(text);
+            creditTexts.AddLast(text);
         }
 
         UITextInstance version = wrapFont.addTextInstance("Version: " + Utility.Version, 0, 0, 0.6f * ScaleFactorToFit, -2, Color.white);
@@ -843,12 +843,12 @@ public class MainMenu : MenuBase
         version.parentUIObject = null;
         version.position = new Vector3(version.xPos, -yPos, version.position.z);
         version.parentUIObject = traySprite;
-        creditsText.AddLast(version);
+        creditTexts.AddLast(version);
 
         // Default upward scroll of 50 units per second at scale 1.
         float speed = 50 * ScaleFactorToFit;
 
-        UITextInstance firstText = creditsText.First.Value;
+        UITextInstance firstText = creditTexts.First.Value;
 
         float textYCheck = -Screen.height * 0.75f;
         
@@ -883,11 +883,11 @@ public class MainMenu : MenuBase
 
         while (!animateDone) { yield return null; }
             
-        UITextInstance lastText = creditsText.Last.Value;
+        UITextInstance lastText = creditTexts.Last.Value;
 
         while (creditsRolling)
         {
-            foreach (UITextInstance text in creditsText)
+            foreach (UITextInstance text in creditTexts)
             {
                 text.position = new Vector3(text.xPos, text.yPos + (speed * Time.deltaTime), text.position.z);
             }
@@ -917,7 +917,7 @@ public class MainMenu : MenuBase
         { 
             sprite.destroy(); 
         }
-        foreach (UITextInstance text in creditsText)
+        foreach (UITextInstance text in creditTexts)
         { 
             text.destroy(); 
         }
