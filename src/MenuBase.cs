@@ -158,11 +158,11 @@ public abstract class MenuBase : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// animateScaler here is the tween duration, not a scale.
+	/// duration is the length of the press and release scale tweens.
 	/// </summary>
-	protected static void GenericUpDownAnimateButton(UIButton sender, float animateScaler = 0.05f) {
+	protected static void GenericUpDownAnimateButton(UIButton sender, float duration = 0.05f) {
 		sender.onTouchDown += delegate(UIButton button) {
-			button.scaleTo(animateScaler, new Vector3(buttonTapScale, buttonTapScale, buttonTapScale), Easing.Linear.easeInOut);
+			button.scaleTo(duration, new Vector3(buttonTapScale, buttonTapScale, buttonTapScale), Easing.Linear.easeInOut);
 		};
 		
 		// Half the size lost when the button shrinks to buttonTapScale; for example, a 100-pixel
@@ -178,7 +178,7 @@ public abstract class MenuBase : MonoBehaviour {
 															sender.normalTouchOffsets.right 	+ widthOffset);
 		
 		sender.onTouchUp += delegate(UIButton button) {
-			button.scaleTo(animateScaler, Vector3.one, Easing.Linear.easeInOut);
+			button.scaleTo(duration, Vector3.one, Easing.Linear.easeInOut);
 		};
 	}
 	
@@ -283,9 +283,9 @@ public abstract class MenuBase : MonoBehaviour {
 	/// <summary>
 	/// A null callback marks the button as locked, and it gets no press-down scale animation.
 	/// </summary>
-	protected static UIButton AttatchAnimations(UIButton button, System.Action callback = null, float animateScaler = 0.05f) {
+	protected static UIButton AttatchAnimations(UIButton button, System.Action callback = null, float duration = 0.05f) {
 		if(callback != null) {
-			GenericUpDownAnimateButton(button, animateScaler);
+			GenericUpDownAnimateButton(button, duration);
 			button.onTouchUpInside += delegate(UIButton b) {
 				ButtonAction(b, callback);
 			};
