@@ -158,7 +158,7 @@ public class CollectionsMenu : MenuBase
                 goLeftButton.hidden = true;
         }
 
-        UIButton backCharacterButton = AttatchAnimations(
+        UIButton crowmartButton = AttatchAnimations(
                 BuildButton(
                     _manager, 
                     crowmartName, 
@@ -178,8 +178,8 @@ public class CollectionsMenu : MenuBase
                 },
                 0.05f
             );
-        backCharacterButton.positionFromBottomRight(-0.1f, -0.07f, UIyAnchor.Center, UIxAnchor.Center);
-        destructables.AddLast(backCharacterButton);
+        crowmartButton.positionFromBottomRight(-0.1f, -0.07f, UIyAnchor.Center, UIxAnchor.Center);
+        destructables.AddLast(crowmartButton);
 
         backButton = CreateBackButton(_commonManager, backButtonName, 0);
         destructables.AddLast(backButton);
