@@ -276,7 +276,7 @@ public class CrowmartMenu : MenuBase
         destructibles.AddLast(menuHeader);
 
         UISprite modalBacking = _darkGui.AddCustomSprite(depth + 5, new Color(0.5f, 0.5f, 0.5f, 0.5f), "black.png", false);
-        modalBacking.setSize(Screen.width * 0.7f, (float)Screen.height);
+        modalBacking.setSize(Screen.width * 0.7f, Screen.height);
         modalBacking.parentUIObject = menuHeader;
         // Placed against the header and then detached, so the backing keeps that position but does
         // not move with the header.
@@ -304,12 +304,12 @@ public class CrowmartMenu : MenuBase
         orbImage.pixelsFromLeft(Mathf.RoundToInt(-5f * ScaleFactorToFit), Mathf.RoundToInt(10f * ScaleFactorToFit), UIyAnchor.Top, UIxAnchor.Center);
         destructibles.AddLast(orbImage);
 
-        UIButton freeOrbText = AttatchAnimations(BuildButton(_manager, "freeorbs3.png", UIxAnchor.Right, UIyAnchor.Top, restoreY, 0.9f, depth - 2, 0), () =>
+        UIButton freeOrbsButton = AttatchAnimations(BuildButton(_manager, "freeorbs3.png", UIxAnchor.Right, UIyAnchor.Top, restoreY, 0.9f, depth - 2, 0), () =>
         {
             LoadItems(orbGainSet.collection);
         }, 0.05f);
-        destructibles.AddLast(BuildNoticeSprite(freeOrbText, _font, destructibleTexts, _manager, 0f, 0f, depth - 3));
-        destructibles.AddLast(freeOrbText);
+        destructibles.AddLast(BuildNoticeSprite(freeOrbsButton, _font, destructibleTexts, _manager, 0f, 0f, depth - 3));
+        destructibles.AddLast(freeOrbsButton);
 
         if (tabScrollable.hidden)
         {
@@ -642,7 +642,7 @@ public class CrowmartMenu : MenuBase
         currentCollectionSprites.AddLast(button);
         item.button = button;
     }
-    UITextInstance BuildText(string text, float scale, Color color, UITextAlignMode alignMode, UIObject parent, LinkedList<UITextInstance> destructList, float xIndent = 0, float yIndext = 0, int depth = -1)
+    UITextInstance BuildText(string text, float scale, Color color, UITextAlignMode alignMode, UIObject parent, LinkedList<UITextInstance> destructList, float xIndent = 0, float yIndent = 0, int depth = -1)
     {
         UITextInstance textInstance = _font.addTextInstance(text, 0, 0, scale * ScaleFactorToFit, depth, color);
         textInstance.parentUIObject = parent;
@@ -651,13 +651,13 @@ public class CrowmartMenu : MenuBase
         switch (alignMode)
         {
             case UITextAlignMode.Center:
-                textInstance.positionFromCenter(yIndext, xIndent);
+                textInstance.positionFromCenter(yIndent, xIndent);
                 break;
             case UITextAlignMode.Left:
-                textInstance.positionFromLeft(yIndext, xIndent);
+                textInstance.positionFromLeft(yIndent, xIndent);
                 break;
             case UITextAlignMode.Right:
-                textInstance.positionFromRight(yIndext, xIndent);
+                textInstance.positionFromRight(yIndent, xIndent);
                 break;
         }
         destructList.AddLast(textInstance);
