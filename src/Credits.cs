@@ -52,27 +52,27 @@ public static class Credits {
 			// No resolver, so DTDs and external entities in the resource are not fetched.
 			xmlDoc.XmlResolver = null;
 			xmlDoc.LoadXml(xml.text);
-			XmlNodeList levelList = xmlDoc.GetElementsByTagName("group");
+			XmlNodeList groupList = xmlDoc.GetElementsByTagName("group");
 
-			creditGroups = new Group[ levelList.Count ];
+			creditGroups = new Group[ groupList.Count ];
 
-			for(int i=0; i < levelList.Count; i++){
+			for(int i=0; i < groupList.Count; i++){
 				creditGroups[ i ] = new Group();
 
 				// group attributes
-				XmlAttribute fonttr = levelList[i].Attributes["font"];
-				if ( null != fonttr )
-					creditGroups[ i ].font = (TextFont)Enum.Parse( typeof(TextFont), fonttr.Value, true );
+				XmlAttribute fontAttribute = groupList[i].Attributes["font"];
+				if ( null != fontAttribute )
+					creditGroups[ i ].font = (TextFont)Enum.Parse( typeof(TextFont), fontAttribute.Value, true );
 
-				XmlAttribute sizetr = levelList[i].Attributes["size"];
-				if ( null != sizetr )
-					creditGroups[ i ].size = float.Parse( sizetr.Value, System.Globalization.CultureInfo.InvariantCulture );
+				XmlAttribute sizeAttribute = groupList[i].Attributes["size"];
+				if ( null != sizeAttribute )
+					creditGroups[ i ].size = float.Parse( sizeAttribute.Value, System.Globalization.CultureInfo.InvariantCulture );
 
-				XmlAttribute colortr = levelList[i].Attributes["color"];
-				if ( null != colortr ) {
+				XmlAttribute colorAttribute = groupList[i].Attributes["color"];
+				if ( null != colorAttribute ) {
 					// Only "black" is recognised; any other value, including other colour names,
 					// gives white.
-					switch ( colortr.Value ) {
+					switch ( colorAttribute.Value ) {
 					case "black":
 						creditGroups[ i ].color = Color.black;
 						break;
@@ -84,7 +84,7 @@ public static class Credits {
 
 
 				// the text attribute is the text
-				creditGroups[ i ].text = levelList[ i ].Attributes[ "text" ].Value;
+				creditGroups[ i ].text = groupList[ i ].Attributes[ "text" ].Value;
 			}
 		} else {
 			Debug.LogError("Credits data not found.");
