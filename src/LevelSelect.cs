@@ -73,7 +73,7 @@ public class LevelSelect : MenuScreen {
 
     private void BuildEnvironment(LevelEnvironment e) {
         if (m_Environments.All(lse => lse.Environment != e)) {
-            GameObject go = (GameObject)Instantiate(environmentPrefab);
+            GameObject go = Instantiate(environmentPrefab);
             go.transform.SetParent(environmentButtonContainer, false);
 
             // The first environment button created becomes the menu's default selection.
@@ -81,29 +81,29 @@ public class LevelSelect : MenuScreen {
                 DefaultSelection = go.GetComponent<Selectable>();
             }
 
-            LevelSelectEnvironment ent = go.GetComponent<LevelSelectEnvironment>();
-            ent.Environment = e;
-            ent.Text = FriendlyEnvironmentNames.Instance[e];
-            ent.Chosen += SwitchToEnvironment;
+            LevelSelectEnvironment environmentButton = go.GetComponent<LevelSelectEnvironment>();
+            environmentButton.Environment = e;
+            environmentButton.Text = FriendlyEnvironmentNames.Instance[e];
+            environmentButton.Chosen += SwitchToEnvironment;
 
             bool interactable = LevelUtility.CheckEnvironmentUnlocked(e);
-            ent.Interactable = interactable;
+            environmentButton.Interactable = interactable;
 
             if (interactable) {
-                EnvironmentSpriteAssociation[] esas = EnvironmentBackgrounds.Where(esa => esa.Environment == e).ToArray();
+                EnvironmentSpriteAssociation[] pictures = EnvironmentBackgrounds.Where(esa => esa.Environment == e).ToArray();
 
                 // Only exactly one matching association is used; none or several fall back to the
                 // default picture.
-                ent.PictureSprite = 1 == esas.Length ? esas[0].Sprite : defaultEnvironmentPicure;
+                environmentButton.PictureSprite = 1 == pictures.Length ? pictures[0].Sprite : defaultEnvironmentPicure;
 
-                ent.Progress = LevelUtility.CalculateEnvironmentProgress(e);
+                environmentButton.Progress = LevelUtility.CalculateEnvironmentProgress(e);
 
             } else {
                 // Locked environments get no progress text.
-                ent.PictureSprite = UnknownEnvironmentPicture;
+                environmentButton.PictureSprite = UnknownEnvironmentPicture;
             }
 
-            m_Environments.Add(ent);
+            m_Environments.Add(environmentButton);
         }
     }
 
@@ -121,7 +121,7 @@ public class LevelSelect : MenuScreen {
         if (m_Levels.All(lsl => lsl.LevelName != levelName)) {
             LevelDetails deets = LevelManager.LookupLevel(levelName);
 
-            GameObject go = (GameObject)Instantiate(levelPrefab);
+            GameObject go = Instantiate(levelPrefab);
             go.transform.SetParent(levelButtonContainer, false);
 
 
@@ -130,14 +130,14 @@ public class LevelSelect : MenuScreen {
 
             // A per-level override wins over the environment background. A matching entry with no
             // sprite still yields the default.
-            StringSpriteAssociation[] ssa = LevelBackOverrides.Where(ssa1 => ssa1.String == levelName).ToArray();
-            if (1 == ssa.Length) {
-                StringSpriteAssociation assoc = ssa[0];
+            StringSpriteAssociation[] overrides = LevelBackOverrides.Where(ssa => ssa.String == levelName).ToArray();
+            if (1 == overrides.Length) {
+                StringSpriteAssociation assoc = overrides[0];
                 lsl.background.sprite = assoc.Sprite ? assoc.Sprite : defaultLevelBackground;
             } else {
-                EnvironmentSpriteAssociation[] esa = levelBackgrounds.Where(esa1 => esa1.Environment == deets.environment).ToArray();
-                if (1 == esa.Length) {
-                    EnvironmentSpriteAssociation assoc = esa[0];
+                EnvironmentSpriteAssociation[] backgrounds = levelBackgrounds.Where(esa => esa.Environment == deets.environment).ToArray();
+                if (1 == backgrounds.Length) {
+                    EnvironmentSpriteAssociation assoc = backgrounds[0];
                     lsl.background.sprite = assoc.Sprite ? assoc.Sprite : defaultLevelBackground;
                 } else {
                     lsl.background.sprite = defaultLevelBackground;
@@ -157,7 +157,7 @@ public class LevelSelect : MenuScreen {
             // Locked buttons are left out of the left/right chain, so navigation skips over them.
             // A new button links to the most recently added playable one.
             if (b.interactable) {
-                LevelSelectLevel[] unlocked = m_Levels.Where(lsl1 => lsl1.GetComponent<Selectable>().interactable).ToArray();
+                LevelSelectLevel[] unlocked = m_Levels.Where(level => level.GetComponent<Selectable>().interactable).ToArray();
 
                 if (0 < unlocked.Length) {
                     LevelSelectLevel lastUnlocked = unlocked[unlocked.Length - 1];
@@ -182,8 +182,8 @@ public class LevelSelect : MenuScreen {
     }
 
     IEnumerator BuildLevels(LevelEnvironment environment) {
-        foreach (var levelName in LevelMetadatas.Instance.levels.Where(lsl => lsl.environment == environment)) {
-            BuildLevel(levelName.name);
+        foreach (var details in LevelMetadatas.Instance.levels.Where(level => level.environment == environment)) {
+            BuildLevel(details.name);
         }
 
         // Needs at least one level in the environment. Selects the first button whether or not it
