@@ -93,11 +93,11 @@ public class TransmissionMenu : MenuBase {
     _manager.texturePackerConfigName = configName;
     _manager.loadTextureAndPrepareForUse();
     
-    UIText text = new UIText(_commonManager, font1Name, font1Tex);
-    UIText text2 = new UIText(_commonManager, font2Name, font2Tex);
+    UIText titleFont = new UIText(_commonManager, font1Name, font1Tex);
+    UIText orbFont = new UIText(_commonManager, font2Name, font2Tex);
     _darkGui.AddBackground(3, 0.6f, "black.png", 1f);
 
-    UITextInstance orbText = text2.addTextInstance( GameProgress.instance.orbsCollected.ToString() , 0f , 0f , 1.2f * ScaleFactorToFit, 0, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
+    UITextInstance orbText = orbFont.addTextInstance( GameProgress.instance.orbsCollected.ToString() , 0f , 0f , 1.2f * ScaleFactorToFit, 0, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
     orbText.positionFromBottom(-0.1f, 0f, UIyAnchor.Middle, UIxAnchor.Center);
     destructibleTexts.AddLast(orbText);
     
@@ -159,11 +159,11 @@ public class TransmissionMenu : MenuBase {
       }
     }
 
-    UITextInstance cutscenesLabel = text.addTextInstance( "Cut Scenes" , 0f, 0f , 1.5f * ScaleFactorToFit);
+    UITextInstance cutscenesLabel = titleFont.addTextInstance( "Cut Scenes" , 0f, 0f , 1.5f * ScaleFactorToFit);
     cutscenesLabel.positionFromCenter(-0.43f, 0f);
     destructibleTexts.AddLast(cutscenesLabel);
     
-    UITextInstance transmissionsLabel = text.addTextInstance( "Transmissions" , 0f, 0f , 1.5f * ScaleFactorToFit);
+    UITextInstance transmissionsLabel = titleFont.addTextInstance( "Transmissions" , 0f, 0f , 1.5f * ScaleFactorToFit);
     transmissionsLabel.positionCenter();
     destructibleTexts.AddLast(transmissionsLabel);
 
@@ -230,9 +230,8 @@ public class TransmissionMenu : MenuBase {
       }
       
       if(GameProgress.instance[cutscene.sceneName].completed) {
-        string tempString = cutscene.imageName;
         // Unlocked cutscene buttons load their scene; locked ones get no action.
-        pageDestructibles.AddLast( AttatchAnimations(BuildButton(_manager, tempString, UIxAnchor.Center, UIyAnchor.Middle, columnEnumerator.Current, rowEnumerator.Current), () => { PurchaseUtil.LoadGateOrLevel(cutscene.sceneName); }) );
+        pageDestructibles.AddLast( AttatchAnimations(BuildButton(_manager, cutscene.imageName, UIxAnchor.Center, UIyAnchor.Middle, columnEnumerator.Current, rowEnumerator.Current), () => { PurchaseUtil.LoadGateOrLevel(cutscene.sceneName); }) );
       }
       else {
         pageDestructibles.AddLast( AttatchAnimations(BuildButton(_manager, cutsceneLockedName, UIxAnchor.Center, UIyAnchor.Middle, columnEnumerator.Current, rowEnumerator.Current),null) );
@@ -273,11 +272,11 @@ public class TransmissionMenu : MenuBase {
       
 		  UIButton button;
       if( GameProgress.instance.IsPedestalFound( slides.transmissionSlides ) ) {
-        PedestalSlideshow.SetSlides tempSet = slides.transmissionSlides;
+        PedestalSlideshow.SetSlides chosenSlides = slides.transmissionSlides;
 		    button = BuildButton( _manager, slides.imageName
                             , UIxAnchor.Center, UIyAnchor.Middle, columnEnumerator.Current, rowEnumerator.Current );
         // The set is copied to a local variable so each button's lambda opens its own slides.
-        AttatchAnimations(button, () => { ButtonsVisible = false; slideshow.currentSlides = tempSet; StartCoroutine(WaitForSlideshow()); });
+        AttatchAnimations(button, () => { ButtonsVisible = false; slideshow.currentSlides = chosenSlides; StartCoroutine(WaitForSlideshow()); });
       }
       else {
         button = BuildButton( _manager, transLockedName
