@@ -145,9 +145,9 @@ protected override void LoadPage( int chapterIndex, int pageIndex ) {
 	
 	Chapter chapter = chapters[chapterIndex];
 	Page page = chapter.pages[pageIndex];
-  UIButton backButton = MenuBase.AttatchAnimations(BuildBookButton(bookCommonManager, indexName, UIxAnchor.Center, UIyAnchor.Top, -.08f, .09f), GoToIndex );
+  UIButton indexButton = MenuBase.AttatchAnimations(BuildBookButton(bookCommonManager, indexName, UIxAnchor.Center, UIyAnchor.Top, -.08f, .09f), GoToIndex );
 
-	destructables.AddLast(backButton);
+	destructables.AddLast(indexButton);
 	destructibleTexts.AddLast(BuildTopLabel(page.name, 0.9f, 0.04f, 0.24f));
 
 	// Build text box.
@@ -187,8 +187,7 @@ protected override void LoadPage( int chapterIndex, int pageIndex ) {
   
   // Build image for page.
   if (!string.IsNullOrEmpty(page.image)) {
-		UIToolkit startColorManager = page.manager;
-		destructables.AddLast( BuildPageImage(startColorManager, page.image, -0.25f, 0f, rowFontScale) );
+		destructables.AddLast( BuildPageImage(page.manager, page.image, -0.25f, 0f, rowFontScale) );
 	}
   
   // Arrow to advance to the next page.
