@@ -63,8 +63,7 @@ public class LevelProgress : IXmlSerializable, System.ICloneable {
   
   public void ReadXml( XmlReader reader ) {
     // read levelname from our xml feed
-    string levelName = reader.GetAttribute( "name" );
-    m_levelName = levelName;
+    m_levelName = reader.GetAttribute( "name" );
     
     // try and grab our completd bool off that feed.
     Boolean.TryParse( reader[ "completed" ], out this.completed );
