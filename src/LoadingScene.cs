@@ -53,7 +53,7 @@ public class LoadingScene : MonoBehaviour
         {
             loadingScreen = UI.firstToolkit.addSprite("loading.png", 0, 0);
             // The larger ratio makes the image cover the whole screen, cropping the overflow.
-            float scale = Mathf.Max((float)Screen.width / loadingScreen.width, (float)Screen.height / loadingScreen.height);
+            float scale = Mathf.Max(Screen.width / loadingScreen.width, Screen.height / loadingScreen.height);
             loadingScreen.setSize(loadingScreen.width * scale, loadingScreen.height * scale);
             loadingScreen.positionCenter();
             AnimateLoadingScreen();
