@@ -204,17 +204,17 @@ public class PedestalSlideshow : MonoBehaviour
         if (_manager.texturePackerConfigName.Equals(configName))
             return _manager;
 
-        GameObject temp = new GameObject("UIToolkit");
+        GameObject toolkitObject = new GameObject("UIToolkit");
         // The object stays inactive while the component is added, so the toolkit's own startup
         // runs only after material and layer are copied.
-        temp.SetActive(false);
-        temp.transform.parent = gameObject.transform;
-        temp.layer = gameObject.layer;
+        toolkitObject.SetActive(false);
+        toolkitObject.transform.parent = gameObject.transform;
+        toolkitObject.layer = gameObject.layer;
 
-        UIToolkit newToolkit = temp.AddComponent<UIToolkit>();
+        UIToolkit newToolkit = toolkitObject.AddComponent<UIToolkit>();
         newToolkit.material = _manager.material;
         newToolkit.layer = _manager.layer;
-        temp.SetActive(true);
+        toolkitObject.SetActive(true);
 
         newToolkit.texturePackerConfigName = configName;
         newToolkit.loadTextureAndPrepareForUse();
