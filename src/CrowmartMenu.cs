@@ -1044,11 +1044,11 @@ public class CrowmartMenu : MenuBase
     }
     private string GetRandomPost()
     {
-        // Range with integers excludes the upper bound, so num runs from 1 to 9, and 7 to 9 give
+        // Range with integers excludes the upper bound, so roll runs from 1 to 9, and 7 to 9 give
         // the default line.
-        int num = UnityEngine.Random.Range(1, 10);
+        int roll = UnityEngine.Random.Range(1, 10);
 
-        switch (num)
+        switch (roll)
         {
             default:
                 return "Enjoying @Crowman_Wolfboy!";

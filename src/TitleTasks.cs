@@ -105,8 +105,6 @@ public class TitleTasks : MenuBase
 
         }
 
-        // If both operands are integers this division truncates, giving 0 for a screen smaller
-        // than the base size.
         MenuBase.WidthRatio = Screen.width / MenuBase.baseScreenWidth;
         MenuBase.HeightRatio = Screen.height / MenuBase.baseScreenHeight;
 
