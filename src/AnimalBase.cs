@@ -676,9 +676,9 @@ public class AnimalBase : MonoBehaviour, IKillable {
 		OTAnimation animation = OT.AnimationByName(_sprite.animation.name);
 		if (animation != _sprite.animation){
 			if (animation == null) {
-				animation = Instantiate(_sprite.animation) as OTAnimation;
+				animation = Instantiate(_sprite.animation);
 				if (!container)
-					container = Instantiate(_sprite.animation.framesets[0].container) as OTContainer;
+					container = Instantiate(_sprite.animation.framesets[0].container);
 				
 				for (int i = 0; i < _sprite.animation.framesets.Length; i++) {
 					animation.framesets[i].container = container;

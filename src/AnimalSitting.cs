@@ -90,7 +90,7 @@ public class AnimalSitting : MonoBehaviour {
 
 			for (int i = 0; i < ringCount; i++) {
 				GameObject sparks;
-				sparks = (GameObject)Instantiate(CryRingPrefab);
+				sparks = Instantiate(CryRingPrefab);
 				sparks.transform.parent = parent;
 				sparks.transform.position = parent.position;
 				_rings[i] = sparks.GetComponent<BabyRing>();

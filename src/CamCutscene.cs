@@ -173,7 +173,7 @@ if (baseSettings.collisionActivated) {
 				camFocus.transform.position = new Vector3 (camSettings.transform.position.x, camSettings.transform.position.y, camFocus.transform.position.z);
 
 				// setup a new proximity check object
-				_proximityCheck = ((GameObject)Instantiate(proximityPrefab)).GetComponent<CamProximityCheck>();
+				_proximityCheck = Instantiate(proximityPrefab).GetComponent<CamProximityCheck>();
 				_proximityCheck.transform.parent = camFocus.transform;
 				_proximityCheck.transform.localPosition = Vector3.zero;
 				

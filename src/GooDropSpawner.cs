@@ -18,7 +18,7 @@ public class GooDropSpawner : MonoBehaviour
         // exists.
         while(true)
         {
-            GameObject drop = (GameObject)Instantiate(gooDropPrefab);
+            GameObject drop = Instantiate(gooDropPrefab);
             drop.transform.parent = transform;
             // The drop takes the spawner's x and y but keeps its prefab z so its draw depth is
             // kept.
