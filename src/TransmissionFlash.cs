@@ -105,12 +105,12 @@ public class TransmissionFlash : MonoBehaviour {
     }
 
     /// <summary>
-    /// Random.Range with ints excludes the upper bound, so x is 0 to 3; 0 falls to the grey default
+    /// Random.Range with ints excludes the upper bound, so roll is 0 to 3; 0 falls to the grey default
     /// and case 4 is never reached.
     /// </summary>
     Color GetRandomColor() {
-        int x = Random.Range(0, 4);
-        switch (x) {
+        int roll = Random.Range(0, 4);
+        switch (roll) {
             case 1:
                 return new Color(colorIntensity, colorDull, colorDull, imageAlpha);
             case 2:
